@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using UnityEngine.Networking;
-using TMPro;
 using UnityEngine.UI;
 public class MobiltyModuleStyle : InfosEnum
 {

@@ -1,0 +1,200 @@
+// Stand-in for Unity's player and scene (not rebuilt here): starts the application component and runs the typed commands.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>The player's commands; each call returns what the program and the command printed.</summary>
+public class PlayerHost
+{
+    private const int cDragMoves = 10;
+
+    /// <summary>
+    /// Starts from an empty scene: sets Application.streamingAssetsPath (and the Resources folder beside it, else
+    /// ./Resources), adds the MonoBehaviour class named pAppClass of Assembly-CSharp to a new object and runs a first frame.
+    /// </summary>
+    public string Start(string pAppClass, string pStreamingAssets)
+    {
+        Type lType = Array.Find(Assembly.Load("Assembly-CSharp").GetTypes(), pType => (pType.Name == pAppClass || pType.FullName == pAppClass) && typeof(MonoBehaviour).IsAssignableFrom(pType) && !pType.IsAbstract);
+        if (lType == null)
+        {
+            throw new ArgumentException("No MonoBehaviour class named " + pAppClass + " in Assembly-CSharp");
+        }
+        return Capture(() =>
+        {
+            PlayerLoop.Reset();
+            string lStreamingAssets = Path.TrimEndingDirectorySeparator(Path.GetFullPath(pStreamingAssets ?? "StreamingAssets"));
+            string lResources = Path.Combine(Path.GetDirectoryName(lStreamingAssets), "Resources");
+            Application.streamingAssetsPath = lStreamingAssets;
+            Resources.RootPath = Directory.Exists(lResources) ? lResources : Path.GetFullPath("Resources");
+            new GameObject(lType.Name).AddComponent(lType);
+            PlayerLoop.Step();
+        });
+    }
+
+    /// <summary>Runs one command line: wait, screen, click, tap, drag or key.</summary>
+    public string Execute(string pCommandLine)
+    {
+        string[] lWords = pCommandLine.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (lWords.Length == 0)
+        {
+            return "";
+        }
+        string lArgument = pCommandLine.Trim().Substring(lWords[0].Length).Trim();
+        float[] lNumbers = Array.ConvertAll(lWords, pWord => float.TryParse(pWord, NumberStyles.Float, CultureInfo.InvariantCulture, out float lValue) ? lValue : float.NaN);
+        switch (lWords[0])
+        {
+            case "wait" when lWords.Length == 2 && !float.IsNaN(lNumbers[1]):
+                return Capture(() => PlayerLoop.Run(lNumbers[1]));
+            case "screen" when lWords.Length == 1:
+                return Capture(() => PlayerLoop.mRoots.ForEach(pRoot => PrintScreen(pRoot, pRoot.name, false)));
+            case "click" when lArgument.Length > 0:
+                return Capture(() => Click(lArgument));
+            case "tap" when lWords.Length == 3 && !float.IsNaN(lNumbers[1] + lNumbers[2]):
+                return Capture(() => Touch(new Vector2(lNumbers[1], lNumbers[2]), new Vector2(lNumbers[1], lNumbers[2]), 0));
+            case "drag" when lWords.Length == 5 && !float.IsNaN(lNumbers[1] + lNumbers[2] + lNumbers[3] + lNumbers[4]):
+                return Capture(() => Touch(new Vector2(lNumbers[1], lNumbers[2]), new Vector2(lNumbers[3], lNumbers[4]), cDragMoves));
+            case "key" when lWords.Length == 2 && Enum.TryParse(lWords[1], true, out KeyCode lKey):
+                return Capture(() =>
+                {
+                    Input.mKeyDown = lKey;
+                    PlayerLoop.Step();
+                    Input.Clear();
+                });
+            case "wait":
+            case "screen":
+            case "click":
+            case "tap":
+            case "drag":
+            case "key":
+                return "Error: usage: wait <seconds> | screen | click <path or text> | tap <x> <y> | drag <x1> <y1> <x2> <y2> | key <KeyCode>" + Environment.NewLine;
+            default:
+                return "Error: unknown command '" + lWords[0] + "'" + Environment.NewLine;
+        }
+    }
+
+    /// <summary>Runs the action with the standard output captured; exceptions are printed as Unity logs them.</summary>
+    private static string Capture(Action pAction)
+    {
+        TextWriter lOut = Console.Out;
+        StringWriter lCaptured = new StringWriter();
+        Console.SetOut(lCaptured);
+        try
+        {
+            pAction();
+        }
+        catch (Exception lException)
+        {
+            Debug.LogException(lException);
+        }
+        finally
+        {
+            Console.SetOut(lOut);
+        }
+        return lCaptured.ToString();
+    }
+
+    /// <summary>Each active object under a Canvas, by path, with its text.</summary>
+    private static void PrintScreen(GameObject pObject, string pPath, bool pInCanvas)
+    {
+        if (!pObject.activeSelf)
+        {
+            return;
+        }
+        pInCanvas |= pObject.GetComponent<Canvas>() != null;
+        if (pInCanvas)
+        {
+            Text lText = pObject.GetComponent<Text>();
+            Console.WriteLine(lText != null && lText.enabled ? pPath + " \"" + lText.text.Replace("\n", "\\n") + "\"" : pPath);
+        }
+        foreach (Transform lChild in pObject.transform.mChildren.ToArray())
+        {
+            PrintScreen(lChild.gameObject, pPath + "/" + lChild.name, pInCanvas);
+        }
+    }
+
+    /// <summary>Pointer down, up and click on the first handlers at or above the object, then a frame.</summary>
+    private static void Click(string pPathOrText)
+    {
+        GameObject lTarget = null;
+        foreach (GameObject lRoot in PlayerLoop.mRoots)
+        {
+            lTarget = lTarget ?? FindByPath(lRoot, pPathOrText.Split('/'), 0);
+        }
+        foreach (GameObject lRoot in PlayerLoop.mRoots)
+        {
+            lTarget = lTarget ?? FindByText(lRoot, pPathOrText);
+        }
+        if (lTarget == null)
+        {
+            Console.WriteLine("Error: no active object or text '" + pPathOrText + "'");
+            return;
+        }
+        Vector3 lCenter = lTarget.transform.position;
+        if (lTarget.transform is RectTransform lRect)
+        {
+            Rect lArea = lRect.rect;
+            lCenter = lRect.TransformPoint(new Vector3(lArea.x + lArea.width / 2f, lArea.y + lArea.height / 2f, 0f));
+        }
+        if (PointerInput.Click(lTarget, lCenter) == null)
+        {
+            Console.WriteLine("Error: nothing at or above '" + pPathOrText + "' handles a click");
+        }
+        PlayerLoop.Step();
+    }
+
+    private static GameObject FindByPath(GameObject pObject, string[] pNames, int pIndex)
+    {
+        if (!pObject.activeSelf || pObject.name != pNames[pIndex])
+        {
+            return null;
+        }
+        if (pIndex == pNames.Length - 1)
+        {
+            return pObject;
+        }
+        GameObject lFound = null;
+        foreach (Transform lChild in pObject.transform.mChildren)
+        {
+            lFound = lFound ?? FindByPath(lChild.gameObject, pNames, pIndex + 1);
+        }
+        return lFound;
+    }
+
+    private static GameObject FindByText(GameObject pObject, string pText)
+    {
+        if (!pObject.activeSelf)
+        {
+            return null;
+        }
+        Text lText = pObject.GetComponent<Text>();
+        if (lText != null && lText.enabled && lText.text.Trim() == pText)
+        {
+            return pObject;
+        }
+        GameObject lFound = null;
+        foreach (Transform lChild in pObject.transform.mChildren)
+        {
+            lFound = lFound ?? FindByText(lChild.gameObject, pText);
+        }
+        return lFound;
+    }
+
+    /// <summary>A touch (and mouse button 0): Began, pMoves frames Moved towards pTo, then Ended, one frame each.</summary>
+    private static void Touch(Vector2 pFrom, Vector2 pTo, int pMoves)
+    {
+        Input.SetTouch(TouchPhase.Began, pFrom);
+        PlayerLoop.Step();
+        for (int i = 1; i <= pMoves; i++)
+        {
+            Input.SetTouch(TouchPhase.Moved, Vector2.Lerp(pFrom, pTo, i / (float)pMoves));
+            PlayerLoop.Step();
+        }
+        Input.SetTouch(TouchPhase.Ended, pTo);
+        PlayerLoop.Step();
+        Input.Clear();
+    }
+}

@@ -1,0 +1,59 @@
+// Stand-in for Unity's engine (not rebuilt here): Canvas and the art holders (Sprite, Material, Shader), which draw nothing.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay = 0
+    }
+
+    /// <summary>A root Canvas in overlay mode covers the Screen: its world space is screen pixels.</summary>
+    [RequireComponent(typeof(RectTransform))]
+    public sealed class Canvas : Behaviour
+    {
+        public RenderMode renderMode { get; set; }
+    }
+
+    public sealed class Sprite : Object
+    {
+        private Sprite()
+        {
+        }
+    }
+
+    public class Material : Object
+    {
+        private readonly Dictionary<string, Vector4> mVectors = new Dictionary<string, Vector4>();
+
+        public Material(Shader shader)
+        {
+            mName = shader == null ? "" : shader.name;
+        }
+
+        public void SetVector(string name, Vector4 value)
+        {
+            mVectors[name] = value;
+        }
+    }
+
+    public sealed class Shader : Object
+    {
+        private static readonly Dictionary<string, Shader> mShaders = new Dictionary<string, Shader>();
+
+        private Shader()
+        {
+        }
+
+        /// <summary>A placeholder shader named after what was asked.</summary>
+        public static Shader Find(string name)
+        {
+            if (!mShaders.TryGetValue(name, out Shader lShader))
+            {
+                lShader = new Shader { mName = name };
+                mShaders[name] = lShader;
+            }
+            return lShader;
+        }
+    }
+}

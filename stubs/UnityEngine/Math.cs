@@ -1,0 +1,243 @@
+// Stand-in for Unity's engine (not rebuilt here): vectors, quaternions, Rect, Ray and Mathf.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public struct Vector2
+    {
+        public float x;
+        public float y;
+
+        public Vector2(float x, float y)
+        {
+            this.x = x;
+            this.y = y;
+        }
+
+        public static Vector2 zero { get { return new Vector2(0f, 0f); } }
+
+        public float this[int pIndex]
+        {
+            get { return pIndex == 0 ? x : y; }
+            set { if (pIndex == 0) x = value; else y = value; }
+        }
+
+        public float sqrMagnitude { get { return x * x + y * y; } }
+
+        public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
+        }
+
+        public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
+        public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
+        public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
+        public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
+        public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
+        public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
+
+        public override string ToString()
+        {
+            return "(" + Mathf.Format(x) + ", " + Mathf.Format(y) + ")";
+        }
+    }
+
+    public struct Vector3
+    {
+        public float x;
+        public float y;
+        public float z;
+
+        public Vector3(float x, float y, float z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+
+        public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
+        public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
+
+        public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
+
+        public Vector3 normalized
+        {
+            get
+            {
+                float lLength = magnitude;
+                return lLength > 1e-5f ? this / lLength : zero;
+            }
+        }
+
+        public static float Distance(Vector3 a, Vector3 b)
+        {
+            return (a - b).magnitude;
+        }
+
+        public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
+        public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
+        public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
+        public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
+        public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
+
+        public override string ToString()
+        {
+            return "(" + Mathf.Format(x) + ", " + Mathf.Format(y) + ", " + Mathf.Format(z) + ")";
+        }
+    }
+
+    public struct Vector4
+    {
+        public float x;
+        public float y;
+        public float z;
+        public float w;
+
+        public Vector4(float x, float y, float z, float w)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+            this.w = w;
+        }
+
+        public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
+
+        public static bool operator ==(Vector4 a, Vector4 b)
+        {
+            float lX = a.x - b.x, lY = a.y - b.y, lZ = a.z - b.z, lW = a.w - b.w;
+            return lX * lX + lY * lY + lZ * lZ + lW * lW < 1e-10f;
+        }
+
+        public static bool operator !=(Vector4 a, Vector4 b) { return !(a == b); }
+
+        public override bool Equals(object pOther)
+        {
+            return pOther is Vector4 lOther && x == lOther.x && y == lOther.y && z == lOther.z && w == lOther.w;
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(x, y, z, w);
+        }
+    }
+
+    public struct Quaternion
+    {
+        public float x;
+        public float y;
+        public float z;
+        public float w;
+
+        public Quaternion(float x, float y, float z, float w)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+            this.w = w;
+        }
+
+        public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
+
+        public static Quaternion Inverse(Quaternion q)
+        {
+            return new Quaternion(-q.x, -q.y, -q.z, q.w);
+        }
+
+        public static Quaternion operator *(Quaternion a, Quaternion b)
+        {
+            return new Quaternion(
+                a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+                a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+                a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+                a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+        }
+
+        public static Vector3 operator *(Quaternion q, Vector3 v)
+        {
+            // v + 2w(u x v) + 2u x (u x v), u being the vector part.
+            float lTx = 2f * (q.y * v.z - q.z * v.y);
+            float lTy = 2f * (q.z * v.x - q.x * v.z);
+            float lTz = 2f * (q.x * v.y - q.y * v.x);
+            return new Vector3(
+                v.x + q.w * lTx + (q.y * lTz - q.z * lTy),
+                v.y + q.w * lTy + (q.z * lTx - q.x * lTz),
+                v.z + q.w * lTz + (q.x * lTy - q.y * lTx));
+        }
+    }
+
+    public struct Rect
+    {
+        public float x;
+        public float y;
+        public float width;
+        public float height;
+
+        public Rect(float x, float y, float width, float height)
+        {
+            this.x = x;
+            this.y = y;
+            this.width = width;
+            this.height = height;
+        }
+
+        public float xMin { get { return x; } }
+        public float yMin { get { return y; } }
+        public float xMax { get { return x + width; } }
+        public float yMax { get { return y + height; } }
+        public Vector2 min { get { return new Vector2(x, y); } }
+        public Vector2 max { get { return new Vector2(x + width, y + height); } }
+        public Vector2 size { get { return new Vector2(width, height); } }
+
+        public bool Contains(Vector2 point)
+        {
+            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
+        }
+    }
+
+    public struct Ray
+    {
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.origin = origin;
+            this.direction = direction.normalized;
+        }
+
+        public Vector3 origin { get; set; }
+        public Vector3 direction { get; set; }
+    }
+
+    public static class Mathf
+    {
+        public const float PI = (float)Math.PI;
+
+        public static int RoundToInt(float f) { return (int)Math.Round(f); }
+        public static int FloorToInt(float f) { return (int)Math.Floor(f); }
+        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+        public static float Cos(float f) { return (float)Math.Cos(f); }
+        public static float Exp(float power) { return (float)Math.Exp(power); }
+
+        public static float Clamp01(float value)
+        {
+            return value < 0f ? 0f : (value > 1f ? 1f : value);
+        }
+
+        public static float Lerp(float a, float b, float t)
+        {
+            return a + (b - a) * Clamp01(t);
+        }
+
+        /// <summary>One decimal, as Unity's runtime prints a float: 7 significant digits, halves away from zero, no "-0.0".</summary>
+        internal static string Format(float pValue)
+        {
+            if (float.IsNaN(pValue) || float.IsInfinity(pValue) || Math.Abs(pValue) > 1e20f)
+            {
+                return pValue.ToString("F1", CultureInfo.InvariantCulture);
+            }
+            decimal lRounded = Math.Round((decimal)pValue, 1, MidpointRounding.AwayFromZero);
+            return (lRounded == 0m ? 0m : lRounded).ToString("F1", CultureInfo.InvariantCulture);
+        }
+    }
+}

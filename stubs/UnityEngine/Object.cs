@@ -1,0 +1,79 @@
+// Stand-in for Unity's engine (not rebuilt here): Object, its "destroyed equals null" semantics, Destroy and Instantiate.
+using System;
+
+namespace UnityEngine
+{
+    public class Object
+    {
+        [NonSerialized] internal string mName = "";
+        [NonSerialized] internal bool mDestroyed;
+        [NonSerialized] internal bool mDestroyQueued;
+
+        public string name
+        {
+            get { return GetName(); }
+            set { SetName(value); }
+        }
+
+        internal virtual string GetName()
+        {
+            return mName;
+        }
+
+        internal virtual void SetName(string pName)
+        {
+            mName = pName;
+        }
+
+        private static bool IsNull(Object pObject)
+        {
+            return (object)pObject == null || pObject.mDestroyed;
+        }
+
+        public static bool operator ==(Object x, Object y)
+        {
+            bool lXNull = IsNull(x);
+            bool lYNull = IsNull(y);
+            if (lXNull || lYNull)
+            {
+                return lXNull && lYNull;
+            }
+            return ReferenceEquals(x, y);
+        }
+
+        public static bool operator !=(Object x, Object y)
+        {
+            return !(x == y);
+        }
+
+        public static implicit operator bool(Object exists)
+        {
+            return !IsNull(exists);
+        }
+
+        public override bool Equals(object other)
+        {
+            if (other == null)
+            {
+                return mDestroyed;
+            }
+            return other is Object lOther && this == lOther;
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        /// <summary>Destroys the object at the end of the frame.</summary>
+        public static void Destroy(Object obj)
+        {
+            PlayerLoop.QueueDestroy(obj);
+        }
+
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)Cloner.Clone(original);
+        }
+    }
+}

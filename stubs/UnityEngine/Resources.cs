@@ -1,0 +1,176 @@
+// Stand-in for Unity's engine (not rebuilt here): Resources.Load, building a prefab from its text layout (Resources/<name>.prefab).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        internal static readonly Dictionary<string, Object> mLoaded = new Dictionary<string, Object>();
+
+        /// <summary>The folder of the prefab layouts (the player sets it).</summary>
+        internal static string RootPath { get; set; } = Path.GetFullPath("Resources");
+
+        /// <summary>A GameObject from its layout (null when there is none); any other asset is a blank placeholder named after the path.</summary>
+        public static T Load<T>(string path) where T : Object
+        {
+            string lKey = typeof(T).Name + ":" + path;
+            if (!mLoaded.TryGetValue(lKey, out Object lAsset))
+            {
+                if (typeof(T) == typeof(GameObject))
+                {
+                    string lFile = Path.Combine(RootPath, path + ".prefab");
+                    lAsset = File.Exists(lFile) ? PrefabLayout.Build(path, File.ReadAllLines(lFile)) : null;
+                }
+                else
+                {
+                    lAsset = (Object)Activator.CreateInstance(typeof(T), true);
+                    lAsset.mName = Path.GetFileName(path);
+                }
+                mLoaded[lKey] = lAsset;
+            }
+            return (T)lAsset;
+        }
+    }
+
+    /// <summary>
+    /// One object per line, two spaces per level, then its components by type name; a component may wire its fields to
+    /// objects of the prefab by path: "Name: RectTransform Image Menu(Logo=Header/Logo, Back=.)" ("." is the root).
+    /// </summary>
+    internal static class PrefabLayout
+    {
+        internal static GameObject Build(string pName, string[] pLines)
+        {
+            List<GameObject> lLevels = new List<GameObject>();
+            List<(Component, string, string)> lWires = new List<(Component, string, string)>();
+            foreach (string lLine in pLines)
+            {
+                string lText = lLine.Trim();
+                if (lText.Length == 0)
+                {
+                    continue;
+                }
+                int lLevel = (lLine.Length - lLine.TrimStart(' ').Length) / 2;
+                int lColon = lText.IndexOf(':');
+                GameObject lObject = new GameObject(lColon < 0 ? lText : lText.Substring(0, lColon).Trim(), true);
+                if (lLevel > 0)
+                {
+                    lObject.transform.SetParent(lLevels[lLevel - 1].transform, false);
+                }
+                lLevels.RemoveRange(lLevel, lLevels.Count - lLevel);
+                lLevels.Add(lObject);
+                if (lColon >= 0)
+                {
+                    AddComponents(pName, lObject, lText.Substring(lColon + 1), lWires);
+                }
+            }
+            GameObject lRoot = lLevels.Count > 0 ? lLevels[0] : null;
+            foreach ((Component lComponent, string lField, string lPath) in lWires)
+            {
+                Transform lTarget = lPath == "." ? lRoot.transform : lRoot.transform.Find(lPath);
+                if (lTarget == null)
+                {
+                    Debug.LogError("Prefab " + pName + ": no object '" + lPath + "' for " + lComponent.GetType().Name + "." + lField);
+                }
+                else
+                {
+                    Wire(pName, lComponent, lField, lTarget.gameObject);
+                }
+            }
+            return lRoot;
+        }
+
+        private static void AddComponents(string pName, GameObject pObject, string pText, List<(Component, string, string)> pWires)
+        {
+            int lIndex = 0;
+            while (lIndex < pText.Length)
+            {
+                if (pText[lIndex] == ' ')
+                {
+                    lIndex++;
+                    continue;
+                }
+                int lEnd = lIndex;
+                while (lEnd < pText.Length && pText[lEnd] != ' ' && pText[lEnd] != '(')
+                {
+                    lEnd++;
+                }
+                string lTypeName = pText.Substring(lIndex, lEnd - lIndex);
+                string lArguments = "";
+                if (lEnd < pText.Length && pText[lEnd] == '(')
+                {
+                    int lClose = pText.IndexOf(')', lEnd);
+                    lClose = lClose < 0 ? pText.Length : lClose;
+                    lArguments = pText.Substring(lEnd + 1, lClose - lEnd - 1);
+                    lEnd = lClose + 1;
+                }
+                lIndex = lEnd;
+                Type lType = FindComponentType(lTypeName);
+                Component lComponent = lType == null ? null : pObject.AddComponent(lType) ?? pObject.GetComponent(lType);
+                if (lComponent == null)
+                {
+                    Debug.LogError("Prefab " + pName + ": unknown component '" + lTypeName + "' on " + pObject.name);
+                    continue;
+                }
+                foreach (string lArgument in lArguments.Split(',', StringSplitOptions.RemoveEmptyEntries))
+                {
+                    string[] lPair = lArgument.Split('=');
+                    pWires.Add((lComponent, lPair[0].Trim(), lPair.Length > 1 ? lPair[1].Trim() : ""));
+                }
+            }
+        }
+
+        /// <summary>A Component class by name (or full name) in the engine or the program.</summary>
+        private static Type FindComponentType(string pName)
+        {
+            foreach (Assembly lAssembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (lAssembly != typeof(Component).Assembly && Array.Find(lAssembly.GetReferencedAssemblies(), pReference => pReference.Name == "UnityEngine") == null)
+                {
+                    continue;
+                }
+                foreach (Type lType in lAssembly.GetTypes())
+                {
+                    if ((lType.Name == pName || lType.FullName == pName) && typeof(Component).IsAssignableFrom(lType) && !lType.IsAbstract)
+                    {
+                        return lType;
+                    }
+                }
+            }
+            return null;
+        }
+
+        /// <summary>Sets a field (or property) to the object, its Transform or its component, by the member's type.</summary>
+        private static void Wire(string pName, Component pComponent, string pMember, GameObject pTarget)
+        {
+            for (Type lType = pComponent.GetType(); lType != null; lType = lType.BaseType)
+            {
+                const BindingFlags cFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+                FieldInfo lField = lType.GetField(pMember, cFlags);
+                PropertyInfo lProperty = lField == null ? lType.GetProperty(pMember, cFlags) : null;
+                Type lMemberType = lField != null ? lField.FieldType : (lProperty != null && lProperty.CanWrite ? lProperty.PropertyType : null);
+                if (lMemberType == null)
+                {
+                    continue;
+                }
+                object lValue = lMemberType == typeof(GameObject) ? pTarget : (object)pTarget.GetComponent(lMemberType);
+                if (lValue == null)
+                {
+                    Debug.LogError("Prefab " + pName + ": " + pTarget.name + " has no " + lMemberType.Name + " for " + pMember);
+                }
+                else if (lField != null)
+                {
+                    lField.SetValue(pComponent, lValue);
+                }
+                else
+                {
+                    lProperty.SetValue(pComponent, lValue);
+                }
+                return;
+            }
+            Debug.LogError("Prefab " + pName + ": " + pComponent.GetType().Name + " has no field " + pMember);
+        }
+    }
+}

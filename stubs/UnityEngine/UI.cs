@@ -1,0 +1,265 @@
+// Stand-in for Unity's engine (not rebuilt here): the UI components as plain state (Graphic, Image, Text, Mask, Button, Slider, ScrollRect).
+using System;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    [RequireComponent(typeof(RectTransform))]
+    public abstract class Graphic : UIBehaviour
+    {
+        private static Material mDefaultMaterial;
+
+        private Color mColor = Color.white;
+        private Material mMaterial;
+        private bool mRaycastTarget = true;
+
+        public Color color
+        {
+            get { return mColor; }
+            set { mColor = value; }
+        }
+
+        public Material material
+        {
+            get { return mMaterial ?? (mDefaultMaterial ?? (mDefaultMaterial = new Material(Shader.Find("UI/Default")))); }
+            set { mMaterial = value; }
+        }
+
+        public bool raycastTarget
+        {
+            get { return mRaycastTarget; }
+            set { mRaycastTarget = value; }
+        }
+
+        public void SetMaterialDirty()
+        {
+        }
+    }
+
+    public class Image : Graphic
+    {
+        private Sprite mSprite;
+
+        public Sprite sprite
+        {
+            get { return mSprite; }
+            set { mSprite = value; }
+        }
+    }
+
+    public class Text : Graphic
+    {
+        private string mText = "";
+
+        public string text
+        {
+            get { return mText; }
+            set { mText = value ?? ""; }
+        }
+    }
+
+    /// <summary>Clips raycasts (and, in Unity, drawing) of its children to its rect.</summary>
+    [RequireComponent(typeof(RectTransform))]
+    public class Mask : UIBehaviour
+    {
+    }
+
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
+    {
+        private bool mInteractable = true;
+
+        public bool interactable
+        {
+            get { return mInteractable; }
+            set { mInteractable = value; }
+        }
+
+        // Unity changes the look here; these make a Selectable the target of the press, as in Unity.
+        public virtual void OnPointerDown(PointerEventData eventData)
+        {
+        }
+
+        public virtual void OnPointerUp(PointerEventData eventData)
+        {
+        }
+    }
+
+    public class Button : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        private ButtonClickedEvent mOnClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get { return mOnClick; }
+            set { mOnClick = value; }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && isActiveAndEnabled && interactable)
+            {
+                mOnClick.Invoke();
+            }
+        }
+    }
+
+    [RequireComponent(typeof(RectTransform))]
+    public class Slider : Selectable
+    {
+        private float mValue;
+
+        public float value
+        {
+            get { return mValue; }
+            set { mValue = Mathf.Clamp01(value); }
+        }
+    }
+
+    /// <summary>
+    /// Drags move the content; when released outside its bounds the content goes straight back (Unity eases it back,
+    /// and keeps an inertia that is left out here).
+    /// </summary>
+    [RequireComponent(typeof(RectTransform))]
+    public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+    {
+        private RectTransform mContent;
+        private RectTransform mViewport;
+        [NonSerialized] private bool mDragging;
+        [NonSerialized] private Vector2 mPointerStart;
+        [NonSerialized] private Vector2 mContentStart;
+
+        public RectTransform content
+        {
+            get { return mContent; }
+            set { mContent = value; }
+        }
+
+        public RectTransform viewport
+        {
+            get { return mViewport; }
+            set { mViewport = value; }
+        }
+
+        private RectTransform ViewRect { get { return mViewport != null ? mViewport : (RectTransform)transform; } }
+
+        public Vector2 normalizedPosition
+        {
+            get { return new Vector2(GetNormalizedPosition(0), GetNormalizedPosition(1)); }
+            set
+            {
+                SetNormalizedPosition(value.x, 0);
+                SetNormalizedPosition(value.y, 1);
+            }
+        }
+
+        private float GetNormalizedPosition(int pAxis)
+        {
+            if (!GetBounds(out Vector2 lViewMin, out Vector2 lViewSize, out Vector2 lContentMin, out Vector2 lContentSize))
+            {
+                return 0f;
+            }
+            if (lContentSize[pAxis] <= lViewSize[pAxis])
+            {
+                return lViewMin[pAxis] > lContentMin[pAxis] ? 1f : 0f;
+            }
+            return (lViewMin[pAxis] - lContentMin[pAxis]) / (lContentSize[pAxis] - lViewSize[pAxis]);
+        }
+
+        protected virtual void SetNormalizedPosition(float value, int axis)
+        {
+            if (GetBounds(out Vector2 lViewMin, out Vector2 lViewSize, out Vector2 lContentMin, out Vector2 lContentSize))
+            {
+                float lHidden = lContentSize[axis] - lViewSize[axis];
+                Vector2 lPosition = mContent.anchoredPosition;
+                lPosition[axis] += lViewMin[axis] - value * lHidden - lContentMin[axis];
+                mContent.anchoredPosition = lPosition;
+            }
+        }
+
+        /// <summary>The view and content bounds in the view's space; a content smaller than the view counts as the view's size.</summary>
+        private bool GetBounds(out Vector2 pViewMin, out Vector2 pViewSize, out Vector2 pContentMin, out Vector2 pContentSize)
+        {
+            RectTransform lView = ViewRect;
+            Rect lViewRect = lView.rect;
+            pViewMin = lViewRect.min;
+            pViewSize = lViewRect.size;
+            pContentMin = pContentSize = Vector2.zero;
+            if (mContent == null)
+            {
+                return false;
+            }
+            Rect lContentRect = mContent.rect;
+            pContentMin = lView.InverseTransformPoint(mContent.TransformPoint(lContentRect.min));
+            Vector2 lContentMax = lView.InverseTransformPoint(mContent.TransformPoint(lContentRect.max));
+            pContentSize = lContentMax - pContentMin;
+            for (int lAxis = 0; lAxis < 2; lAxis++)
+            {
+                float lExcess = pViewSize[lAxis] - pContentSize[lAxis];
+                if (lExcess > 0f)
+                {
+                    pContentMin[lAxis] -= lExcess * mContent.pivot[lAxis];
+                    pContentSize[lAxis] = pViewSize[lAxis];
+                }
+            }
+            return true;
+        }
+
+        private Vector2 ToViewSpace(Vector2 pScreenPosition)
+        {
+            return ViewRect.InverseTransformPoint(pScreenPosition);
+        }
+
+        public virtual void OnBeginDrag(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && isActiveAndEnabled && mContent != null)
+            {
+                mPointerStart = ToViewSpace(eventData.position);
+                mContentStart = mContent.anchoredPosition;
+                mDragging = true;
+            }
+        }
+
+        public virtual void OnDrag(PointerEventData eventData)
+        {
+            if (mDragging && eventData.button == PointerEventData.InputButton.Left && isActiveAndEnabled)
+            {
+                mContent.anchoredPosition = mContentStart + ToViewSpace(eventData.position) - mPointerStart;
+            }
+        }
+
+        public virtual void OnEndDrag(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left)
+            {
+                mDragging = false;
+            }
+        }
+
+        protected virtual void LateUpdate()
+        {
+            if (mDragging || !GetBounds(out Vector2 lViewMin, out Vector2 lViewSize, out Vector2 lContentMin, out Vector2 lContentSize))
+            {
+                return;
+            }
+            Vector2 lPosition = mContent.anchoredPosition;
+            for (int lAxis = 0; lAxis < 2; lAxis++)
+            {
+                if (lContentMin[lAxis] > lViewMin[lAxis])
+                {
+                    lPosition[lAxis] += lViewMin[lAxis] - lContentMin[lAxis];
+                }
+                else if (lContentMin[lAxis] + lContentSize[lAxis] < lViewMin[lAxis] + lViewSize[lAxis])
+                {
+                    lPosition[lAxis] += lViewMin[lAxis] + lViewSize[lAxis] - lContentMin[lAxis] - lContentSize[lAxis];
+                }
+            }
+            mContent.anchoredPosition = lPosition;
+        }
+    }
+}
