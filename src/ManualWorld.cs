@@ -5,7 +5,6 @@ using UnityEngine;
 using Bounds = UnityEngine.Bounds;
 using System.Reflection;
 using UnityEngine.Events;
-using UnityEngineInternal;
 
 public struct TerrainBoundaries
 {

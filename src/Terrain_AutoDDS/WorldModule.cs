@@ -8,8 +8,6 @@ using System;
 using System.Text;
 using ICSharpCode.SharpZipLib.Zip;
 using Object = UnityEngine.Object;
-using Paroxe.PdfRenderer;
-using LibVLCSharp;
 
 namespace Terrain_AutoDDS
 {

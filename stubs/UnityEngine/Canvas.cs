@@ -35,6 +35,23 @@ namespace UnityEngine
         {
             mVectors[name] = value;
         }
+
+        // The properties set on the material (textures, numbers, colours, buffers), which nothing draws.
+        private readonly Dictionary<string, object> mProperties = new Dictionary<string, object>();
+
+        public bool enableInstancing { get; set; }
+
+        /// <summary>No shader source here: every property exists.</summary>
+        public bool HasProperty(string name)
+        {
+            return true;
+        }
+
+        public void SetTexture(string name, Texture value) { mProperties[name] = value; }
+        public void SetFloat(string name, float value) { mProperties[name] = value; }
+        public void SetInt(string name, int value) { mProperties[name] = value; }
+        public void SetColor(string name, Color value) { mProperties[name] = value; }
+        public void SetBuffer(string name, ComputeBuffer value) { mProperties[name] = value; }
     }
 
     public sealed class Shader : Object

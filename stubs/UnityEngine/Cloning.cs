@@ -46,6 +46,7 @@ namespace UnityEngine
         {
             GameObject lCopy = new GameObject(pSource.mName, false);
             lCopy.mActiveSelf = pSource.mActiveSelf;
+            lCopy.layer = pSource.layer;
             if (pParent != null)
             {
                 lCopy.mTransform.SetParent(pParent, false);

@@ -20,6 +20,12 @@ namespace UnityEngine
             Log("Error: " + message);
         }
 
+        /// <summary>Pauses the editor: the player has none, so it only says so.</summary>
+        public static void Break()
+        {
+            Log("Debug.Break");
+        }
+
         public static void LogException(Exception exception)
         {
             Log("Error: " + exception);

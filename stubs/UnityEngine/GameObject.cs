@@ -33,6 +33,23 @@ namespace UnityEngine
 
         public bool activeSelf { get { return mActiveSelf; } }
 
+        public int layer { get; set; }
+
+        /// <summary>Calls the method of that name (without arguments) on each script of the object.</summary>
+        public void SendMessage(string methodName)
+        {
+            bool lReceived = false;
+            foreach (MonoBehaviour lBehaviour in GetComponents<MonoBehaviour>())
+            {
+                lReceived |= lBehaviour.HasMessage(methodName);
+                lBehaviour.Send(methodName);
+            }
+            if (!lReceived)
+            {
+                Debug.LogError("SendMessage " + methodName + " has no receiver!");
+            }
+        }
+
         public bool activeInHierarchy
         {
             get { return mActiveSelf && (mTransform.mParent == null || mTransform.mParent.mGameObject.activeInHierarchy); }

@@ -25,6 +25,18 @@ namespace UnityEngine
             return key != KeyCode.None && key == mKeyDown;
         }
 
+        /// <summary>The player's key press lasts one frame: the key goes down and up in it.</summary>
+        public static bool GetKeyUp(KeyCode key)
+        {
+            return GetKeyDown(key);
+        }
+
+        /// <summary>A key by Unity's name ("t", "page up").</summary>
+        public static bool GetKeyUp(string name)
+        {
+            return System.Enum.TryParse(name.Replace(" ", ""), true, out KeyCode lKey) && GetKeyUp(lKey);
+        }
+
         /// <summary>The touch of the next frames (the player sets Began, Moved..., Ended, one per frame).</summary>
         internal static void SetTouch(TouchPhase pPhase, Vector2 pPosition)
         {

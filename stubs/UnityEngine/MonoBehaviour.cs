@@ -128,6 +128,11 @@ namespace UnityEngine
             }
         }
 
+        internal bool HasMessage(string pMessage)
+        {
+            return FindMessage(GetType(), pMessage) != null;
+        }
+
         private static MethodInfo FindMessage(Type pType, string pMessage)
         {
             if (!mMessages.TryGetValue((pType, pMessage), out MethodInfo lMethod))

@@ -75,5 +75,31 @@ namespace UnityEngine
         {
             return (T)Cloner.Clone(original);
         }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            T lCopy = Instantiate(original);
+            Transform lTransform = lCopy is Component lComponent ? lComponent.transform : (lCopy as GameObject)?.transform;
+            if (lTransform != null)
+            {
+                lTransform.position = position;
+                lTransform.rotation = rotation;
+            }
+            return lCopy;
+        }
+
+        /// <summary>Destroys the object now.</summary>
+        public static void DestroyImmediate(Object obj)
+        {
+            if (obj != null)
+            {
+                PlayerLoop.DestroyNow(obj);
+            }
+        }
+
+        /// <summary>The stand-in has one scene, never unloaded: every object already lives on.</summary>
+        public static void DontDestroyOnLoad(Object target)
+        {
+        }
     }
 }

@@ -171,7 +171,7 @@ namespace UnityEngine
             mBehaviours.RemoveAll(pBehaviour => pBehaviour.mDestroyed);
         }
 
-        private static void DestroyNow(Object pObject)
+        internal static void DestroyNow(Object pObject)
         {
             if (pObject.mDestroyed)
             {

@@ -13,6 +13,12 @@ namespace UnityEngine
         /// <summary>The folder of the prefab layouts (the player sets it).</summary>
         internal static string RootPath { get; set; } = Path.GetFullPath("Resources");
 
+        /// <summary>The prefab of that name, else a blank texture (art is what else Resources holds).</summary>
+        public static Object Load(string path)
+        {
+            return (Object)Load<GameObject>(path) ?? Load<Texture2D>(path);
+        }
+
         /// <summary>A GameObject from its layout (null when there is none); any other asset is a blank placeholder named after the path.</summary>
         public static T Load<T>(string path) where T : Object
         {

@@ -1,0 +1,17 @@
+// Stand-in for Unity's engine (not rebuilt here): Bounds, an axis-aligned box.
+namespace UnityEngine
+{
+    public struct Bounds
+    {
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            this.center = center;
+            this.size = size;
+        }
+
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; }
+
+        public Vector3 extents { get { return size * 0.5f; } }
+    }
+}
