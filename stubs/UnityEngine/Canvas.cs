@@ -22,6 +22,11 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>A font asset: a placeholder named after what was asked.</summary>
+    public sealed class Font : Object
+    {
+    }
+
     public class Material : Object
     {
         private readonly Dictionary<string, Vector4> mVectors = new Dictionary<string, Vector4>();

@@ -57,6 +57,9 @@ namespace UnityEngine.UI
             get { return mText; }
             set { mText = value ?? ""; }
         }
+
+        public Font font;
+        public int fontSize = 14;
     }
 
     /// <summary>Clips raycasts (and, in Unity, drawing) of its children to its rect.</summary>

@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+using System.IO;
+using SimpleJSON;
+using UnityEngine;
+
+/// <summary>
+/// Paramètres de la borne, lus dans StreamingAssets/config.json.
+/// </summary>
+public static class Config
+{
+    public const string cFileName = "config.json";
+
+    private static JSONNode mRoot = new JSONObject();
+
+    public static void Load()
+    {
+        string lPath = Path.Combine(Application.streamingAssetsPath, cFileName);
+        mRoot = JSON.Parse(File.ReadAllText(lPath));
+        Debug.Log("Configuration : " + lPath);
+    }
+
+    private static List<string> ReadList(JSONNode pNode)
+    {
+        List<string> lList = new List<string>();
+        for (int i = 0; i < pNode.Count; ++i)
+        {
+            lList.Add(pNode[i].Value);
+        }
+        return lList;
+    }
+
+    /// <summary>
+    /// Adresses des styles du projet.
+    /// </summary>
+    public static List<string> Styles()
+    {
+        return ReadList(mRoot["styles"]);
+    }
+
+    /// <summary>
+    /// Médias supplémentaires à télécharger.
+    /// </summary>
+    public static IEnumerable<string> GetURLs()
+    {
+        return ReadList(mRoot["urls"]);
+    }
+
+    public static bool GetModuleActivation(string pName, bool pDefault = true)
+    {
+        JSONNode lNode = mRoot["modules"]["activation"][pName];
+        return lNode == null ? pDefault : lNode.AsBool;
+    }
+
+    /// <summary>
+    /// Une machine de démonstration garde les données déjà téléchargées.
+    /// </summary>
+    public static bool IsDemoMachine()
+    {
+        return mRoot["demo"].AsBool;
+    }
+
+    public static class Flux
+    {
+        public static List<string> GetLanguages()
+        {
+            return ReadList(mRoot["flux"]["languages"]);
+        }
+
+        public static List<string> GetDataUrl(string pLanguage)
+        {
+            return ReadList(mRoot["flux"]["data"][pLanguage]);
+        }
+    }
+
+    public static class Modules
+    {
+        /// <summary>
+        /// Modules activés : nom de la classe du module et son état.
+        /// </summary>
+        public static Dictionary<string, bool> GetActivations()
+        {
+            Dictionary<string, bool> lActivations = new Dictionary<string, bool>();
+            foreach (KeyValuePair<string, JSONNode> lEntry in mRoot["modules"]["activation"])
+            {
+                lActivations.Add(lEntry.Key, lEntry.Value.AsBool);
+            }
+            return lActivations;
+        }
+    }
+
+    public static class Other
+    {
+        /// <summary>
+        /// Secondes sans interaction avant le retour à l'accueil.
+        /// </summary>
+        public static float Timeout
+        {
+            get { return mRoot["other"]["timeout"].AsFloat; }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System.IO;
+using SimpleJSON;
+using UnityEngine;
+
+/// <summary>
+/// Langue courante et textes de l'interface par langue, lus dans StreamingAssets/languages.json :
+/// { "fr": { "Main_Home": "Accueil", ... }, "en": { ... } }.
+/// </summary>
+public class LanguageManager
+{
+    public const string cFileName = "languages.json";
+
+    private static JSONNode mTexts = new JSONObject();
+
+    public static string CurrentLanguage { get; private set; } = "fr";
+
+    public static void Load(string pLanguage)
+    {
+        string lPath = Path.Combine(Application.streamingAssetsPath, cFileName);
+        mTexts = File.Exists(lPath) ? JSON.Parse(File.ReadAllText(lPath)) : new JSONObject();
+        CurrentLanguage = pLanguage;
+    }
+
+    /// <summary>
+    /// Texte de l'interface dans la langue courante, sinon la clé elle-même.
+    /// </summary>
+    public static string GetValue(string pKey)
+    {
+        JSONNode lText = mTexts[CurrentLanguage][pKey];
+        return lText == null ? pKey : lText.Value;
+    }
+}
