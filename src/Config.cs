@@ -16,6 +16,7 @@ public static class Config
     {
         string lPath = Path.Combine(Application.streamingAssetsPath, cFileName);
         mRoot = JSON.Parse(File.ReadAllText(lPath));
+        Terrain.Load(mRoot["terrain"]);
         Debug.Log("Configuration : " + lPath);
     }
 
@@ -96,6 +97,94 @@ public static class Config
         public static float Timeout
         {
             get { return mRoot["other"]["timeout"].AsFloat; }
+        }
+    }
+
+    /// <summary>
+    /// Terrain (WorldModule, ManualWorld, BorderingCloudsModule). Les chemins relatifs partent du dossier du terrain
+    /// ("folder", lui-même relatif à StreamingAssets s'il n'est pas absolu) ; un chemin absent reste vide.
+    /// </summary>
+    public static class Terrain
+    {
+        public static string mntDataPath = "";
+        public static string rgbDataPath = "";
+        public static string tagDataPath = "";
+        public static string minmaxfilepath = "";
+        public static string mntNodataFilePath = "";
+        public static string rgbNodataFilePath = "";
+        public static string dataFilePath = "";
+        public static string boundariesFilePath = "";
+        public static string forestConfigPath = "";
+        public static string waterConfigPath = "";
+        public static int maxTileNbrToLoadPerFrame = 4;
+        public static float rangeForFinestLOD = 0f;
+        public static Vector2 TerrainOffset = Vector2.zero;
+        public static Vector4 TerrainLimits = Vector4.zero;
+
+        private static string mFolderPath = "";
+        private static float? mSnowGradientLength;
+        private static float? mSnowHeightThreshold;
+        private static float? mSnowDarkness;
+
+        public static string GetFolderPath()
+        {
+            return mFolderPath;
+        }
+
+        /// <summary>
+        /// Réglages de la neige ; null : la valeur du shader reste.
+        /// </summary>
+        public static float? GetSnowGradientLength()
+        {
+            return mSnowGradientLength;
+        }
+
+        public static float? GetSnowHeightThreshold()
+        {
+            return mSnowHeightThreshold;
+        }
+
+        public static float? GetSnowDarkness()
+        {
+            return mSnowDarkness;
+        }
+
+        public static void Load(JSONNode pNode)
+        {
+            mFolderPath = Path.Combine(Application.streamingAssetsPath, pNode["folder"].Value ?? "");
+            mntDataPath = ReadPath(pNode["mntDataPath"]);
+            rgbDataPath = ReadPath(pNode["rgbDataPath"]);
+            tagDataPath = ReadPath(pNode["tagDataPath"]);
+            minmaxfilepath = ReadPath(pNode["minmaxfilepath"]);
+            mntNodataFilePath = ReadPath(pNode["mntNodataFilePath"]);
+            rgbNodataFilePath = ReadPath(pNode["rgbNodataFilePath"]);
+            dataFilePath = ReadPath(pNode["dataFilePath"]);
+            boundariesFilePath = ReadPath(pNode["boundariesFilePath"]);
+            forestConfigPath = ReadPath(pNode["forestConfigPath"]);
+            waterConfigPath = ReadPath(pNode["waterConfigPath"]);
+            maxTileNbrToLoadPerFrame = pNode["maxTileNbrToLoadPerFrame"] != null ? pNode["maxTileNbrToLoadPerFrame"].AsInt : 4;
+            rangeForFinestLOD = pNode["rangeForFinestLOD"].AsFloat;
+            TerrainOffset = new Vector2(pNode["TerrainOffset"][0].AsFloat, pNode["TerrainOffset"][1].AsFloat);
+            TerrainLimits = new Vector4(pNode["TerrainLimits"][0].AsFloat, pNode["TerrainLimits"][1].AsFloat,
+                                        pNode["TerrainLimits"][2].AsFloat, pNode["TerrainLimits"][3].AsFloat);
+            mSnowGradientLength = ReadOptionalFloat(pNode["snowGradientLength"]);
+            mSnowHeightThreshold = ReadOptionalFloat(pNode["snowHeightThreshold"]);
+            mSnowDarkness = ReadOptionalFloat(pNode["snowDarkness"]);
+        }
+
+        private static string ReadPath(JSONNode pNode)
+        {
+            string lPath = pNode.Value;
+            return string.IsNullOrEmpty(lPath) ? "" : Path.Combine(mFolderPath, lPath);
+        }
+
+        private static float? ReadOptionalFloat(JSONNode pNode)
+        {
+            if (pNode == null)
+            {
+                return null;
+            }
+            return pNode.AsFloat;
         }
     }
 }

@@ -13,4 +13,8 @@ public interface IWorldManager
     Vector3[] VerticalProjectPositionsOnTerrain(Vector3[] pPositions);
     bool RaycastOnTerrain(Ray pRay, out Vector3 pCollisionPoint);
     bool RaycastOnTerrain(Ray pRay, out Vector3 pCollisionPoint, out GameObject pTile);
+
+    void SetNoDataTile(Texture2D pTexture = null);
+    bool HasForest();
+    bool HasWater();
 }

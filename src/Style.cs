@@ -179,6 +179,21 @@ public class Style
     }
 
     /// <summary>
+    /// Texture de l'image nommée par la clé : chemin absolu ou relatif à StreamingAssets ; null si la clé est absente
+    /// ou le fichier introuvable.
+    /// </summary>
+    public Texture2D GetTexture2D(InfosEnum pKey, FilterMode pFilter, TextureWrapMode pWrap)
+    {
+        string lValue = GetRaw(pKey.Value);
+        if (string.IsNullOrEmpty(lValue))
+        {
+            return null;
+        }
+        string lPath = Path.Combine(Application.streamingAssetsPath, lValue);
+        return File.Exists(lPath) ? TexturesUtils.TextureFromFile(lPath, pFilter, pWrap) : null;
+    }
+
+    /// <summary>
     /// Applique police, taille et couleur du style de texte nommé.
     /// </summary>
     public static void ApplyOnText(string pStyleName, Text pText)

@@ -50,7 +50,11 @@ public class PlayerHost
             case "wait" when lWords.Length == 2 && !float.IsNaN(lNumbers[1]):
                 return Capture(() => PlayerLoop.Run(lNumbers[1]));
             case "screen" when lWords.Length == 1:
-                return Capture(() => PlayerLoop.mRoots.ForEach(pRoot => PrintScreen(pRoot, pRoot.name, false)));
+                return Capture(() =>
+                {
+                    PlayerLoop.mRoots.ForEach(pRoot => PrintScreen(pRoot, pRoot.name, false));
+                    PlayerLoop.mRoots.ForEach(pRoot => PrintTerrain(pRoot, pRoot.name));
+                });
             case "click" when lArgument.Length > 0:
                 return Capture(() => Click(lArgument));
             case "tap" when lWords.Length == 3 && !float.IsNaN(lNumbers[1] + lNumbers[2]):
@@ -113,6 +117,23 @@ public class PlayerHost
         foreach (Transform lChild in pObject.transform.mChildren.ToArray())
         {
             PrintScreen(lChild.gameObject, pPath + "/" + lChild.name, pInCanvas);
+        }
+    }
+
+    /// <summary>Each active object drawn on the "Terrain" layer (the terrain's tiles), by path, with its place.</summary>
+    private static void PrintTerrain(GameObject pObject, string pPath)
+    {
+        if (!pObject.activeSelf)
+        {
+            return;
+        }
+        if (pObject.layer == LayerMask.NameToLayer("Terrain") && pObject.GetComponent<Renderer>() != null)
+        {
+            Console.WriteLine("terrain " + pPath + " at " + pObject.transform.position);
+        }
+        foreach (Transform lChild in pObject.transform.mChildren.ToArray())
+        {
+            PrintTerrain(lChild.gameObject, pPath + "/" + lChild.name);
         }
     }
 

@@ -88,6 +88,17 @@ namespace UnityEngine
             return lCopy;
         }
 
+        public static Object Instantiate(Object original, Transform parent)
+        {
+            Object lCopy = Instantiate(original);
+            Transform lTransform = lCopy is Component lComponent ? lComponent.transform : (lCopy as GameObject)?.transform;
+            if (lTransform != null)
+            {
+                lTransform.SetParent(parent, false);
+            }
+            return lCopy;
+        }
+
         /// <summary>Destroys the object now.</summary>
         public static void DestroyImmediate(Object obj)
         {

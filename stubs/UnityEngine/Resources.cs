@@ -75,6 +75,10 @@ namespace UnityEngine
             GameObject lRoot = lLevels.Count > 0 ? lLevels[0] : null;
             foreach ((Component lComponent, string lField, string lPath) in lWires)
             {
+                if (SetNumbers(lComponent, lField, lPath))
+                {
+                    continue;
+                }
                 Transform lTarget = lPath == "." ? lRoot.transform : lRoot.transform.Find(lPath);
                 if (lTarget == null)
                 {
@@ -146,6 +150,28 @@ namespace UnityEngine
                 }
             }
             return null;
+        }
+
+        /// <summary>A value that the inspector sets, given as numbers: "size=10 0 10" (a Vector3) or "radius=2" (a float).</summary>
+        private static bool SetNumbers(Component pComponent, string pMember, string pText)
+        {
+            string[] lWords = pText.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            float[] lNumbers = new float[lWords.Length];
+            for (int i = 0; i < lWords.Length; i++)
+            {
+                if (!float.TryParse(lWords[i], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out lNumbers[i]))
+                {
+                    return false;
+                }
+            }
+            object lValue = lNumbers.Length == 1 ? lNumbers[0] : (lNumbers.Length == 3 ? new Vector3(lNumbers[0], lNumbers[1], lNumbers[2]) : (object)null);
+            PropertyInfo lProperty = pComponent.GetType().GetProperty(pMember);
+            if (lValue == null || lProperty == null || lProperty.PropertyType != lValue.GetType())
+            {
+                return false;
+            }
+            lProperty.SetValue(pComponent, lValue);
+            return true;
         }
 
         /// <summary>Sets a field (or property) to the object, its Transform or its component, by the member's type.</summary>

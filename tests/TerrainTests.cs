@@ -1,0 +1,145 @@
+using System;
+using System.IO;
+using System.Linq;
+using Terrain_AutoDDS;
+using UnityEngine;
+using Xunit;
+
+public class TerrainTests
+{
+    private const float cTile = 5000f / 2048f;
+
+    private class TerrainApp : BaseApplication
+    {
+    }
+
+    /// <summary>A fresh scene with the test terrain in StreamingAssets and the repository's prefab layouts.</summary>
+    private static string NewTerrain()
+    {
+        PlayerLoop.Reset();
+        string lRoot = Path.Combine(Path.GetTempPath(), "kiosk-terrain-" + Guid.NewGuid().ToString("N"));
+        TerrainFolder.Write(lRoot);
+        Application.streamingAssetsPath = lRoot;
+        string lRepository = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(lRepository, "Resources")))
+        {
+            lRepository = Path.GetDirectoryName(lRepository);
+        }
+        Resources.RootPath = Path.Combine(lRepository, "Resources");
+        return lRoot;
+    }
+
+    /// <summary>The world as the application joins it, its viewer 6 units above the finest tiles, run until ready.</summary>
+    private static WorldModule StartWorld()
+    {
+        Config.Load();
+        GameObject lCamera = new GameObject("Camera");
+        lCamera.transform.position = new Vector3(cTile / 2f, 6f, -cTile / 2f);
+        TerrainApp lApp = new GameObject("App").AddComponent<TerrainApp>();
+        WorldModule lWorld = new GameObject("World").AddComponent<WorldModule>();
+        lApp.WorldMng = lWorld;
+        lApp.CoordSystem = lWorld;
+        lApp.CameraMgr = lCamera.AddComponent<CameraManager>();
+        lWorld.viewer = lCamera.transform;
+        lWorld.Setup(Style.GetStyle("WorldModule"));
+        for (int i = 0; i < 100 && !lWorld.IsReady(); i++)
+        {
+            PlayerLoop.Step();
+        }
+        PlayerLoop.Run(0.5f);
+        return lWorld;
+    }
+
+    [Fact]
+    public void WorldGetsReadyShowsTheTilesNearTheViewerAndAnswersWithTheirHeights()
+    {
+        NewTerrain();
+        WorldModule lWorld = StartWorld();
+
+        Assert.True(lWorld.IsReady());
+        Assert.Contains("030000000000", lWorld.GetActiveTiles());
+        Assert.Contains("030000000002", lWorld.GetActiveTiles());
+        Assert.DoesNotContain("03000000000", lWorld.GetActiveTiles());
+        Assert.All(lWorld.GetTiles().Where(pTile => pTile.activeSelf), pTile => Assert.Equal(8, pTile.layer));
+        Assert.Equal(lWorld.GetActiveTiles().OrderBy(pName => pName), lWorld.GetTiles().Where(pTile => pTile.activeSelf).Select(pTile => pTile.name).OrderBy(pName => pName));
+
+        // Sample (row 3, column 3) of the north-west tile, the one at (0.2, 0.5) of the north-east one, nothing in the south-east one.
+        Vector3[] lGround = lWorld.VerticalProjectPositionsOnTerrain(new[] { new Vector3(0.1f, 50f, -0.1f), new Vector3(cTile * 1.2f, 0f, -cTile * 0.5f), new Vector3(cTile * 1.5f, 9f, -cTile * 1.5f) });
+        Assert.Equal(TerrainFolder.Metres("030000000000", 3, 3) / 128f, lGround[0].y, 4);
+        Assert.Equal(TerrainFolder.Metres("030000000002", 33, 13) / 128f, lGround[1].y, 4);
+        Assert.Equal(0f, lGround[2].y);
+
+        Assert.True(lWorld.RaycastOnTerrain(new Ray(new Vector3(0.5f, 20f, -0.5f), -Vector3.up), out Vector3 lHit, out GameObject lTile));
+        Assert.Equal("030000000000", lTile.name);
+        Assert.Equal(lWorld.GetTerrainAltitudeUnder(lHit), lHit.y, 1);
+        Assert.False(lWorld.RaycastOnTerrain(new Ray(new Vector3(0.5f, 20f, -0.5f), Vector3.up), out lHit));
+
+        lWorld.viewer.position = new Vector3(-1000f, 6f, 1000f);
+        PlayerLoop.Run(0.5f);
+        Assert.DoesNotContain("030000000000", lWorld.GetActiveTiles());
+        Assert.Contains("0030", lWorld.GetActiveTiles());
+        Assert.Contains("03", lWorld.GetActiveTiles());
+
+        lWorld.SetMode((int)WorldMode.Winter);
+        Assert.All(lWorld.GetTiles(), pTile => Assert.Same(lWorld.m_WinterMat, pTile.GetComponent<MeshRenderer>().material));
+        lWorld.SetMode((int)WorldMode.Summer);
+        Assert.All(lWorld.GetTiles(), pTile => Assert.Same(lWorld.m_SummerMat, pTile.GetComponent<MeshRenderer>().material));
+    }
+
+    [Fact]
+    public void TileNamesGoFromTheCentreQuarterByQuarterWithTheirUV()
+    {
+        WorldModule lWorld = new GameObject("World").AddComponent<WorldModule>();
+
+        TileNameAndUV lNorthWest = lWorld.GetFinestTileNameAndUVUnder(new Vector3(0.25f * cTile, 0f, -0.75f * cTile));
+        Assert.Equal("030000000000", lNorthWest.name);
+        Assert.Equal(0.25f, lNorthWest.uv[0], 4);
+        Assert.Equal(0.25f, lNorthWest.uv[1], 4);
+        Assert.Equal("000000000000", lWorld.GetFinestTileNameAndUVUnder(new Vector3(-2499f, 0f, 2499f)).name);
+        Assert.Equal("011111111111", lWorld.GetFinestTileNameAndUVUnder(new Vector3(-2499f, 0f, -2499f)).name);
+        Assert.Equal("022222222222", lWorld.GetFinestTileNameAndUVUnder(new Vector3(2499f, 0f, 2499f)).name);
+        Assert.Equal("033333333333", lWorld.GetFinestTileNameAndUVUnder(new Vector3(2499f, 0f, -2499f)).name);
+    }
+
+    [Fact]
+    public void BoundariesPlaceTheTopLeftCornerAtMinus2500Plus2500AndLambert93ComesBack()
+    {
+        string lRoot = NewTerrain();
+        WorldModule lWorld = StartWorld();
+        TerrainBoundaries lBounds = WorldModule.ReadTerrainBoundariesData(Path.Combine(lRoot, "Terrain", "boundaries.txt")).Value;
+
+        Assert.Equal(new TerrainBoundaries(920000, 920625, 6579375, 6580000, 600000, 6900000).ToString(), lBounds.ToString());
+        Assert.Null(WorldModule.ReadTerrainBoundariesData(Path.Combine(lRoot, "none.txt")));
+        Assert.Equal(new Vector3(-2500f, 0f, 2500f), lWorld.GPSToWorld(new GPSCoords(600000f, 6900000f)));
+        Assert.Equal(new Vector3(1f, 0.5f, -2f), lWorld.GPSToWorld(new GPSCoords(920128f, 64f, 6579744f)));
+        GPSCoords lBack = lWorld.WorldToGPS(new Vector3(1f, 0.5f, -2f));
+        Assert.Equal(new[] { 920128f, 64f, 6579744f }, new[] { lBack.longitude, lBack.altitude, lBack.latitude });
+
+        Config.Terrain.TerrainOffset = new Vector2(700000f, 6800000f);
+        lWorld.SetLimits(null);
+        Assert.Equal(new Vector3(-2500f, 0f, 2500f), lWorld.GPSToWorld(new GPSCoords(700000f, 6800000f)));
+    }
+
+    [Fact]
+    public void ForestAndWaterFilesWithTheDataImageChooseTheShaders()
+    {
+        string lRoot = NewTerrain();
+        WorldModule lWorld = StartWorld();
+
+        Assert.True(lWorld.HasForest() && lWorld.HasWater());
+        Assert.Equal("Unlit/height_67x67_forest_water", lWorld.m_SummerMat.name);
+        Assert.Equal("Unlit/height_snowy_67x67_forest_water", lWorld.m_WinterMat.name);
+
+        NewTerrain();
+        File.Delete(Path.Combine(Application.streamingAssetsPath, "Terrain", "forest.txt"));
+        lWorld = StartWorld();
+        Assert.False(lWorld.HasForest());
+        Assert.Equal("Unlit/height_67x67_water", lWorld.m_SummerMat.name);
+
+        NewTerrain();
+        File.Delete(Path.Combine(Application.streamingAssetsPath, "Terrain", "data.png"));
+        lWorld = StartWorld();
+        Assert.False(lWorld.HasForest() || lWorld.HasWater());
+        Assert.Equal("Unlit/height_snowy_67x67", lWorld.m_WinterMat.name);
+    }
+}
