@@ -25,6 +25,8 @@ namespace UnityEngine
 
         public float sqrMagnitude { get { return x * x + y * y; } }
 
+        public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
+
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
         {
             t = Mathf.Clamp01(t);
@@ -59,6 +61,12 @@ namespace UnityEngine
 
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
+        public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
+
+        public static float Dot(Vector3 lhs, Vector3 rhs)
+        {
+            return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z;
+        }
 
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 
@@ -74,6 +82,35 @@ namespace UnityEngine
         public static float Distance(Vector3 a, Vector3 b)
         {
             return (a - b).magnitude;
+        }
+
+        public static Vector3 Min(Vector3 lhs, Vector3 rhs)
+        {
+            return new Vector3(Math.Min(lhs.x, rhs.x), Math.Min(lhs.y, rhs.y), Math.Min(lhs.z, rhs.z));
+        }
+
+        public static Vector3 Max(Vector3 lhs, Vector3 rhs)
+        {
+            return new Vector3(Math.Max(lhs.x, rhs.x), Math.Max(lhs.y, rhs.y), Math.Max(lhs.z, rhs.z));
+        }
+
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
+        {
+            return a + (b - a) * Mathf.Clamp01(t);
+        }
+
+        /// <summary>Equal when closer than 1e-5, as Unity compares.</summary>
+        public static bool operator ==(Vector3 lhs, Vector3 rhs) { return (lhs - rhs).magnitude < 1e-5f; }
+        public static bool operator !=(Vector3 lhs, Vector3 rhs) { return !(lhs == rhs); }
+
+        public override bool Equals(object other)
+        {
+            return other is Vector3 lOther && x == lOther.x && y == lOther.y && z == lOther.z;
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(x, y, z);
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
@@ -141,6 +178,16 @@ namespace UnityEngine
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
+        /// <summary>Rotation by z, then x, then y degrees, as Unity orders them.</summary>
+        public static Quaternion Euler(float x, float y, float z)
+        {
+            float lX = x * Mathf.Deg2Rad / 2f, lY = y * Mathf.Deg2Rad / 2f, lZ = z * Mathf.Deg2Rad / 2f;
+            Quaternion lRotX = new Quaternion(Mathf.Sin(lX), 0f, 0f, Mathf.Cos(lX));
+            Quaternion lRotY = new Quaternion(0f, Mathf.Sin(lY), 0f, Mathf.Cos(lY));
+            Quaternion lRotZ = new Quaternion(0f, 0f, Mathf.Sin(lZ), Mathf.Cos(lZ));
+            return lRotY * lRotX * lRotZ;
+        }
+
         public static Quaternion Inverse(Quaternion q)
         {
             return new Quaternion(-q.x, -q.y, -q.z, q.w);
@@ -207,17 +254,38 @@ namespace UnityEngine
 
         public Vector3 origin { get; set; }
         public Vector3 direction { get; set; }
+
+        public Vector3 GetPoint(float distance)
+        {
+            return origin + direction * distance;
+        }
     }
 
     public static class Mathf
     {
         public const float PI = (float)Math.PI;
+        public const float Deg2Rad = PI / 180f;
+
+        public static float Min(float a, float b) { return a < b ? a : b; }
+        public static float Max(float a, float b) { return a > b ? a : b; }
+        public static float Abs(float f) { return Math.Abs(f); }
+        public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
         public static float Exp(float power) { return (float)Math.Exp(power); }
+        public static float Sin(float f) { return (float)Math.Sin(f); }
+        public static float Tan(float f) { return (float)Math.Tan(f); }
+        public static float Atan(float f) { return (float)Math.Atan(f); }
+
+        public static float SmoothStep(float from, float to, float t)
+        {
+            t = Clamp01(t);
+            t = -2f * t * t * t + 3f * t * t;
+            return to * t + from * (1f - t);
+        }
 
         public static float Clamp01(float value)
         {

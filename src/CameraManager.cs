@@ -1,0 +1,154 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Caméra de la carte (posée sur l'objet de la caméra) : projection écran/monde, zone de centrage de la vue
+/// et déplacements animés. Sa position est celle d'où le terrain est regardé.
+/// </summary>
+[RequireComponent(typeof(Camera))]
+public class CameraManager : MonoBehaviour
+{
+    private const float cDefaultPitch = 45f;
+    private const float cGoToDuration = 1.5f;
+    private const float cMinViewRadius = 250f;
+
+    private Camera mCamera;
+    private Coroutine mGoTo;
+
+    /// <summary>
+    /// Ce que fait la caméra ; GoTo pendant un déplacement animé.
+    /// </summary>
+    public CamMode Mode { get; private set; } = CamMode.Basic;
+
+    /// <summary>
+    /// Partie de l'écran (en fractions) où l'on centre ce qu'on montre, hors des menus.
+    /// </summary>
+    public Rect RectView { get; private set; } = new Rect(0f, 0f, 1f, 1f);
+
+    private void Awake()
+    {
+        mCamera = GetComponent<Camera>();
+        // Vue plongeante vers le nord, si rien n'a orienté la caméra.
+        if (transform.rotation.Equals(Quaternion.identity))
+        {
+            transform.rotation = Quaternion.Euler(cDefaultPitch, 0f, 0f);
+        }
+    }
+
+    public Camera GetCamera()
+    {
+        if (mCamera == null)
+        {
+            mCamera = GetComponent<Camera>();
+        }
+        return mCamera;
+    }
+
+    public void SetRectView(Rect pRectView)
+    {
+        RectView = pRectView;
+    }
+
+    /// <summary>
+    /// Zone de centrage, et partie de l'écran où la caméra dessine la carte.
+    /// </summary>
+    public void SetRectView(Rect pRectView, Rect pViewport)
+    {
+        RectView = pRectView;
+        GetCamera().rect = pViewport;
+    }
+
+    public Ray ScreenPointToRay(Vector2 pScreenPosition)
+    {
+        return GetCamera().ScreenPointToRay(pScreenPosition);
+    }
+
+    public Vector3 WorldToScreenPoint(Vector3 pWorldPosition)
+    {
+        return GetCamera().WorldToScreenPoint(pWorldPosition);
+    }
+
+    /// <summary>
+    /// Position de la caméra, à l'altitude donnée et avec son orientation, qui montre pTarget au centre de RectView.
+    /// </summary>
+    public Vector3 CenteringCoordsOn(Vector3 pTarget, float pAltitude)
+    {
+        Vector3 lDirection = RectViewCenterDirection();
+        float lDistance = lDirection.y < -1e-4f ? (pAltitude - pTarget.y) / -lDirection.y : 0f;
+        return pTarget - lDirection * lDistance;
+    }
+
+    /// <summary>
+    /// Position de la caméra, avec son orientation, qui montre tous les points dans RectView.
+    /// </summary>
+    public Vector3 CenteringCoordsOn(IEnumerable<Vector3> pPoints)
+    {
+        List<Vector3> lPoints = new List<Vector3>(pPoints);
+        if (lPoints.Count == 0)
+        {
+            return transform.position;
+        }
+        Vector3 lMin = lPoints[0];
+        Vector3 lMax = lPoints[0];
+        foreach (Vector3 lPoint in lPoints)
+        {
+            lMin = Vector3.Min(lMin, lPoint);
+            lMax = Vector3.Max(lMax, lPoint);
+        }
+        Vector3 lCenter = (lMin + lMax) / 2f;
+        BaseApplication lApp = BaseApplication.GetInstance();
+        float lScale = lApp != null && lApp.CoordSystem != null ? lApp.CoordSystem.Scale : 1f;
+        float lRadius = Mathf.Max(Vector3.Distance(lMin, lMax) / 2f, cMinViewRadius * lScale);
+
+        // Demi-angle sous lequel la caméra voit RectView, dans sa plus petite dimension.
+        Camera lCamera = GetCamera();
+        float lTan = Mathf.Tan(lCamera.fieldOfView * Mathf.Deg2Rad / 2f);
+        float lHalfAngle = Mathf.Min(Mathf.Atan(lTan * RectView.height / lCamera.rect.height), Mathf.Atan(lTan * lCamera.aspect * RectView.width / lCamera.rect.width));
+        return lCenter - RectViewCenterDirection() * (lRadius / Mathf.Sin(lHalfAngle));
+    }
+
+    /// <summary>
+    /// Amène la caméra à pPosition, en glissant si pAnimate ; Mode vaut GoTo pendant le trajet, puis pMode.
+    /// </summary>
+    public void GoTo(Vector3 pPosition, bool pAnimate, CamMode pMode = CamMode.Basic)
+    {
+        if (mGoTo != null)
+        {
+            StopCoroutine(mGoTo);
+            mGoTo = null;
+        }
+        if (!pAnimate || !gameObject.activeInHierarchy)
+        {
+            transform.position = pPosition;
+            Mode = pMode;
+            return;
+        }
+        mGoTo = StartCoroutine(GoToAnimation(pPosition, pMode));
+    }
+
+    private IEnumerator GoToAnimation(Vector3 pPosition, CamMode pMode)
+    {
+        Mode = CamMode.GoTo;
+        Vector3 lStart = transform.position;
+        float lStartTime = Time.time;
+        float lProgress = 0f;
+        while (lProgress < 1f)
+        {
+            yield return null;
+            lProgress = Mathf.Clamp01((Time.time - lStartTime) / cGoToDuration);
+            transform.position = Vector3.Lerp(lStart, pPosition, Mathf.SmoothStep(0f, 1f, lProgress));
+        }
+        Mode = pMode;
+        mGoTo = null;
+    }
+
+    /// <summary>
+    /// Direction, dans le monde, du rayon qui passe par le centre de RectView.
+    /// </summary>
+    private Vector3 RectViewCenterDirection()
+    {
+        Vector2 lCenter = new Vector2((RectView.x + RectView.width / 2f) * Screen.width, (RectView.y + RectView.height / 2f) * Screen.height);
+        return GetCamera().ScreenPointToRay(lCenter).direction;
+    }
+}

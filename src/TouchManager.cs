@@ -1,0 +1,82 @@
+using UnityEngine;
+
+/// <summary>
+/// Gestes sur la carte : un toucher sans déplacement sélectionne (MenuManager.OnTouchClick),
+/// un glissé déplace la caméra en gardant sous le doigt le point du sol touché.
+/// </summary>
+public class TouchManager : MonoBehaviour
+{
+    private const float cTapThreshold = 10f;
+
+    private bool mPressed;
+    private bool mDragging;
+    private Vector2 mStartPosition;
+    private Vector2 mLastPosition;
+    private Plane mDragPlane;
+
+    private void Update()
+    {
+        Vector2 lPosition = Input.mousePosition;
+        if (Input.GetMouseButtonDown(0))
+        {
+            mPressed = true;
+            mDragging = false;
+            mStartPosition = lPosition;
+            mLastPosition = lPosition;
+        }
+        else if (mPressed && Input.GetMouseButton(0))
+        {
+            if (!mDragging && (lPosition - mStartPosition).magnitude > cTapThreshold)
+            {
+                mDragging = true;
+                mDragPlane = new Plane(Vector3.up, GroundUnder(mStartPosition));
+            }
+            if (mDragging)
+            {
+                Pan(mLastPosition, lPosition);
+            }
+            mLastPosition = lPosition;
+        }
+
+        if (mPressed && Input.GetMouseButtonUp(0))
+        {
+            mPressed = false;
+            if (!mDragging && BaseApplication.GetInstance().MenuMgr != null)
+            {
+                BaseApplication.GetInstance().MenuMgr.OnTouchClick(lPosition);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Le point du sol sous une position de l'écran (le plan horizontal y = 0 sans terrain).
+    /// </summary>
+    private Vector3 GroundUnder(Vector2 pScreenPosition)
+    {
+        BaseApplication lApp = BaseApplication.GetInstance();
+        Ray lRay = lApp.CameraMgr.ScreenPointToRay(pScreenPosition);
+        Vector3 lGround;
+        if (lApp.WorldMng != null && lApp.WorldMng.RaycastOnTerrain(lRay, out lGround))
+        {
+            return lGround;
+        }
+        return Vector3.zero;
+    }
+
+    private void Pan(Vector2 pFrom, Vector2 pTo)
+    {
+        CameraManager lCamera = BaseApplication.GetInstance().CameraMgr;
+        if (lCamera.Mode != CamMode.Basic)
+        {
+            return;
+        }
+        Ray lFromRay = lCamera.ScreenPointToRay(pFrom);
+        Ray lToRay = lCamera.ScreenPointToRay(pTo);
+        float lFromDistance;
+        float lToDistance;
+        if (mDragPlane.Raycast(lFromRay, out lFromDistance) && mDragPlane.Raycast(lToRay, out lToDistance))
+        {
+            lCamera.transform.position += lFromRay.GetPoint(lFromDistance) - lToRay.GetPoint(lToDistance);
+        }
+    }
+}
