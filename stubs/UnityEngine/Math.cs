@@ -26,6 +26,8 @@ namespace UnityEngine
 
         public float sqrMagnitude { get { return x * x + y * y; } }
 
+        public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
+
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
         {
             t = Mathf.Clamp01(t);
@@ -81,6 +83,35 @@ namespace UnityEngine
         public static float Distance(Vector3 a, Vector3 b)
         {
             return (a - b).magnitude;
+        }
+
+        public static Vector3 Min(Vector3 lhs, Vector3 rhs)
+        {
+            return new Vector3(Math.Min(lhs.x, rhs.x), Math.Min(lhs.y, rhs.y), Math.Min(lhs.z, rhs.z));
+        }
+
+        public static Vector3 Max(Vector3 lhs, Vector3 rhs)
+        {
+            return new Vector3(Math.Max(lhs.x, rhs.x), Math.Max(lhs.y, rhs.y), Math.Max(lhs.z, rhs.z));
+        }
+
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
+        {
+            return a + (b - a) * Mathf.Clamp01(t);
+        }
+
+        /// <summary>Equal when closer than 1e-5, as Unity compares.</summary>
+        public static bool operator ==(Vector3 lhs, Vector3 rhs) { return (lhs - rhs).magnitude < 1e-5f; }
+        public static bool operator !=(Vector3 lhs, Vector3 rhs) { return !(lhs == rhs); }
+
+        public override bool Equals(object other)
+        {
+            return other is Vector3 lOther && x == lOther.x && y == lOther.y && z == lOther.z;
+        }
+
+        public override int GetHashCode()
+        {
+            return HashCode.Combine(x, y, z);
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
@@ -147,6 +178,16 @@ namespace UnityEngine
         }
 
         public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
+
+        /// <summary>Rotation by z, then x, then y degrees, as Unity orders them.</summary>
+        public static Quaternion Euler(float x, float y, float z)
+        {
+            float lX = x * Mathf.Deg2Rad / 2f, lY = y * Mathf.Deg2Rad / 2f, lZ = z * Mathf.Deg2Rad / 2f;
+            Quaternion lRotX = new Quaternion(Mathf.Sin(lX), 0f, 0f, Mathf.Cos(lX));
+            Quaternion lRotY = new Quaternion(0f, Mathf.Sin(lY), 0f, Mathf.Cos(lY));
+            Quaternion lRotZ = new Quaternion(0f, 0f, Mathf.Sin(lZ), Mathf.Cos(lZ));
+            return lRotY * lRotX * lRotZ;
+        }
 
         public static Quaternion Inverse(Quaternion q)
         {
@@ -229,6 +270,7 @@ namespace UnityEngine
     {
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
+        public const float Deg2Rad = PI / 180f;
 
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
@@ -245,6 +287,16 @@ namespace UnityEngine
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
         public static float Exp(float power) { return (float)Math.Exp(power); }
+        public static float Sin(float f) { return (float)Math.Sin(f); }
+        public static float Tan(float f) { return (float)Math.Tan(f); }
+        public static float Atan(float f) { return (float)Math.Atan(f); }
+
+        public static float SmoothStep(float from, float to, float t)
+        {
+            t = Clamp01(t);
+            t = -2f * t * t * t + 3f * t * t;
+            return to * t + from * (1f - t);
+        }
 
         public static float Clamp01(float value)
         {
