@@ -1,10 +1,32 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using SimpleJSON;
+using Terrain_AutoDDS;
 using UnityEngine;
 using Xunit;
 
 public class MapTests
 {
+    private class MapApp : BaseApplication
+    {
+        protected override void InitApp()
+        {
+        }
+
+        protected override IEnumerator StartApp()
+        {
+            yield break;
+        }
+
+        public void Use(WorldModule pWorld, CameraManager pCamera)
+        {
+            WorldMng = pWorld;
+            CoordSystem = pWorld;
+            CameraMgr = pCamera;
+        }
+    }
+
     private static DataNode Node(string pId, string pUrl, string pGeometry, string pExtra = "")
     {
         string lWorld = pGeometry == null ? "" : ",\"behaviour\":{\"world\":{\"geometry\":" + pGeometry + "}}";
@@ -154,5 +176,50 @@ public class MapTests
         Vector3 lCentred = lCamera.WorldToScreenPoint(lTarget);
         Assert.Equal(Screen.width * 0.625f, lCentred.x, 1);
         Assert.Equal(Screen.height * 0.5f, lCentred.y, 1);
+    }
+
+    [Fact]
+    public void ObjectsLieOnTheTerrainOnceItIsReadyAndPointsCanBeTapped()
+    {
+        PlayerLoop.Reset();
+        string lRoot = Path.Combine(Path.GetTempPath(), "kiosk-map-" + System.Guid.NewGuid().ToString("N"));
+        TerrainFolder.Write(lRoot);
+        Application.streamingAssetsPath = lRoot;
+        string lRepository = System.AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(lRepository, "Resources")))
+        {
+            lRepository = Path.GetDirectoryName(lRepository);
+        }
+        Resources.RootPath = Path.Combine(lRepository, "Resources");
+        Config.Load();
+        MapApp lApp = new GameObject("App").AddComponent<MapApp>();
+        lApp.enabled = false;
+        WorldModule lWorld = new GameObject("World").AddComponent<WorldModule>();
+        CameraManager lCamera = new GameObject("Camera").AddComponent<CameraManager>();
+        lCamera.transform.position = new Vector3(1f, 6f, -7f);
+        lWorld.viewer = lCamera.transform;
+        lApp.Use(lWorld, lCamera);
+
+        Point lPoint = (Point)Node("p", "/p", "{\"type\":\"Point\",\"coordinates\":[920128,6579744]}").MapObject;
+        lWorld.Setup(Style.GetStyle("WorldModule"));
+        for (int i = 0; i < 100 && !lWorld.IsReady(); i++)
+        {
+            PlayerLoop.Step();
+        }
+        Track lTrack = (Track)Node("t", "/t", "{\"type\":\"LineString\",\"coordinates\":[[920050,6579950],[920300,6579600]]}").MapObject;
+
+        Vector3 lGround = lWorld.VerticalProjectPositionsOnTerrain(new Vector3(1f, 0f, -2f));
+        Assert.True(lGround.y > 0f);
+        Assert.True(lPoint.WorldCoordinates == lGround);
+        Vector3 lEnd = lWorld.VerticalProjectPositionsOnTerrain(lWorld.GPSToWorld(new GPSCoords(920300f, 0f, 6579600f)));
+        Assert.True(lTrack.Points[1] == lEnd);
+        Assert.Equal(Mathf.Max(lTrack.Points[0].y, lEnd.y) * 128f, lTrack.maxAltitude, 2);
+
+        lPoint.gameObject.SetActive(true);
+        PlayerLoop.Step();
+        RaycastHit[] lHits = Physics.RaycastAll(lCamera.ScreenPointToRay(lCamera.WorldToScreenPoint(lGround) + new Vector3(20f, 0f, 0f)));
+        Assert.Same(lPoint, System.Array.Find(lHits, pHit => pHit.collider.GetComponent<PritetroSelectable>() != null).collider.GetComponent<PritetroSelectable>().mapObj);
+        lHits = Physics.RaycastAll(lCamera.ScreenPointToRay(lCamera.WorldToScreenPoint(lGround) + new Vector3(60f, 0f, 0f)));
+        Assert.DoesNotContain(lHits, pHit => pHit.collider.GetComponent<PritetroSelectable>() != null);
     }
 }
