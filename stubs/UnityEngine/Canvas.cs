@@ -31,6 +31,8 @@ namespace UnityEngine
             mName = shader == null ? "" : shader.name;
         }
 
+        public Color color { get; set; } = Color.white;
+
         public void SetVector(string name, Vector4 value)
         {
             mVectors[name] = value;

@@ -19,6 +19,37 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : UIBehaviour
     {
+        /// <summary>The first active EventSystem of the scene.</summary>
+        public static EventSystem current
+        {
+            get
+            {
+                foreach (MonoBehaviour lBehaviour in PlayerLoop.mBehaviours)
+                {
+                    if (lBehaviour is EventSystem lSystem && lSystem.isActiveAndEnabled)
+                    {
+                        return lSystem;
+                    }
+                }
+                return null;
+            }
+        }
+
+        /// <summary>The UI under the pointer's position: here the topmost raycast target only.</summary>
+        public void RaycastAll(PointerEventData eventDataCurrentPosition, List<RaycastResult> raycastResults)
+        {
+            raycastResults.Clear();
+            GameObject lHit = PointerInput.RaycastAll(eventDataCurrentPosition.position);
+            if (lHit != null)
+            {
+                raycastResults.Add(new RaycastResult { gameObject = lHit });
+            }
+        }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
     }
 
     public class StandaloneInputModule : UIBehaviour
@@ -35,6 +66,10 @@ namespace UnityEngine.EventSystems
         }
 
         internal PointerEventData()
+        {
+        }
+
+        public PointerEventData(EventSystem eventSystem)
         {
         }
 

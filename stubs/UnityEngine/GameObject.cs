@@ -31,6 +31,8 @@ namespace UnityEngine
 
         public Transform transform { get { return mTransform; } }
 
+        public GameObject gameObject { get { return this; } }
+
         public bool activeSelf { get { return mActiveSelf; } }
 
         public bool activeInHierarchy
@@ -185,6 +187,27 @@ namespace UnityEngine
                 {
                     lChild.mGameObject.CollectInChildren(pFound);
                 }
+            }
+        }
+
+        /// <summary>With includeInactive, inactive objects and their children count too.</summary>
+        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        {
+            if (!includeInactive)
+            {
+                return GetComponentsInChildren<T>();
+            }
+            List<T> lFound = new List<T>();
+            CollectAllInChildren(lFound);
+            return lFound.ToArray();
+        }
+
+        private void CollectAllInChildren<T>(List<T> pFound)
+        {
+            pFound.AddRange(GetComponents<T>());
+            foreach (Transform lChild in mTransform.mChildren)
+            {
+                lChild.mGameObject.CollectAllInChildren(pFound);
             }
         }
 

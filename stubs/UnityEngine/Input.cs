@@ -10,6 +10,9 @@ namespace UnityEngine
 
         public static int touchCount { get { return mTouching ? 1 : 0; } }
 
+        /// <summary>The position of the last touch.</summary>
+        public static Vector3 mousePosition { get { return mTouchPosition; } }
+
         public static bool GetMouseButton(int button)
         {
             return button == 0 && mTouching && mTouchPhase != TouchPhase.Ended;
