@@ -86,6 +86,32 @@ public static class Config
             }
             return lActivations;
         }
+
+        /// <summary>
+        /// Calcul d'itinéraires (Instant System) : "modules": { "mobility": { "is_url", "is_key", "here": { "name", "lon", "lat" } } }.
+        /// </summary>
+        public static class Mobility
+        {
+            public static string Mobility_IS_Url
+            {
+                get { return mRoot["modules"]["mobility"]["is_url"]; }
+            }
+
+            public static string Mobility_IS_Key
+            {
+                get { return mRoot["modules"]["mobility"]["is_key"]; }
+            }
+
+            /// <summary>
+            /// Adresse de la borne, en WGS84 (x = longitude, y = latitude), point de départ des itinéraires.
+            /// </summary>
+            public static SearchAdressInfo GetMobilityHere()
+            {
+                JSONNode lHere = mRoot["modules"]["mobility"]["here"];
+                Vector2 lCoords = new Vector2(lHere["lon"].AsFloat, lHere["lat"].AsFloat);
+                return new SearchAdressInfo(lHere["name"], "here", "ADDRESS", null, lCoords, "ADDRESS");
+            }
+        }
     }
 
     public static class Other
@@ -96,6 +122,14 @@ public static class Config
         public static float Timeout
         {
             get { return mRoot["other"]["timeout"].AsFloat; }
+        }
+
+        /// <summary>
+        /// Nom du gabarit de l'application (par exemple "Komura").
+        /// </summary>
+        public static string Template
+        {
+            get { return mRoot["other"]["template"]; }
         }
     }
 }

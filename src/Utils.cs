@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+/// <summary>
+/// Fonctions utilitaires communes : création d'objets depuis les prefabs, tests de types, interface sous le doigt, polylignes.
+/// </summary>
+public static class Utils
+{
+    /// <summary>
+    /// Instancie le prefab pPrefab (Resources) et renvoie son premier composant qui implémente pInterface (null sinon).
+    /// </summary>
+    public static object CreateObjectWithInterface(string pPrefab, Type pInterface, out GameObject pObject)
+    {
+        pObject = null;
+        GameObject lPrefab = Resources.Load<GameObject>(pPrefab);
+        if (lPrefab == null)
+        {
+            Debug.LogWarning("Prefab introuvable : " + pPrefab);
+            return null;
+        }
+        pObject = UnityEngine.Object.Instantiate(lPrefab);
+        foreach (Component lComponent in pObject.GetComponents<Component>())
+        {
+            if (IsAssignableFrom(lComponent.GetType(), pInterface))
+            {
+                return lComponent;
+            }
+        }
+        Debug.LogWarning("Le prefab " + pPrefab + " n'a pas de composant " + pInterface.Name);
+        return null;
+    }
+
+    public static T CreateObjectWithInterface<T>(string pPrefab, Type pInterface, out GameObject pObject)
+    {
+        object lComponent = CreateObjectWithInterface(pPrefab, pInterface, out pObject);
+        return lComponent is T lTyped ? lTyped : default(T);
+    }
+
+    /// <summary>
+    /// Vrai si une valeur de type pType peut être vue comme pTarget (héritage, interfaces et variance des interfaces génériques,
+    /// par exemple un IMenu&lt;SimpleListMenuStyle, SimpleListMenuData&gt; comme un IMenu&lt;InfosEnum, InfosEnum&gt;).
+    /// </summary>
+    public static bool IsAssignableFrom(Type pType, Type pTarget)
+    {
+        return pType != null && pTarget != null && pTarget.IsAssignableFrom(pType);
+    }
+
+    /// <summary>
+    /// Vrai si le doigt est sur un élément actif de l'interface qui reçoit les touchers. Dans la fenêtre transparente
+    /// de la carte (pInMapWindow), l'interface ne compte pas.
+    /// </summary>
+    public static bool IsPointerOverUIObject(bool pInMapWindow)
+    {
+        EventSystem lEventSystem = EventSystem.current;
+        if (pInMapWindow || lEventSystem == null)
+        {
+            return false;
+        }
+        PointerEventData lEventData = new PointerEventData(lEventSystem);
+        lEventData.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
+        List<RaycastResult> lResults = new List<RaycastResult>();
+        lEventSystem.RaycastAll(lEventData, lResults);
+        return lResults.Count > 0;
+    }
+
+    /// <summary>
+    /// Points WGS84 (longitude, latitude) d'une polyligne encodée (algorithme de Google, précision 1e-5).
+    /// </summary>
+    public static List<GPSCoords> DecodePolylinePoints(string pEncoded)
+    {
+        return Conversion.DecodePolyline(pEncoded);
+    }
+}
