@@ -9,8 +9,14 @@ namespace UnityEngine
     {
         private MaterialPropertyBlock mPropertyBlock;
 
-        /// <summary>The material drawn (Unity's getter would first copy a shared one; nothing here tells them apart).</summary>
-        public Material material { get; set; }
+        private Material mMaterial;
+
+        /// <summary>The renderer's own material (Unity copies the shared one on first access).</summary>
+        public Material material
+        {
+            get { return mMaterial ?? (mMaterial = new Material(Shader.Find("Standard"))); }
+            set { mMaterial = value; }
+        }
 
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
