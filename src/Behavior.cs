@@ -19,6 +19,21 @@ public class Behavior
     public JSONNode WorldNode { get; private set; }
     public JSONNode ModulesNode { get; private set; }
 
+    public Style MainStyle
+    {
+        get { return Style.GetStyle(StyleName); }
+    }
+
+    public Style BreadcrumbStyle
+    {
+        get { return Style.GetStyle(StyleName); }
+    }
+
+    public Style WorldStyle
+    {
+        get { return Style.GetStyle(StyleName); }
+    }
+
     public Behavior(JSONNode pNode, DataNode pOwner)
     {
         if (pNode == null)
