@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using Terrain_AutoDDS;
@@ -9,8 +10,33 @@ public class TerrainTests
 {
     private const float cTile = 5000f / 2048f;
 
+    /// <summary>The shortest application: the start-up of BaseApplication, a menu manager that shows nothing.</summary>
     private class TerrainApp : BaseApplication
     {
+        protected override void InitApp()
+        {
+            MenuMgr = gameObject.AddComponent<TerrainMenu>();
+        }
+
+        protected override IEnumerator StartApp()
+        {
+            yield break;
+        }
+    }
+
+    private class TerrainMenu : MenuManager
+    {
+        public override void Setup()
+        {
+        }
+
+        public override void NavigateTo(string url)
+        {
+        }
+
+        public override void UpdateLanguage()
+        {
+        }
     }
 
     /// <summary>A fresh scene with the test terrain in StreamingAssets and the repository's prefab layouts.</summary>
@@ -29,25 +55,17 @@ public class TerrainTests
         return lRoot;
     }
 
-    /// <summary>The world as the application joins it, its viewer 6 units above the finest tiles, run until ready.</summary>
+    /// <summary>The world as the application joins it, run until ready, then the camera 6 units above the finest tiles.</summary>
     private static WorldModule StartWorld()
     {
-        Config.Load();
-        GameObject lCamera = new GameObject("Camera");
-        lCamera.transform.position = new Vector3(cTile / 2f, 6f, -cTile / 2f);
         TerrainApp lApp = new GameObject("App").AddComponent<TerrainApp>();
-        WorldModule lWorld = new GameObject("World").AddComponent<WorldModule>();
-        lApp.WorldMng = lWorld;
-        lApp.CoordSystem = lWorld;
-        lApp.CameraMgr = lCamera.AddComponent<CameraManager>();
-        lWorld.viewer = lCamera.transform;
-        lWorld.Setup(Style.GetStyle("WorldModule"));
-        for (int i = 0; i < 100 && !lWorld.IsReady(); i++)
+        for (int i = 0; i < 100 && (lApp.WorldMng == null || !lApp.WorldMng.IsReady()); i++)
         {
             PlayerLoop.Step();
         }
+        lApp.CameraMgr.GoTo(new Vector3(cTile / 2f, 6f, -cTile / 2f), false);
         PlayerLoop.Run(0.5f);
-        return lWorld;
+        return (WorldModule)lApp.WorldMng;
     }
 
     [Fact]
@@ -60,6 +78,7 @@ public class TerrainTests
         Assert.Contains("030000000000", lWorld.GetActiveTiles());
         Assert.Contains("030000000002", lWorld.GetActiveTiles());
         Assert.DoesNotContain("03000000000", lWorld.GetActiveTiles());
+        Assert.Contains("terrain World/030000000000 at (1.2, 0.0, -1.2)", new PlayerHost().Execute("screen"));
         Assert.All(lWorld.GetTiles().Where(pTile => pTile.activeSelf), pTile => Assert.Equal(8, pTile.layer));
         Assert.Equal(lWorld.GetActiveTiles().OrderBy(pName => pName), lWorld.GetTiles().Where(pTile => pTile.activeSelf).Select(pTile => pTile.name).OrderBy(pName => pName));
 
@@ -74,11 +93,11 @@ public class TerrainTests
         Assert.Equal(lWorld.GetTerrainAltitudeUnder(lHit), lHit.y, 1);
         Assert.False(lWorld.RaycastOnTerrain(new Ray(new Vector3(0.5f, 20f, -0.5f), Vector3.up), out lHit));
 
-        lWorld.viewer.position = new Vector3(-1000f, 6f, 1000f);
+        BaseApplication.GetInstance().CameraMgr.GoTo(new Vector3(-1000f, 6f, 1000f), false);
         PlayerLoop.Run(0.5f);
         Assert.DoesNotContain("030000000000", lWorld.GetActiveTiles());
         Assert.Contains("0030", lWorld.GetActiveTiles());
-        Assert.Contains("03", lWorld.GetActiveTiles());
+        Assert.Contains("030", lWorld.GetActiveTiles());
 
         lWorld.SetMode((int)WorldMode.Winter);
         Assert.All(lWorld.GetTiles(), pTile => Assert.Same(lWorld.m_WinterMat, pTile.GetComponent<MeshRenderer>().material));
