@@ -10,9 +10,19 @@ public class LanguageManager
 {
     public const string cFileName = "languages.json";
 
+    private static LanguageManager mInstance;
     private static JSONNode mTexts = new JSONObject();
 
     public static string CurrentLanguage { get; private set; } = "fr";
+
+    public static LanguageManager GetInstance()
+    {
+        if (mInstance == null)
+        {
+            mInstance = new LanguageManager();
+        }
+        return mInstance;
+    }
 
     public static void Load(string pLanguage)
     {
@@ -28,5 +38,24 @@ public class LanguageManager
     {
         JSONNode lText = mTexts[CurrentLanguage][pKey];
         return lText == null ? pKey : lText.Value;
+    }
+
+    /// <summary>
+    /// Change de langue et met à jour le menu et les modules ; pForce les met à jour même si la langue ne change pas.
+    /// </summary>
+    public void SetLanguage(string pLanguage, bool pForce)
+    {
+        if (pLanguage == CurrentLanguage && !pForce)
+        {
+            return;
+        }
+        CurrentLanguage = pLanguage;
+        Debug.Log("Langue : " + pLanguage);
+        BaseApplication lApp = BaseApplication.GetInstance();
+        lApp.MenuMgr.UpdateLanguage();
+        foreach (IModule lModule in lApp.Modules)
+        {
+            lModule.UpdateLanguage();
+        }
     }
 }
