@@ -78,6 +78,8 @@ public abstract class BaseApplication : MonoBehaviour
         {
             yield return null;
         }
+        Vector3 lHere = WorldMng.VerticalProjectPositionsOnTerrain(CoordSystem.GPSToWorld(Config.Other.TabCoord));
+        CameraMgr.GoTo(CameraMgr.CenteringCoordsOn(new Vector3[] { lHere }), false);
 
         yield return StartCoroutine(DataManager.GetInstance().Setup());
 

@@ -126,6 +126,14 @@ public static class Config
         }
 
         /// <summary>
+        /// Position de la borne, en Lambert-93.
+        /// </summary>
+        public static GPSCoords TabCoord
+        {
+            get { return new GPSCoords(mRoot["other"]["TabCoord"][0].AsFloat, mRoot["other"]["TabCoord"][1].AsFloat); }
+        }
+
+        /// <summary>
         /// Nom du gabarit de l'application (par exemple "Komura").
         /// </summary>
         public static string Template

@@ -20,16 +20,13 @@ public static class TerrainFolder
         return 100f * (Array.IndexOf(cTiles, pTile) + 1) + pRow + 2 * pColumn;
     }
 
-    /// <summary>Writes StreamingAssets/config.json with its "terrain" section and StreamingAssets/Terrain.</summary>
+    /// <summary>Copies the shipped StreamingAssets/config.json and writes StreamingAssets/Terrain.</summary>
     public static void Write(string pStreamingAssets)
     {
         string lFolder = Path.Combine(pStreamingAssets, "Terrain");
         Directory.CreateDirectory(Path.Combine(lFolder, "mnt"));
         Directory.CreateDirectory(Path.Combine(lFolder, "rgb"));
-        File.WriteAllText(Path.Combine(pStreamingAssets, "config.json"), "{\"terrain\":{\"folder\":\"Terrain\",\"mntDataPath\":\"mnt\","
-            + "\"rgbDataPath\":\"rgb\",\"minmaxfilepath\":\"minmax.txt\",\"mntNodataFilePath\":\"nodata.raw\",\"rgbNodataFilePath\":\"nodata.png\","
-            + "\"dataFilePath\":\"data.png\",\"boundariesFilePath\":\"boundaries.txt\",\"forestConfigPath\":\"forest.txt\","
-            + "\"waterConfigPath\":\"water.txt\",\"snowHeightThreshold\":1500}}");
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "../../../../StreamingAssets/config.json"), Path.Combine(pStreamingAssets, "config.json"), true);
         File.WriteAllText(Path.Combine(lFolder, "boundaries.txt"), "fullpyramid_topleft_realworld_xcoord=600000\nfullpyramid_topleft_realworld_ycoord=6900000\n"
             + "realworld_visible_xmin=920000\nrealworld_visible_xmax=920625\nrealworld_visible_ymin=6579375\nrealworld_visible_ymax=6580000\n");
         File.WriteAllText(Path.Combine(lFolder, "forest.txt"), "# forêts\nforest_scale_x=2\nforest_scale_y=3\ntesselation=8\n");

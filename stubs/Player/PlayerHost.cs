@@ -54,6 +54,7 @@ public class PlayerHost
                 {
                     PlayerLoop.mRoots.ForEach(pRoot => PrintScreen(pRoot, pRoot.name, false));
                     PlayerLoop.mRoots.ForEach(pRoot => PrintTerrain(pRoot, pRoot.name));
+                    PlayerLoop.mRoots.ForEach(pRoot => PrintMapObjects(pRoot));
                 });
             case "click" when lArgument.Length > 0:
                 return Capture(() => Click(lArgument));
@@ -134,6 +135,24 @@ public class PlayerHost
         foreach (Transform lChild in pObject.transform.mChildren.ToArray())
         {
             PrintTerrain(lChild.gameObject, pPath + "/" + lChild.name);
+        }
+    }
+
+    /// <summary>Each shown map object: its kind, its node's URL and its place in the world.</summary>
+    private static void PrintMapObjects(GameObject pObject)
+    {
+        if (!pObject.activeSelf)
+        {
+            return;
+        }
+        MapObject lMapObject = pObject.GetComponent<MapObject>();
+        if (lMapObject != null)
+        {
+            Console.WriteLine("map " + lMapObject.GetType().Name + " " + (lMapObject.Data != null ? lMapObject.Data.Url : pObject.name) + " at " + lMapObject.WorldCoordinates);
+        }
+        foreach (Transform lChild in pObject.transform.mChildren.ToArray())
+        {
+            PrintMapObjects(lChild.gameObject);
         }
     }
 
