@@ -104,7 +104,7 @@ public abstract class BaseApplication : MonoBehaviour
         List<DataNode> lNodes = DataManager.GetInstance().GetAllNode(LanguageManager.CurrentLanguage);
         foreach (KeyValuePair<string, bool> lActivation in Config.Modules.GetActivations())
         {
-            Type lType = GetType().Assembly.GetType(lActivation.Key);
+            Type lType = typeof(BaseApplication).Assembly.GetType(lActivation.Key);
             if (!lActivation.Value || lType == null || !typeof(IModule).IsAssignableFrom(lType) || !typeof(MonoBehaviour).IsAssignableFrom(lType))
             {
                 continue;

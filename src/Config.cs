@@ -89,7 +89,7 @@ public static class Config
         }
 
         /// <summary>
-        /// Calcul d'itinéraires (Instant System) : "modules": { "mobility": { "is_url", "is_key", "here": { "name", "lon", "lat" } } }.
+        /// Calcul d'itinéraires (Instant System) : "modules": { "mobility": { "is_url", "is_key", "here" (nom de la borne) } }.
         /// </summary>
         public static class Mobility
         {
@@ -104,13 +104,13 @@ public static class Config
             }
 
             /// <summary>
-            /// Adresse de la borne, en WGS84 (x = longitude, y = latitude), point de départ des itinéraires.
+            /// Adresse de la borne, point de départ des itinéraires : nommée par "here", placée en Other.TabCoord,
+            /// en WGS84 (x = longitude, y = latitude).
             /// </summary>
             public static SearchAdressInfo GetMobilityHere()
             {
-                JSONNode lHere = mRoot["modules"]["mobility"]["here"];
-                Vector2 lCoords = new Vector2(lHere["lon"].AsFloat, lHere["lat"].AsFloat);
-                return new SearchAdressInfo(lHere["name"], "here", "ADDRESS", null, lCoords, "ADDRESS");
+                GPSCoords lHere = Conversion.Lambert93ToWGS84(Other.TabCoord);
+                return new SearchAdressInfo(mRoot["modules"]["mobility"]["here"], "here", "ADDRESS", null, lHere.ToVector2(), "ADDRESS");
             }
         }
     }

@@ -1,4 +1,3 @@
-using Paroxe.PdfRenderer;
 using SimpleJSON;
 using System;
 using System.Collections;
