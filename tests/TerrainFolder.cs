@@ -49,6 +49,22 @@ public static class TerrainFolder
         WritePng(Path.Combine(pStreamingAssets, "noData.png"), 200);
     }
 
+    /// <summary>
+    /// A whole StreamingAssets folder for the start: the shipped settings, the terrain, the test content in French,
+    /// and beside it the repository's prefab layouts as Resources, as the player finds them.
+    /// </summary>
+    public static string WriteSite()
+    {
+        string lSite = Path.Combine(Path.GetTempPath(), "kiosk-" + Guid.NewGuid().ToString("N"));
+        string lRoot = Path.Combine(lSite, "StreamingAssets");
+        Write(lRoot);
+        Directory.CreateSymbolicLink(Path.Combine(lSite, "Resources"), Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../Resources")));
+        Directory.CreateDirectory(Path.Combine(lRoot, "json-fr"));
+        File.Copy(Path.Combine(AppContext.BaseDirectory, "../../../data/json-fr/20260101_data_0.json"), Path.Combine(lRoot, "json-fr", "20260101_data_0.json"));
+        DataManager.GetInstance().Reset();
+        return lRoot;
+    }
+
     /// <summary>67x67 little-endian UInt16, row 0 north, value = (metres + 1000) * 6.</summary>
     private static byte[] Heights(Func<int, Func<int, float>> pMetres)
     {

@@ -10,62 +10,25 @@ public class TerrainTests
 {
     private const float cTile = 5000f / 2048f;
 
-    /// <summary>The shortest application: the start-up of BaseApplication, a menu manager that shows nothing.</summary>
-    private class TerrainApp : BaseApplication
-    {
-        protected override void InitApp()
-        {
-            MenuMgr = gameObject.AddComponent<TerrainMenu>();
-        }
-
-        protected override IEnumerator StartApp()
-        {
-            yield break;
-        }
-    }
-
-    private class TerrainMenu : MenuManager
-    {
-        public override void Setup()
-        {
-        }
-
-        public override void NavigateTo(string url)
-        {
-        }
-
-        public override void UpdateLanguage()
-        {
-        }
-    }
-
-    /// <summary>A fresh scene with the test terrain in StreamingAssets and the repository's prefab layouts.</summary>
+    /// <summary>The test site in a fresh scene.</summary>
     private static string NewTerrain()
     {
-        PlayerLoop.Reset();
-        string lRoot = Path.Combine(Path.GetTempPath(), "kiosk-terrain-" + Guid.NewGuid().ToString("N"));
-        TerrainFolder.Write(lRoot);
+        string lRoot = TerrainFolder.WriteSite();
         Application.streamingAssetsPath = lRoot;
-        string lRepository = AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(lRepository, "Resources")))
-        {
-            lRepository = Path.GetDirectoryName(lRepository);
-        }
-        Resources.RootPath = Path.Combine(lRepository, "Resources");
         return lRoot;
     }
 
-    /// <summary>The world as the application joins it, run until ready, then the camera 6 units above the finest tiles.</summary>
+    /// <summary>The world as EmptyApp's start joins it in the player, run until ready, then the camera 6 units above the finest tiles.</summary>
     private static WorldModule StartWorld()
     {
-        TerrainApp lApp = new GameObject("App").AddComponent<TerrainApp>();
-        for (int i = 0; i < 100 && (lApp.WorldMng == null || !lApp.WorldMng.IsReady()); i++)
+        new PlayerHost().Start("EmptyApp", Application.streamingAssetsPath);
+        for (int i = 0; i < 100 && (BaseApplication.GetInstance().WorldMng == null || !BaseApplication.GetInstance().WorldMng.IsReady()); i++)
         {
             PlayerLoop.Step();
         }
-        lApp.CameraMgr.GoTo(new Vector3(cTile / 2f, 6f, -cTile / 2f), false);
+        BaseApplication.GetInstance().CameraMgr.GoTo(new Vector3(cTile / 2f, 6f, -cTile / 2f), false);
         PlayerLoop.Run(0.5f);
-        return (WorldModule)lApp.WorldMng;
+        return (WorldModule)BaseApplication.GetInstance().WorldMng;
     }
 
     [Fact]
