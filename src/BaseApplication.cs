@@ -4,7 +4,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Racine de l'application : démarrage (paramètres, styles, langues, terrain et caméra, données, interface, modules)
+/// Racine de l'application : démarrage (paramètres, téléchargement du contenu et des styles, styles, langues, terrain
+/// et caméra, données, médias, interface, modules)
 /// puis accès global aux gestionnaires et aux modules.
 /// </summary>
 public abstract class BaseApplication : MonoBehaviour
@@ -64,6 +65,7 @@ public abstract class BaseApplication : MonoBehaviour
     private IEnumerator Start()
     {
         Config.Load();
+        yield return StartCoroutine(DataDownloader.Setup());
         Style.LoadStyles();
         LanguageManager.Load(Config.Flux.GetLanguages().Count > 0 ? Config.Flux.GetLanguages()[0] : LanguageManager.CurrentLanguage);
 
@@ -82,6 +84,7 @@ public abstract class BaseApplication : MonoBehaviour
         CameraMgr.GoTo(CameraMgr.CenteringCoordsOn(new Vector3[] { lHere }), false);
 
         yield return StartCoroutine(DataManager.GetInstance().Setup());
+        yield return StartCoroutine(MediaManager.GetInstance().Setup());
 
         Disp3D = new GameObject("Displayer3D").AddComponent<Displayer3D>();
         TouchMng = gameObject.AddComponent<TouchManager>();

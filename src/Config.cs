@@ -89,6 +89,14 @@ public static class Config
         }
 
         /// <summary>
+        /// Codes des départements dont les noms de lieux sont affichés : "modules": { "landmarks": { "dpts": ["38"] } }.
+        /// </summary>
+        public static string[] GetDptLandmarks()
+        {
+            return ReadList(mRoot["modules"]["landmarks"]["dpts"]).ToArray();
+        }
+
+        /// <summary>
         /// Calcul d'itinéraires (Instant System) : "modules": { "mobility": { "is_url", "is_key", "here" (nom de la borne) } }.
         /// </summary>
         public static class Mobility

@@ -179,18 +179,20 @@ public class Style
     }
 
     /// <summary>
-    /// Texture de l'image nommée par la clé : chemin absolu ou relatif à StreamingAssets ; null si la clé est absente
-    /// ou le fichier introuvable.
+    /// Texture du média nommé par la clé (adresse ou nom de fichier, cherché parmi les médias téléchargés) ; null si la
+    /// clé est absente ou le média introuvable.
     /// </summary>
     public Texture2D GetTexture2D(InfosEnum pKey, FilterMode pFilter, TextureWrapMode pWrap)
     {
-        string lValue = GetRaw(pKey.Value);
-        if (string.IsNullOrEmpty(lValue))
-        {
-            return null;
-        }
-        string lPath = Path.Combine(Application.streamingAssetsPath, lValue);
-        return File.Exists(lPath) ? TexturesUtils.TextureFromFile(lPath, pFilter, pWrap) : null;
+        return MediaManager.GetInstance().GetTexture(GetRaw(pKey.Value), pFilter, pWrap);
+    }
+
+    /// <summary>
+    /// Sprite du média nommé par la clé ; null si la clé est absente ou le média introuvable.
+    /// </summary>
+    public Sprite GetSprite(InfosEnum pKey)
+    {
+        return MediaManager.GetInstance().GetSprite(GetRaw(pKey.Value));
     }
 
     /// <summary>

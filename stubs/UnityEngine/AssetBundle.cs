@@ -1,5 +1,7 @@
 // Stand-in for Unity's engine (not rebuilt here): asset bundles. Unity's bundle files can't be read here: a bundle is
-// a prefab layout file (the format of Resources' prefabs) whose root object is the bundle's one asset, named as the root.
+// a prefab layout file (the format of Resources' prefabs) whose root object is the bundle's one asset, named as the root;
+// any art asked of a bundle (a Font, ...) is a blank placeholder named after the bundle, as Resources gives art.
+using System;
 using System.IO;
 
 namespace UnityEngine
@@ -39,6 +41,32 @@ namespace UnityEngine
                 Debug.LogError("Unable to open archive file: " + path);
             }
             return lRequest;
+        }
+
+        public static AssetBundle LoadFromFile(string path)
+        {
+            return LoadFromFileAsync(path).assetBundle;
+        }
+
+        public T LoadAsset<T>(string name) where T : Object
+        {
+            return LoadAssetAsync<T>(name).asset as T;
+        }
+
+        public T[] LoadAllAssets<T>() where T : Object
+        {
+            if (mRoot is T lRoot)
+            {
+                return new T[] { lRoot };
+            }
+            T lArt = (T)Activator.CreateInstance(typeof(T), true);
+            lArt.mName = Path.GetFileNameWithoutExtension(mName);
+            return new T[] { lArt };
+        }
+
+        /// <summary>Nothing is held apart from the loaded objects, which stay.</summary>
+        public void Unload(bool unloadAllLoadedObjects)
+        {
         }
 
         public AssetBundleRequest LoadAssetAsync<T>(string name)

@@ -20,6 +20,14 @@ namespace UnityEngine
         private Sprite()
         {
         }
+
+        public Texture2D texture { get; private set; }
+
+        /// <summary>The whole texture: nothing is drawn, so the rectangle and pivot are not kept.</summary>
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { texture = texture };
+        }
     }
 
     /// <summary>A font asset: a placeholder named after what was asked.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine (not rebuilt here): Color32 and ColorUtility's HTML colour parsing.
+// Stand-in for Unity's engine (not rebuilt here): Color32 (with Lerp) and ColorUtility's HTML colour parsing.
 using System.Globalization;
 
 namespace UnityEngine
@@ -16,6 +16,12 @@ namespace UnityEngine
             this.g = g;
             this.b = b;
             this.a = a;
+        }
+
+        public static Color32 Lerp(Color32 a, Color32 b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Color32((byte)(a.r + (b.r - a.r) * t), (byte)(a.g + (b.g - a.g) * t), (byte)(a.b + (b.b - a.b) * t), (byte)(a.a + (b.a - a.a) * t));
         }
     }
 

@@ -1,11 +1,13 @@
 // Stand-in for Unity's engine (not rebuilt here): UnityWebRequest over HttpClient (and file://), with its upload and
 // download handlers. The request is completed inside SendWebRequest, so the frame after the yield sees it done.
+// HttpClient takes its proxy from the environment (http_proxy, no_proxy) at its first request, as the player does at its start.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
+using System.Threading;
 
 namespace UnityEngine.Networking
 {
@@ -39,6 +41,11 @@ namespace UnityEngine.Networking
             get { return mData == null ? null : Encoding.UTF8.GetString(mData); }
         }
 
+        internal virtual void Receive(byte[] pData)
+        {
+            mData = pData;
+        }
+
         public void Dispose()
         {
         }
@@ -46,6 +53,24 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
+    }
+
+    /// <summary>Writes the received body to its file (folders created), whatever the status, as Unity does.</summary>
+    public sealed class DownloadHandlerFile : DownloadHandler
+    {
+        private readonly string mPath;
+
+        public DownloadHandlerFile(string path)
+        {
+            mPath = Path.GetFullPath(path);
+        }
+
+        internal override void Receive(byte[] pData)
+        {
+            base.Receive(pData);
+            Directory.CreateDirectory(Path.GetDirectoryName(mPath));
+            File.WriteAllBytes(mPath, pData);
+        }
     }
 
     public class UnityWebRequest : IDisposable
@@ -58,8 +83,9 @@ namespace UnityEngine.Networking
             ProtocolError
         }
 
-        // HttpClient honours http_proxy, as Unity's player does.
-        private static readonly HttpClient mClient = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        // HttpClient honours http_proxy, as Unity's player does; each request has its own time limit.
+        private static readonly HttpClient mClient = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+        private const int cDefaultTimeout = 30;
 
         private readonly string mUrl;
         private readonly string mMethod;
@@ -70,6 +96,18 @@ namespace UnityEngine.Networking
             mUrl = url;
             mMethod = method;
         }
+
+        public UnityWebRequest(string url) : this(url, "GET")
+        {
+        }
+
+        public static UnityWebRequest Get(string uri)
+        {
+            return new UnityWebRequest(uri, "GET") { downloadHandler = new DownloadHandlerBuffer() };
+        }
+
+        /// <summary>Seconds before the request is abandoned; 0: none here but a 30 s guard.</summary>
+        public int timeout { get; set; }
 
         public UploadHandler uploadHandler { get; set; }
 
@@ -116,7 +154,7 @@ namespace UnityEngine.Networking
             }
             if (downloadHandler != null)
             {
-                downloadHandler.mData = File.ReadAllBytes(pPath);
+                downloadHandler.Receive(File.ReadAllBytes(pPath));
             }
             result = Result.Success;
         }
@@ -142,13 +180,15 @@ namespace UnityEngine.Networking
                     lRequest.Content = new ByteArrayContent(uploadHandler.mData);
                     lRequest.Content.Headers.ContentType = MediaTypeHeaderValue.Parse(lContentType ?? "application/octet-stream");
                 }
-                using (HttpResponseMessage lResponse = mClient.Send(lRequest))
+                int lSeconds = timeout > 0 ? Math.Min(timeout, int.MaxValue / 1000) : cDefaultTimeout;
+                using (CancellationTokenSource lLimit = new CancellationTokenSource(TimeSpan.FromSeconds(lSeconds)))
+                using (HttpResponseMessage lResponse = mClient.Send(lRequest, lLimit.Token))
                 {
                     int lCode = (int)lResponse.StatusCode;
                     byte[] lBody = lResponse.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult();
                     if (downloadHandler != null)
                     {
-                        downloadHandler.mData = lBody;
+                        downloadHandler.Receive(lBody);
                     }
                     if (lCode >= 400)
                     {

@@ -1,7 +1,10 @@
-// Stand-in for Unity's engine (not rebuilt here): textures. Texture2D holds real pixels (PNG/JPEG decoded by StbImageSharp);
+// Stand-in for Unity's engine (not rebuilt here): textures. Texture2D holds real pixels (PNG/JPEG decoded by StbImageSharp,
+// encoded by StbImageWriteSharp);
 // texture arrays and cube maps are plain holders, since nothing is drawn.
 using System;
+using System.IO;
 using StbImageSharp;
+using StbImageWriteSharp;
 
 namespace UnityEngine
 {
@@ -73,7 +76,7 @@ namespace UnityEngine
             ImageResult lImage = null;
             try
             {
-                lImage = data == null || data.Length == 0 ? null : ImageResult.FromMemory(data, ColorComponents.RedGreenBlueAlpha);
+                lImage = data == null || data.Length == 0 ? null : ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
             }
             catch (Exception)
             {
@@ -109,6 +112,57 @@ namespace UnityEngine
         public Color32[] GetPixels32()
         {
             return (Color32[])mPixels.Clone();
+        }
+
+        public Color[] GetPixels()
+        {
+            return Array.ConvertAll(mPixels, pPixel => new Color(pPixel.r / 255f, pPixel.g / 255f, pPixel.b / 255f, pPixel.a / 255f));
+        }
+
+        /// <summary>Rows from the bottom; the count must be width * height.</summary>
+        public void SetPixels32(Color32[] colors)
+        {
+            if (colors.Length != mPixels.Length)
+            {
+                throw new ArgumentException("Texture2D " + width + "x" + height + ": wrong pixel count " + colors.Length);
+            }
+            Array.Copy(colors, mPixels, colors.Length);
+        }
+
+        public byte[] EncodeToPNG()
+        {
+            using (MemoryStream lStream = new MemoryStream())
+            {
+                new ImageWriter().WritePng(TopDownBytes(), width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, lStream);
+                return lStream.ToArray();
+            }
+        }
+
+        public byte[] EncodeToJPG(int quality = 75)
+        {
+            using (MemoryStream lStream = new MemoryStream())
+            {
+                new ImageWriter().WriteJpg(TopDownBytes(), width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, lStream, quality);
+                return lStream.ToArray();
+            }
+        }
+
+        private byte[] TopDownBytes()
+        {
+            byte[] lBytes = new byte[mPixels.Length * 4];
+            for (int lRow = 0; lRow < height; lRow++)
+            {
+                for (int lColumn = 0; lColumn < width; lColumn++)
+                {
+                    Color32 lPixel = mPixels[(height - 1 - lRow) * width + lColumn];
+                    int lTarget = (lRow * width + lColumn) * 4;
+                    lBytes[lTarget] = lPixel.r;
+                    lBytes[lTarget + 1] = lPixel.g;
+                    lBytes[lTarget + 2] = lPixel.b;
+                    lBytes[lTarget + 3] = lPixel.a;
+                }
+            }
+            return lBytes;
         }
 
         private void Resize(int pWidth, int pHeight, Color32 pFill)
