@@ -5,7 +5,7 @@ using System;
 /// </summary>
 public static class UtilsProd
 {
-    public const string cProductionVariable = "KIOSK_PRODUCTION";
+    private const string cProductionVariable = "KIOSK_PRODUCTION";
 
     /// <summary>
     /// Vrai quand la variable d'environnement KIOSK_PRODUCTION vaut "1" ou "true" : les médias sont alors rangés à côté
