@@ -1,6 +1,3 @@
-using System.IO;
-using SimpleJSON;
-using UnityEngine;
 using Xunit;
 
 public class StartTests
@@ -9,9 +6,6 @@ public class StartTests
     public void EmptyAppShowsTheContentOnTheTerrainAndGoesHomeAfterTheTimeout()
     {
         string lRoot = TerrainFolder.WriteSite();
-        JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(lRoot, Config.cFileName)));
-        lConfig["other"]["timeout"] = 3;
-        File.WriteAllText(Path.Combine(lRoot, Config.cFileName), lConfig.ToString());
         PlayerHost lPlayer = new PlayerHost();
 
         string lStart = lPlayer.Start("EmptyApp", lRoot) + lPlayer.Execute("wait 10");
@@ -23,8 +17,9 @@ public class StartTests
         Assert.Contains("map Zone /home/zone at (3.9, 4.0, -1.2)", lScreen);
         Assert.Contains("terrain World/030000000000", lScreen);
 
-        Assert.DoesNotContain("Navigate to : /", lPlayer.Execute("tap 10 10") + lPlayer.Execute("wait 2.9"));
-        Assert.DoesNotContain("Navigate to : /", lPlayer.Execute("tap 10 10") + lPlayer.Execute("wait 2.9"));
+        string lAlmost = "wait " + (Config.Other.Timeout - 0.1f).ToString(System.Globalization.CultureInfo.InvariantCulture);
+        Assert.DoesNotContain("Navigate to : /", lPlayer.Execute("tap 10 10") + lPlayer.Execute(lAlmost));
+        Assert.DoesNotContain("Navigate to : /", lPlayer.Execute("tap 10 10") + lPlayer.Execute(lAlmost));
         Assert.Contains("Navigate to : /", lPlayer.Execute("wait 0.2"));
     }
 }

@@ -51,11 +51,16 @@ public static class TerrainFolder
 
     /// <summary>
     /// A whole StreamingAssets folder for the start: the shipped settings, the terrain, the test content in French,
-    /// and beside it the repository's prefab layouts as Resources, as the player finds them.
+    /// and beside it the repository's prefab layouts as Resources, as the player finds them. In a new temporary folder,
+    /// or in the folder that the KIOSK_SITE environment variable names (to try the player on it, see the README).
     /// </summary>
     public static string WriteSite()
     {
-        string lSite = Path.Combine(Path.GetTempPath(), "kiosk-" + Guid.NewGuid().ToString("N"));
+        string lSite = Environment.GetEnvironmentVariable("KIOSK_SITE") ?? Path.Combine(Path.GetTempPath(), "kiosk-" + Guid.NewGuid().ToString("N"));
+        if (Directory.Exists(lSite))
+        {
+            Directory.Delete(lSite, true);
+        }
         string lRoot = Path.Combine(lSite, "StreamingAssets");
         Write(lRoot);
         Directory.CreateSymbolicLink(Path.Combine(lSite, "Resources"), Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../Resources")));
