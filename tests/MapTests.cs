@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
@@ -8,25 +9,6 @@ using Xunit;
 
 public class MapTests
 {
-    private class MapApp : BaseApplication
-    {
-        protected override void InitApp()
-        {
-        }
-
-        protected override IEnumerator StartApp()
-        {
-            yield break;
-        }
-
-        public void Use(WorldModule pWorld, CameraManager pCamera)
-        {
-            WorldMng = pWorld;
-            CoordSystem = pWorld;
-            CameraMgr = pCamera;
-        }
-    }
-
     private static DataNode Node(string pId, string pUrl, string pGeometry, string pExtra = "")
     {
         string lWorld = pGeometry == null ? "" : ",\"behaviour\":{\"world\":{\"geometry\":" + pGeometry + "}}";
@@ -179,47 +161,24 @@ public class MapTests
     }
 
     [Fact]
-    public void ObjectsLieOnTheTerrainOnceItIsReadyAndPointsCanBeTapped()
+    public void ContentLiesOnTheTerrainAndATapOnAPointOpensItsNode()
     {
-        PlayerLoop.Reset();
-        string lRoot = Path.Combine(Path.GetTempPath(), "kiosk-map-" + System.Guid.NewGuid().ToString("N"));
-        TerrainFolder.Write(lRoot);
-        Application.streamingAssetsPath = lRoot;
-        string lRepository = System.AppContext.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(lRepository, "Resources")))
-        {
-            lRepository = Path.GetDirectoryName(lRepository);
-        }
-        Resources.RootPath = Path.Combine(lRepository, "Resources");
-        Config.Load();
-        MapApp lApp = new GameObject("App").AddComponent<MapApp>();
-        lApp.enabled = false;
-        WorldModule lWorld = new GameObject("World").AddComponent<WorldModule>();
-        CameraManager lCamera = new GameObject("Camera").AddComponent<CameraManager>();
-        lCamera.transform.position = new Vector3(1f, 6f, -7f);
-        lWorld.viewer = lCamera.transform;
-        lApp.Use(lWorld, lCamera);
+        PlayerHost lPlayer = new PlayerHost();
+        lPlayer.Start("EmptyApp", TerrainFolder.WriteSite());
+        lPlayer.Execute("wait 10");
+        BaseApplication lApp = BaseApplication.GetInstance();
+        Point lPoint = (Point)DataManager.GetInstance().GetNode("poi").MapObject;
+        Track lTrack = (Track)DataManager.GetInstance().GetNode("sentier").MapObject;
 
-        Point lPoint = (Point)Node("p", "/p", "{\"type\":\"Point\",\"coordinates\":[920128,6579744]}").MapObject;
-        lWorld.Setup(Style.GetStyle("WorldModule"));
-        for (int i = 0; i < 100 && !lWorld.IsReady(); i++)
-        {
-            PlayerLoop.Step();
-        }
-        Track lTrack = (Track)Node("t", "/t", "{\"type\":\"LineString\",\"coordinates\":[[920050,6579950],[920300,6579600]]}").MapObject;
-
-        Vector3 lGround = lWorld.VerticalProjectPositionsOnTerrain(new Vector3(1f, 0f, -2f));
+        Vector3 lGround = lApp.WorldMng.VerticalProjectPositionsOnTerrain(lApp.CoordSystem.GPSToWorld(new GPSCoords(920100f, 0f, 6579900f)));
+        Vector3 lEnd = lApp.WorldMng.VerticalProjectPositionsOnTerrain(lApp.CoordSystem.GPSToWorld(new GPSCoords(920550f, 0f, 6579450f)));
         Assert.True(lGround.y > 0f);
         Assert.True(lPoint.WorldCoordinates == lGround);
-        Vector3 lEnd = lWorld.VerticalProjectPositionsOnTerrain(lWorld.GPSToWorld(new GPSCoords(920300f, 0f, 6579600f)));
-        Assert.True(lTrack.Points[1] == lEnd);
-        Assert.Equal(Mathf.Max(lTrack.Points[0].y, lEnd.y) * 128f, lTrack.maxAltitude, 2);
+        Assert.True(lTrack.Points[lTrack.Points.Count - 1] == lEnd);
+        Assert.Equal(lTrack.Points.ConvertAll(pPoint => pPoint.y).Max() * 128f, lTrack.maxAltitude, 2);
 
-        lPoint.gameObject.SetActive(true);
-        PlayerLoop.Step();
-        RaycastHit[] lHits = Physics.RaycastAll(lCamera.ScreenPointToRay(lCamera.WorldToScreenPoint(lGround) + new Vector3(20f, 0f, 0f)));
-        Assert.Same(lPoint, System.Array.Find(lHits, pHit => pHit.collider.GetComponent<PritetroSelectable>() != null).collider.GetComponent<PritetroSelectable>().mapObj);
-        lHits = Physics.RaycastAll(lCamera.ScreenPointToRay(lCamera.WorldToScreenPoint(lGround) + new Vector3(60f, 0f, 0f)));
-        Assert.DoesNotContain(lHits, pHit => pHit.collider.GetComponent<PritetroSelectable>() != null);
+        Vector3 lOnScreen = lApp.CameraMgr.WorldToScreenPoint(lGround);
+        Assert.Contains("Navigate to : /home/poi", lPlayer.Execute("tap " + (int)(lOnScreen.x + 20f) + " " + (int)lOnScreen.y));
+        Assert.DoesNotContain("Navigate to : /home/poi", lPlayer.Execute("tap " + (int)(lOnScreen.x + 60f) + " " + (int)lOnScreen.y));
     }
 }

@@ -7,38 +7,6 @@ using Xunit;
 
 public class MobilityTests : IDisposable
 {
-    /// <summary>The shortest application in EmptyApp's style: a canvas with an event system and a menu manager that shows nothing.</summary>
-    private class KioskApp : BaseApplication
-    {
-        protected override void InitApp()
-        {
-            GameObject lCanvas = new GameObject("Canvas");
-            MainCanvas = lCanvas.AddComponent<Canvas>();
-            lCanvas.AddComponent<UnityEngine.EventSystems.EventSystem>();
-            MenuMgr = lCanvas.AddComponent<KioskMenu>();
-        }
-
-        protected override System.Collections.IEnumerator StartApp()
-        {
-            yield break;
-        }
-    }
-
-    private class KioskMenu : MenuManager
-    {
-        public override void Setup()
-        {
-        }
-
-        public override void NavigateTo(string url)
-        {
-        }
-
-        public override void UpdateLanguage()
-        {
-        }
-    }
-
     private const string cJourneys = "{\"from\":{\"type\":\"ADDRESS\",\"name\":\"Gare\",\"lat\":45.19,\"lon\":5.71,\"city\":\"Grenoble\",\"postalCode\":\"38000\"},"
         + "\"to\":{\"name\":\"Musée\",\"lat\":45.2,\"lon\":5.73,\"city\":\"Grenoble\",\"postalCode\":\"38000\"},\"errormessagefr\":\"\","
         + "\"journeys\":[{\"modes\":[\"TRAM\",\"WALK\"],\"arrivaldatetime\":\"2026-12-11T10:40:00\",\"realstartdatetime\":\"2026-12-11T10:05:00\","
@@ -138,18 +106,14 @@ public class MobilityTests : IDisposable
     /// <summary>The kiosk started on the test terrain, with DynamicScreenModule active, a 2 s timeout and two dynamic screens.</summary>
     private void StartKiosk()
     {
-        TerrainFolder.Write(mRoot);
-        JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(mRoot, Config.cFileName)));
+        string lRoot = TerrainFolder.WriteSite();
+        JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(lRoot, Config.cFileName)));
         lConfig["modules"]["activation"]["DynamicScreenModule"] = JSON.Parse("true");
         lConfig["other"]["timeout"] = 2;
-        File.WriteAllText(Path.Combine(mRoot, Config.cFileName), lConfig.ToString());
-        Directory.CreateDirectory(Path.Combine(mRoot, "json-fr"));
-        File.WriteAllText(Path.Combine(mRoot, "json-fr", "data.json"), "{\"menu\":[{\"id\":\"home\",\"name\":\"Accueil\"}],"
+        File.WriteAllText(Path.Combine(lRoot, Config.cFileName), lConfig.ToString());
+        File.WriteAllText(Path.Combine(lRoot, "json-fr", "20260101_data_0.json"), "{\"menu\":[{\"id\":\"home\",\"name\":\"Accueil\"}],"
             + "\"dynamic_screen\":[{\"id\":\"s1\",\"name\":\"Bienvenue\",\"text\":\"Touchez l'écran\"},{\"id\":\"s2\",\"name\":\"Randonnées\"}]}");
-        Application.streamingAssetsPath = mRoot;
-        Resources.RootPath = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../Resources"));
-        DataManager.GetInstance().Reset();
-        new GameObject("App").AddComponent<KioskApp>();
+        new PlayerHost().Start("EmptyApp", lRoot);
         PlayerLoop.Run(3f);
     }
 
@@ -187,11 +151,11 @@ public class MobilityTests : IDisposable
         Assert.DoesNotContain("Bienvenue", lPlayer.Execute("screen"));
         lPlayer.Execute("wait 1");
         string lScreen = lPlayer.Execute("screen");
-        Assert.Contains("Canvas/DynamicScreen/Title \"Bienvenue\"", lScreen);
-        Assert.Contains("Canvas/DynamicScreen/Text \"Touchez l'écran\"", lScreen);
+        Assert.Contains("Empty/DynamicScreen/Title \"Bienvenue\"", lScreen);
+        Assert.Contains("Empty/DynamicScreen/Text \"Touchez l'écran\"", lScreen);
 
         lPlayer.Execute("wait " + DynamicScreenModule.cDisplayTime);
-        Assert.Contains("Canvas/DynamicScreen/Title \"Randonnées\"", lPlayer.Execute("screen"));
+        Assert.Contains("Empty/DynamicScreen/Title \"Randonnées\"", lPlayer.Execute("screen"));
         Assert.True(Utils.IsPointerOverUIObject(false));
         Assert.False(Utils.IsPointerOverUIObject(true));
 
