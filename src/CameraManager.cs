@@ -12,9 +12,12 @@ public class CameraManager : MonoBehaviour
     private const float cDefaultPitch = 45f;
     private const float cGoToDuration = 1.5f;
     private const float cMinViewRadius = 250f;
+    private const float cMinAltitudeAboveTerrain = 500f;
+    private const float cMaxAltitude = 5000f;
 
     private Camera mCamera;
     private Coroutine mGoTo;
+    private Quaternion mStartRotation;
 
     /// <summary>
     /// Ce que fait la caméra ; GoTo pendant un déplacement animé.
@@ -26,6 +29,19 @@ public class CameraManager : MonoBehaviour
     /// </summary>
     public Rect RectView { get; private set; } = new Rect(0f, 0f, 1f, 1f);
 
+    /// <summary>
+    /// Altitudes de vol de la caméra, en unités du monde : la plus basse (500 m) et la plus haute (5000 m).
+    /// </summary>
+    public float minAltitudeAboveTerrain
+    {
+        get { return cMinAltitudeAboveTerrain * WorldScale(); }
+    }
+
+    public float maxAltitude
+    {
+        get { return cMaxAltitude * WorldScale(); }
+    }
+
     private void Awake()
     {
         mCamera = GetComponent<Camera>();
@@ -34,6 +50,7 @@ public class CameraManager : MonoBehaviour
         {
             transform.rotation = Quaternion.Euler(cDefaultPitch, 0f, 0f);
         }
+        mStartRotation = transform.rotation;
     }
 
     public Camera GetCamera()
@@ -97,9 +114,7 @@ public class CameraManager : MonoBehaviour
             lMax = Vector3.Max(lMax, lPoint);
         }
         Vector3 lCenter = (lMin + lMax) / 2f;
-        BaseApplication lApp = BaseApplication.GetInstance();
-        float lScale = lApp != null && lApp.CoordSystem != null ? lApp.CoordSystem.Scale : 1f;
-        float lRadius = Mathf.Max(Vector3.Distance(lMin, lMax) / 2f, cMinViewRadius * lScale);
+        float lRadius = Mathf.Max(Vector3.Distance(lMin, lMax) / 2f, cMinViewRadius * WorldScale());
 
         // Demi-angle sous lequel la caméra voit RectView, dans sa plus petite dimension.
         Camera lCamera = GetCamera();
@@ -110,27 +125,31 @@ public class CameraManager : MonoBehaviour
 
     /// <summary>
     /// Amène la caméra à pPosition, en glissant si pAnimate ; Mode vaut GoTo pendant le trajet, puis pMode.
+    /// Si pResetRotation, elle reprend en même temps son orientation de départ.
     /// </summary>
-    public void GoTo(Vector3 pPosition, bool pAnimate, CamMode pMode = CamMode.Basic)
+    public void GoTo(Vector3 pPosition, bool pAnimate, CamMode pMode = CamMode.Basic, bool pResetRotation = false)
     {
         if (mGoTo != null)
         {
             StopCoroutine(mGoTo);
             mGoTo = null;
         }
+        Quaternion lRotation = pResetRotation ? mStartRotation : transform.rotation;
         if (!pAnimate || !gameObject.activeInHierarchy)
         {
             transform.position = pPosition;
+            transform.rotation = lRotation;
             Mode = pMode;
             return;
         }
-        mGoTo = StartCoroutine(GoToAnimation(pPosition, pMode));
+        mGoTo = StartCoroutine(GoToAnimation(pPosition, lRotation, pMode));
     }
 
-    private IEnumerator GoToAnimation(Vector3 pPosition, CamMode pMode)
+    private IEnumerator GoToAnimation(Vector3 pPosition, Quaternion pRotation, CamMode pMode)
     {
         Mode = CamMode.GoTo;
         Vector3 lStart = transform.position;
+        Quaternion lStartRotation = transform.rotation;
         float lStartTime = Time.time;
         float lProgress = 0f;
         while (lProgress < 1f)
@@ -138,9 +157,19 @@ public class CameraManager : MonoBehaviour
             yield return null;
             lProgress = Mathf.Clamp01((Time.time - lStartTime) / cGoToDuration);
             transform.position = Vector3.Lerp(lStart, pPosition, Mathf.SmoothStep(0f, 1f, lProgress));
+            transform.rotation = Quaternion.Slerp(lStartRotation, pRotation, Mathf.SmoothStep(0f, 1f, lProgress));
         }
         Mode = pMode;
         mGoTo = null;
+    }
+
+    /// <summary>
+    /// Unités du monde par mètre.
+    /// </summary>
+    private static float WorldScale()
+    {
+        BaseApplication lApp = BaseApplication.GetInstance();
+        return lApp != null && lApp.CoordSystem != null ? lApp.CoordSystem.Scale : 1f;
     }
 
     /// <summary>

@@ -15,6 +15,7 @@ public abstract class InfosEnum
         Boolean,
         Color,
         Image,
+        Integer,
         String,
         StringArray,
         Vector2,

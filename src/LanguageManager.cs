@@ -41,7 +41,7 @@ public class LanguageManager
     }
 
     /// <summary>
-    /// Change de langue et met à jour le menu et les modules ; pForce les met à jour même si la langue ne change pas.
+    /// Change de langue, met à jour le menu et les modules et revient à l'accueil ; pForce les met à jour même si la langue ne change pas.
     /// </summary>
     public void SetLanguage(string pLanguage, bool pForce)
     {
@@ -57,5 +57,7 @@ public class LanguageManager
         {
             lModule.UpdateLanguage();
         }
+        // Les menus ouverts sont ceux de l'ancienne langue : retour à l'accueil, dans la nouvelle.
+        lApp.MenuMgr.NavigateTo("/");
     }
 }

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using TMPro;
 
 
 public class NetworkMenuItem : MonoBehaviour, IMenu<NetworkMenuItemStyle, NetworkMenuItemData>

@@ -1,5 +1,8 @@
+using System;
+using System.Collections;
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Textures lues depuis des fichiers images.
@@ -25,6 +28,24 @@ public static class TexturesUtils
         lTexture.wrapMode = pWrap;
         lTexture.name = Path.GetFileNameWithoutExtension(pPath ?? "");
         return lTexture;
+    }
+
+    /// <summary>
+    /// Pose sur pImage le sprite de l'image du fichier pPath, une image de jeu plus tard (les images d'une liste se
+    /// chargent ainsi l'une après l'autre), puis appelle pOnLoaded.
+    /// </summary>
+    public static IEnumerator SpriteFromFile_Coroutine(string pPath, Image pImage, Action pOnLoaded = null)
+    {
+        yield return null;
+        Texture2D lTexture = TextureFromFile(pPath, FilterMode.Trilinear, TextureWrapMode.Clamp);
+        if (pImage != null)
+        {
+            pImage.sprite = Sprite.Create(lTexture, new Rect(0, 0, lTexture.width, lTexture.height), new Vector2(0.5f, 0.5f));
+        }
+        if (pOnLoaded != null)
+        {
+            pOnLoaded();
+        }
     }
 
     /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 /// <summary>
 /// Fonctions utilitaires communes : création d'objets depuis les prefabs, tests de types, interface sous le doigt, polylignes.
@@ -36,6 +37,26 @@ public static class Utils
     {
         object lComponent = CreateObjectWithInterface(pPrefab, pInterface, out pObject);
         return lComponent is T lTyped ? lTyped : default(T);
+    }
+
+    /// <summary>
+    /// Ajuste pImage à son cadre pContainer : centrée, elle le couvre entièrement en gardant les proportions de sa texture
+    /// (sans texture, elle prend la taille du cadre).
+    /// </summary>
+    public static void FitRectTr(Graphic pImage, RectTransform pContainer)
+    {
+        Vector2 lFrame = pContainer.rect.size;
+        Vector2 lSize = lFrame;
+        Texture lTexture = pImage.mainTexture;
+        if (lTexture != null && lTexture.width > 0 && lTexture.height > 0)
+        {
+            float lScale = Mathf.Max(lFrame.x / lTexture.width, lFrame.y / lTexture.height);
+            lSize = new Vector2(lTexture.width * lScale, lTexture.height * lScale);
+        }
+        RectTransform lRect = pImage.rectTransform;
+        lRect.anchorMin = lRect.anchorMax = lRect.pivot = new Vector2(0.5f, 0.5f);
+        lRect.anchoredPosition = Vector2.zero;
+        lRect.sizeDelta = lSize;
     }
 
     /// <summary>

@@ -43,3 +43,22 @@ public class WelvavioAroundMeData : InfosEnum
     {
     }
 }
+
+/// <summary>
+/// Menu "autour de moi" : la liste des enfants du noeud, du plus proche au plus loin de la borne (YouAreHerePOI) ;
+/// tant qu'il est ouvert, tous les éléments de la carte comptent comme secondaires (BrirelioMenuManager.IsSecondaryElement).
+/// </summary>
+public class WelvavioAroundMe : SimpleListMenu, IMenu<WelvavioAroundMeStyle, WelvavioAroundMeData>
+{
+    protected override System.Collections.Generic.List<DataNode> GetItemNodes()
+    {
+        System.Collections.Generic.List<DataNode> lNodes = base.GetItemNodes();
+        YouAreHerePOI lHere;
+        if (BaseApplication.GetModule(out lHere))
+        {
+            Vector3 lPosition = lHere.WorldCoordinates;
+            lNodes = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(lNodes, pNode => pNode.MapObject == null ? float.MaxValue : Vector3.Distance(pNode.MapObject.WorldCoordinates, lPosition)));
+        }
+        return lNodes;
+    }
+}

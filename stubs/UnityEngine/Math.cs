@@ -60,6 +60,10 @@ namespace UnityEngine
             this.z = z;
         }
 
+        public Vector3(float x, float y) : this(x, y, 0f)
+        {
+        }
+
         public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
         public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
         public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
@@ -187,6 +191,26 @@ namespace UnityEngine
             Quaternion lRotY = new Quaternion(0f, Mathf.Sin(lY), 0f, Mathf.Cos(lY));
             Quaternion lRotZ = new Quaternion(0f, 0f, Mathf.Sin(lZ), Mathf.Cos(lZ));
             return lRotY * lRotX * lRotZ;
+        }
+
+        /// <summary>The rotation a fraction t (clamped) of the way from a to b, along the shortest arc.</summary>
+        public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            float lDot = a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+            float lSign = lDot < 0f ? -1f : 1f;
+            lDot *= lSign;
+            float lWa = 1f - t, lWb = t * lSign;
+            if (lDot < 0.9995f)
+            {
+                float lAngle = (float)Math.Acos(lDot);
+                float lSin = (float)Math.Sin(lAngle);
+                lWa = (float)Math.Sin(lWa * lAngle) / lSin;
+                lWb = (float)Math.Sin(t * lAngle) / lSin * lSign;
+            }
+            Quaternion lResult = new Quaternion(a.x * lWa + b.x * lWb, a.y * lWa + b.y * lWb, a.z * lWa + b.z * lWb, a.w * lWa + b.w * lWb);
+            float lNorm = (float)Math.Sqrt(lResult.x * lResult.x + lResult.y * lResult.y + lResult.z * lResult.z + lResult.w * lResult.w);
+            return new Quaternion(lResult.x / lNorm, lResult.y / lNorm, lResult.z / lNorm, lResult.w / lNorm);
         }
 
         public static Quaternion Inverse(Quaternion q)

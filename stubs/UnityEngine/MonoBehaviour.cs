@@ -47,6 +47,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Logs the message, as Debug.Log.</summary>
+        public static void print(object message)
+        {
+            Debug.Log(message);
+        }
+
         public void StopAllCoroutines()
         {
             foreach (Coroutine lCoroutine in Coroutine.mRunning)

@@ -39,6 +39,12 @@ namespace UnityEngine
             }
             return (T)lAsset;
         }
+
+        /// <summary>Unity frees the loaded assets that nothing references; here loaded layouts and art stay cached.</summary>
+        public static AsyncOperation UnloadUnusedAssets()
+        {
+            return new AsyncOperation();
+        }
     }
 
     /// <summary>

@@ -218,3 +218,16 @@ namespace UnityEngine
         }
     }
 }
+
+namespace UnityEngine
+{
+    /// <summary>A texture that a camera or a video would draw into: a plain holder of its size.</summary>
+    public sealed class RenderTexture : Texture
+    {
+        public RenderTexture(int width, int height, int depth)
+        {
+            this.width = width;
+            this.height = height;
+        }
+    }
+}

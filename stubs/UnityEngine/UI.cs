@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine (not rebuilt here): the UI components as plain state (Graphic, Image, Text, Mask, Button, Slider, ScrollRect).
+// Stand-in for Unity's engine (not rebuilt here): the UI components as plain state (Graphic, Image, RawImage, Text, Mask, Button, Slider, ScrollRect).
 using System;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -35,6 +35,11 @@ namespace UnityEngine.UI
         public void SetMaterialDirty()
         {
         }
+
+        public RectTransform rectTransform { get { return (RectTransform)transform; } }
+
+        /// <summary>The texture that the graphic shows.</summary>
+        public virtual Texture mainTexture { get { return null; } }
     }
 
     public class Image : Graphic
@@ -46,6 +51,15 @@ namespace UnityEngine.UI
             get { return mSprite; }
             set { mSprite = value; }
         }
+
+        public override Texture mainTexture { get { return mSprite == null ? null : mSprite.texture; } }
+    }
+
+    public class RawImage : Graphic
+    {
+        public Texture texture { get; set; }
+
+        public override Texture mainTexture { get { return texture; } }
     }
 
     public class Text : Graphic
@@ -68,9 +82,21 @@ namespace UnityEngine.UI
     {
     }
 
+    /// <summary>The tints of a Selectable in its states.</summary>
+    [Serializable]
+    public struct ColorBlock
+    {
+        public Color normalColor { get; set; }
+        public Color highlightedColor { get; set; }
+        public Color pressedColor { get; set; }
+        public Color selectedColor { get; set; }
+    }
+
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         private bool mInteractable = true;
+
+        public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white, selectedColor = Color.white };
 
         public bool interactable
         {

@@ -1,0 +1,57 @@
+using System.Collections;
+using UnityEngine;
+
+/// <summary>
+/// Change la taille d'un élément de celle du moment vers pSize en pDuration secondes (interpolation Lerp), après pDelay :
+/// sa largeur si pAffectWidth, sa hauteur si pAffectHeight ; si affectParent, le parent grandit ou rétrécit d'autant.
+/// </summary>
+public class UIAnim_ChangeSize : UIAnimation
+{
+    private readonly float mDuration;
+    private readonly RectTransform mTarget;
+    private readonly Vector2 mSize;
+    private readonly float mDelay;
+    private readonly bool[] mAffectAxis;
+    private readonly bool mAffectParent;
+
+    public UIAnim_ChangeSize(float pDuration, RectTransform pTarget, Vector2 pSize, InterpolationType pInterpolation = InterpolationType.Lerp, float pDelay = 0f,
+        bool pAffectWidth = true, bool pAffectHeight = true, bool affectParent = false) : base(false)
+    {
+        mDuration = pDuration;
+        mTarget = pTarget;
+        mSize = pSize;
+        mDelay = pDelay;
+        mAffectAxis = new bool[] { pAffectWidth, pAffectHeight };
+        mAffectParent = affectParent;
+    }
+
+    protected override IEnumerator Play()
+    {
+        if (mDelay > 0f)
+        {
+            yield return new WaitForSeconds(mDelay);
+        }
+        Vector2 lStart = mTarget.rect.size;
+        yield return Progress(mDuration, pProgress =>
+        {
+            if (mTarget == null)
+            {
+                return;
+            }
+            Vector2 lSize = mTarget.rect.size;
+            for (int lAxis = 0; lAxis < 2; lAxis++)
+            {
+                if (!mAffectAxis[lAxis])
+                {
+                    continue;
+                }
+                float lNewSize = Mathf.Lerp(lStart[lAxis], mSize[lAxis], pProgress);
+                mTarget.SetSizeWithCurrentAnchors((RectTransform.Axis)lAxis, lNewSize);
+                if (mAffectParent && mTarget.parent is RectTransform lParent)
+                {
+                    lParent.SetSizeWithCurrentAnchors((RectTransform.Axis)lAxis, lParent.rect.size[lAxis] + lNewSize - lSize[lAxis]);
+                }
+            }
+        });
+    }
+}

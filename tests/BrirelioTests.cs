@@ -1,0 +1,146 @@
+using System;
+using System.IO;
+using SimpleJSON;
+using Xunit;
+
+/// <summary>
+/// The Brirelio layout through BrirelioApp in the player, on the test content tests/data/brirelio (French and English,
+/// styles) with the kiosk position and statistics modules.
+/// </summary>
+public class BrirelioTests
+{
+    private const string cButtons = "Brirelio/BrirelioMenu/NavButtons/";
+    private const string cLanguages = "Brirelio/BrirelioMenu/ModuleParts/LanguageMenu/Languages/";
+
+    private readonly PlayerHost mPlayer = new PlayerHost();
+    private string mRoot;
+
+    private string Start(bool pPaging = false, string pLanguages = "[\"fr\",\"en\"]")
+    {
+        mRoot = TerrainFolder.WriteSite();
+        string lData = Path.Combine(AppContext.BaseDirectory, "../../../data/brirelio");
+        foreach (string lFile in Directory.GetFiles(lData, "*.json", SearchOption.AllDirectories))
+        {
+            string lTarget = Path.Combine(mRoot, Path.GetRelativePath(lData, lFile));
+            Directory.CreateDirectory(Path.GetDirectoryName(lTarget));
+            File.Copy(lFile, lTarget, true);
+        }
+        JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(mRoot, Config.cFileName)));
+        lConfig["flux"]["languages"] = JSON.Parse(pLanguages);
+        lConfig["modules"]["activation"] = JSON.Parse("{\"YouAreHerePOI\":true,\"StatisticModule\":true,\"Paging\":" + (pPaging ? "true" : "false") + "}");
+        File.WriteAllText(Path.Combine(mRoot, Config.cFileName), lConfig.ToString());
+        return mPlayer.Start("BrirelioApp", mRoot) + mPlayer.Execute("wait 10") + mPlayer.Execute("screen");
+    }
+
+    /// <summary>Clicks, lets the navigation end, and gives what the player printed, then the screen.</summary>
+    private string Click(string pTarget)
+    {
+        return mPlayer.Execute("click " + pTarget) + mPlayer.Execute("wait 1") + mPlayer.Execute("screen");
+    }
+
+    [Fact]
+    public void ItemsOpenTheirMenuOrPopupWithBreadcrumbsBackAndHome()
+    {
+        string lHome = Start();
+        Assert.Contains("Navigate to : /home", lHome);
+        Assert.Contains("/Items/SimpleMenuItem(Clone)/ItemName \"Mobilité\"", lHome);
+        Assert.Contains("/Items/ImageAndTextMenuItem(Clone)/ItemInfo \"Grenoble\"", lHome);
+
+        string lTourism = Click("Tourisme");
+        Assert.Contains("BreadcrumbPart/WelvavioBreadcrumb(Clone)/Name \"Tourisme\"", lTourism);
+        Assert.Contains("/Items/ImageAndTextMenuItem(Clone)/ItemName \"Randonnées\"", lTourism);
+        Assert.Contains("/Items/VideoMenuItem(Clone)/Video", lTourism);
+        Assert.DoesNotContain("\"Mobilité\"", lTourism);
+
+        string lHikes = Click("Randonnées");
+        Assert.Contains("WelvavioBreadcrumb(Clone)/Name \"Randonnées\"", lHikes);
+        Assert.Contains("WelvavioBreadcrumb(Clone)/Name \"Tourisme\"", lHikes);
+        Assert.Contains("/Items/RandoMenuItem(Clone)/InfoTxt \"2h30\"", lHikes);
+
+        string lPopup = Click("Sentier des crêtes");
+        Assert.Contains("Brirelio/WelvavioFicheItinerary(Clone)/Title \"Sentier des crêtes\"", lPopup);
+        Assert.DoesNotContain("MenuPart", lPopup);
+
+        string lBack = Click(cButtons + "Back");
+        Assert.Contains("Navigate to : /home/tourisme", lBack);
+        Assert.DoesNotContain("WelvavioFicheItinerary", lBack);
+        Assert.DoesNotContain("WelvavioBreadcrumb(Clone)/Name \"Randonnées\"", lBack);
+
+        string lBackHome = Click(cButtons + "Home");
+        Assert.DoesNotContain("WelvavioBreadcrumb", lBackHome);
+        Assert.Contains("ItemName \"Mobilité\"", lBackHome);
+        Assert.Contains(";/home/tourisme/randos/sentier", File.ReadAllText(Path.Combine(mRoot, StatisticModule.cFileName)));
+    }
+
+    [Fact]
+    public void BackFollowsTheHistoryAndStopsAtHome()
+    {
+        Start();
+        Click("Mobilité");
+        Click("Commerces");
+        Assert.Contains("ItemName \"Trajet vers la gare\"", Click(cButtons + "Back"));
+        Assert.Contains("ItemName \"Tourisme\"", Click(cButtons + "Back"));
+        Assert.DoesNotContain("Navigate to", Click(cButtons + "Back"));
+    }
+
+    [Fact]
+    public void ARedirectOpensItsTarget()
+    {
+        Start();
+        string lRedirected = Click("Aller aux randonnées");
+        Assert.Contains("Navigate to : /home/raccourci", lRedirected);
+        Assert.Contains("Navigate to : /home/tourisme/randos", lRedirected);
+        Assert.Contains("ItemName \"Sentier des crêtes\"", lRedirected);
+    }
+
+    [Fact]
+    public void TheParentsMenusToDisplayOnMapAndAroundMeAreSecondary()
+    {
+        Start();
+        Assert.DoesNotContain("map ", Click("Tourisme"));
+        string lHikes = Click("Randonnées");
+        Assert.Contains("map Track /home/tourisme/randos/sentier", lHikes);
+        Assert.Contains("map Point /home/tourisme/ski/verte", lHikes);
+        Assert.True(BrirelioMenuManager.IsSecondaryElement(DataManager.GetInstance().GetNode("verte")));
+        Assert.False(BrirelioMenuManager.IsSecondaryElement(DataManager.GetInstance().GetNode("sentier")));
+        Assert.DoesNotContain("map ", Click(cButtons + "Home"));
+
+        string lAroundMe = Click("Autour de moi");
+        Assert.True(lAroundMe.IndexOf("\"Office de tourisme\"") < lAroundMe.IndexOf("\"Gare routière\""));
+        Assert.True(BrirelioMenuManager.IsSecondaryElement(DataManager.GetInstance().GetNode("sentier")));
+    }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public void ListsOfOverTwentyItemsArePagedWhenPagingIsOn(bool pPaging)
+    {
+        Start(pPaging);
+        Assert.Contains("MenuPart/SimpleListMenu(Clone)", Click("Mobilité"));
+        string lShops = Click("Commerces");
+        Assert.Equal(pPaging, lShops.Contains("PagedListMenu(Clone)/Page \"1 / 2\""));
+        Assert.Equal(!pPaging, lShops.Contains("ItemName \"Commerce 21\""));
+        Assert.Contains("ItemName \"Commerce 20\"", lShops);
+        if (pPaging)
+        {
+            string lNext = Click("Brirelio/BrirelioMenu/MenuPart/PagedListMenu(Clone)/Next");
+            Assert.Contains("ItemName \"Commerce 21\"", lNext);
+            Assert.DoesNotContain("ItemName \"Commerce 20\"", lNext);
+        }
+    }
+
+    [Fact]
+    public void TheLanguageStripListsTheLanguagesAndShowsTheMenusInTheChosenOne()
+    {
+        string lFrench = Start();
+        Assert.Contains(cLanguages + "Button/Icon", lFrench);
+        Assert.Contains(cLanguages + "Button(Clone)/Icon", lFrench);
+        Click("Tourisme");
+        string lEnglish = Click(cLanguages + "Button(Clone)");
+        Assert.Contains("Langue : en", lEnglish);
+        Assert.Contains("ItemName \"Tourism\"", lEnglish);
+        Assert.DoesNotContain("Tourisme", lEnglish);
+
+        Assert.DoesNotContain("LanguageMenu", Start(pLanguages: "[\"fr\"]"));
+    }
+}
