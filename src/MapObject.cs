@@ -7,6 +7,8 @@ using UnityEngine;
 /// </summary>
 public abstract class MapObject : MonoBehaviour
 {
+    private const float cLineWidth = 15f;
+    private const float cSelectedWidthFactor = 2f;
     /// <summary>
     /// Apparence de l'objet : affiché, ou sélectionné (menu ou fiche du noeud ouvert).
     /// </summary>
@@ -137,6 +139,21 @@ public abstract class MapObject : MonoBehaviour
     /// Applique le style selon le mode courant.
     /// </summary>
     protected abstract void ApplyLook();
+
+    /// <summary>
+    /// Couleur et largeur (doublée si sélectionné) des lignes des enfants.
+    /// </summary>
+    protected void ColorLines(Color pColor)
+    {
+        float lWidth = cLineWidth * WorldScale * (CurrentMode == Mode.SELECTED ? cSelectedWidthFactor : 1f);
+        for (int i = 0; i < transform.childCount; ++i)
+        {
+            LineRenderer lRenderer = transform.GetChild(i).GetComponent<LineRenderer>();
+            lRenderer.startColor = pColor;
+            lRenderer.endColor = pColor;
+            lRenderer.widthMultiplier = lWidth;
+        }
+    }
 
     /// <summary>
     /// Echelle du monde (unités du monde par mètre).

@@ -7,9 +7,7 @@ using UnityEngine;
 /// </summary>
 public class Track : MapObject
 {
-    private const float cLineWidth = 15f;
     private const float cColliderMargin = 50f;
-    private const float cSelectedWidthFactor = 2f;
 
     private readonly List<List<Vector3>> mLines = new List<List<Vector3>>();
     private readonly List<Vector3> mPoints = new List<Vector3>();
@@ -153,15 +151,7 @@ public class Track : MapObject
 
     protected override void ApplyLook()
     {
-        Color lColor = CurrentStyle.GetColor(TrackStyle.mainColor);
-        float lWidth = cLineWidth * WorldScale * (CurrentMode == Mode.SELECTED ? cSelectedWidthFactor : 1f);
-        for (int i = 0; i < transform.childCount; ++i)
-        {
-            LineRenderer lRenderer = transform.GetChild(i).GetComponent<LineRenderer>();
-            lRenderer.startColor = lColor;
-            lRenderer.endColor = lColor;
-            lRenderer.widthMultiplier = lWidth;
-        }
+        ColorLines(CurrentStyle.GetColor(TrackStyle.mainColor));
     }
 
     /// <summary>

@@ -7,8 +7,6 @@ using UnityEngine;
 /// </summary>
 public class Zone : MapObject
 {
-    private const float cLineWidth = 15f;
-    private const float cSelectedWidthFactor = 2f;
 
     private readonly List<List<List<Vector3>>> mPointsList = new List<List<List<Vector3>>>();
 
@@ -81,14 +79,6 @@ public class Zone : MapObject
 
     protected override void ApplyLook()
     {
-        Color lColor = CurrentStyle.GetColor(ZoneStyle.mainColor);
-        float lWidth = cLineWidth * WorldScale * (CurrentMode == Mode.SELECTED ? cSelectedWidthFactor : 1f);
-        for (int i = 0; i < transform.childCount; ++i)
-        {
-            LineRenderer lRenderer = transform.GetChild(i).GetComponent<LineRenderer>();
-            lRenderer.startColor = lColor;
-            lRenderer.endColor = lColor;
-            lRenderer.widthMultiplier = lWidth;
-        }
+        ColorLines(CurrentStyle.GetColor(ZoneStyle.mainColor));
     }
 }
