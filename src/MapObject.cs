@@ -9,6 +9,7 @@ public abstract class MapObject : MonoBehaviour
 {
     private const float cLineWidth = 15f;
     private const float cSelectedWidthFactor = 2f;
+
     /// <summary>
     /// Apparence de l'objet : affiché, ou sélectionné (menu ou fiche du noeud ouvert).
     /// </summary>

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class WelvavioAroundMeStyle : InfosEnum
@@ -50,14 +52,14 @@ public class WelvavioAroundMeData : InfosEnum
 /// </summary>
 public class WelvavioAroundMe : SimpleListMenu, IMenu<WelvavioAroundMeStyle, WelvavioAroundMeData>
 {
-    protected override System.Collections.Generic.List<DataNode> GetItemNodes()
+    protected override List<DataNode> GetItemNodes()
     {
-        System.Collections.Generic.List<DataNode> lNodes = base.GetItemNodes();
+        List<DataNode> lNodes = base.GetItemNodes();
         YouAreHerePOI lHere;
         if (BaseApplication.GetModule(out lHere))
         {
             Vector3 lPosition = lHere.WorldCoordinates;
-            lNodes = System.Linq.Enumerable.ToList(System.Linq.Enumerable.OrderBy(lNodes, pNode => pNode.MapObject == null ? float.MaxValue : Vector3.Distance(pNode.MapObject.WorldCoordinates, lPosition)));
+            lNodes = lNodes.OrderBy(pNode => pNode.MapObject == null ? float.MaxValue : Vector3.Distance(pNode.MapObject.WorldCoordinates, lPosition)).ToList();
         }
         return lNodes;
     }
