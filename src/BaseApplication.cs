@@ -70,10 +70,19 @@ public abstract class BaseApplication : MonoBehaviour
         LanguageManager.Load(Config.Flux.GetLanguages().Count > 0 ? Config.Flux.GetLanguages()[0] : LanguageManager.CurrentLanguage);
 
         CameraMgr = new GameObject("CameraRig").AddComponent<CameraManager>();
-        Terrain_AutoDDS.WorldModule lWorld = new GameObject("World").AddComponent<Terrain_AutoDDS.WorldModule>();
-        lWorld.viewer = CameraMgr.transform;
-        WorldMng = lWorld;
-        CoordSystem = lWorld;
+        MonoBehaviour lWorld;
+        if (Config.Terrain.manualWorld)
+        {
+            lWorld = new GameObject("World").AddComponent<ManualWorld>();
+        }
+        else
+        {
+            Terrain_AutoDDS.WorldModule lWorldModule = new GameObject("World").AddComponent<Terrain_AutoDDS.WorldModule>();
+            lWorldModule.viewer = CameraMgr.transform;
+            lWorld = lWorldModule;
+        }
+        WorldMng = (IWorldManager)lWorld;
+        CoordSystem = (ICoordinatesSystem)lWorld;
         LoadingManager.SetInfo("Chargement du terrain");
         WorldMng.Setup(Style.GetStyle("WorldModule"));
         while (!WorldMng.IsReady())

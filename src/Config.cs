@@ -170,6 +170,11 @@ public static class Config
         public static float rangeForFinestLOD = 0f;
         public static Vector2 TerrainOffset = Vector2.zero;
         public static Vector4 TerrainLimits = Vector4.zero;
+        /// <summary>
+        /// Vrai : le terrain est ManualWorld (un asset bundle, mntDataPath, et l'assembly de son code, rgbDataPath) ;
+        /// faux par défaut : WorldModule.
+        /// </summary>
+        public static bool manualWorld = false;
 
         private static string mFolderPath = "";
         private static float? mSnowGradientLength;
@@ -212,6 +217,7 @@ public static class Config
             boundariesFilePath = ReadPath(pNode["boundariesFilePath"]);
             forestConfigPath = ReadPath(pNode["forestConfigPath"]);
             waterConfigPath = ReadPath(pNode["waterConfigPath"]);
+            manualWorld = pNode["manualWorld"].AsBool;
             maxTileNbrToLoadPerFrame = pNode["maxTileNbrToLoadPerFrame"] != null ? pNode["maxTileNbrToLoadPerFrame"].AsInt : 4;
             rangeForFinestLOD = pNode["rangeForFinestLOD"].AsFloat;
             TerrainOffset = new Vector2(pNode["TerrainOffset"][0].AsFloat, pNode["TerrainOffset"][1].AsFloat);

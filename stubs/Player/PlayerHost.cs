@@ -121,16 +121,17 @@ public class PlayerHost
         }
     }
 
-    /// <summary>Each active object drawn on the "Terrain" layer (the terrain's tiles), by path, with its place.</summary>
+    /// <summary>Each active object drawn on the "Terrain" layer (the terrain's tiles), by path, with its place and material.</summary>
     private static void PrintTerrain(GameObject pObject, string pPath)
     {
         if (!pObject.activeSelf)
         {
             return;
         }
-        if (pObject.layer == LayerMask.NameToLayer("Terrain") && pObject.GetComponent<Renderer>() != null)
+        Renderer lRenderer = pObject.GetComponent<Renderer>();
+        if (pObject.layer == LayerMask.NameToLayer("Terrain") && lRenderer != null)
         {
-            Console.WriteLine("terrain " + pPath + " at " + pObject.transform.position);
+            Console.WriteLine("terrain " + pPath + " at " + pObject.transform.position + " material " + lRenderer.material.name);
         }
         foreach (Transform lChild in pObject.transform.mChildren.ToArray())
         {
