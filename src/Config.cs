@@ -142,6 +142,14 @@ public static class Config
         }
 
         /// <summary>
+        /// Distance (mètres Lambert-93) de la borne sous laquelle InstantSystemModule suit les départs d'un arrêt.
+        /// </summary>
+        public static float ISStopArea_Distance
+        {
+            get { return mRoot["other"]["ISStopArea_Distance"].AsFloat; }
+        }
+
+        /// <summary>
         /// Nom du gabarit de l'application (par exemple "Komura").
         /// </summary>
         public static string Template

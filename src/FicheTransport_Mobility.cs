@@ -68,7 +68,8 @@ public class FicheTransport_Mobility : MonoBehaviour, IMenu<FicheTransport_Mobil
         }
 
         foreach(DataNode child in timeTableByStop.Keys) {
-            Destroy(timeTableByStop[child].gameObject);
+            if(timeTableByStop[child] != null)
+                Destroy(timeTableByStop[child].gameObject);
         }
 
         timeTableByStop.Clear();

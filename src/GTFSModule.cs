@@ -856,7 +856,7 @@ public class GTFSModule : MonoBehaviour, IModule
             CalendarDates result = null;
             for (int a = 0; a < All.Count; a++)
             {
-                if (All[a].ServiceId == id)
+                if (All[a].ServiceId == id && All[a].Date == System.DateTime.Today)
                 {
                     result = All[a];
                 }

@@ -13,6 +13,11 @@ namespace UnityEngine
     public sealed class Canvas : Behaviour
     {
         public RenderMode renderMode { get; set; }
+
+        /// <summary>Unity brings every canvas's layout up to date; the stand-in computes none.</summary>
+        public static void ForceUpdateCanvases()
+        {
+        }
     }
 
     public sealed class Sprite : Object

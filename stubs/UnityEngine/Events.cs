@@ -1,10 +1,11 @@
-// Stand-in for Unity's engine (not rebuilt here): UnityEvent and UnityAction.
+// Stand-in for Unity's engine (not rebuilt here): UnityEvent and UnityAction (with or without an argument).
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
     public class UnityEvent

@@ -87,6 +87,8 @@ namespace UnityEngine.Networking
         private static readonly HttpClient mClient = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
         private const int cDefaultTimeout = 30;
 
+        public const string kHttpVerbGET = "GET";
+
         private readonly string mUrl;
         private readonly string mMethod;
         private readonly List<(string, string)> mHeaders = new List<(string, string)>();

@@ -88,9 +88,9 @@ namespace UnityEngine
             return lCopy;
         }
 
-        public static Object Instantiate(Object original, Transform parent)
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
-            Object lCopy = Instantiate(original);
+            T lCopy = Instantiate(original);
             Transform lTransform = lCopy is Component lComponent ? lComponent.transform : (lCopy as GameObject)?.transform;
             if (lTransform != null)
             {

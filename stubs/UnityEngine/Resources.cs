@@ -49,7 +49,8 @@ namespace UnityEngine
 
     /// <summary>
     /// One object per line, two spaces per level, then its components by type name; a component may wire its fields to
-    /// objects of the prefab by path: "Name: RectTransform Image Menu(Logo=Header/Logo, Back=.)" ("." is the root).
+    /// objects of the prefab by path: "Name: RectTransform Image Menu(Logo=Header/Logo, Back=.)" ("." is the root), or to
+    /// another prefab by its name.
     /// </summary>
     internal static class PrefabLayout
     {
@@ -86,13 +87,14 @@ namespace UnityEngine
                     continue;
                 }
                 Transform lTarget = lPath == "." ? lRoot.transform : lRoot.transform.Find(lPath);
-                if (lTarget == null)
+                GameObject lPrefab = lTarget == null ? Resources.Load<GameObject>(lPath) : null;
+                if (lTarget == null && lPrefab == null)
                 {
-                    Debug.LogError("Prefab " + pName + ": no object '" + lPath + "' for " + lComponent.GetType().Name + "." + lField);
+                    Debug.LogError("Prefab " + pName + ": no object or prefab '" + lPath + "' for " + lComponent.GetType().Name + "." + lField);
                 }
                 else
                 {
-                    Wire(pName, lComponent, lField, lTarget.gameObject);
+                    Wire(pName, lComponent, lField, lTarget != null ? lTarget.gameObject : lPrefab);
                 }
             }
             return lRoot;

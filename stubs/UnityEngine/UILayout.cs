@@ -40,6 +40,14 @@ namespace UnityEngine.UI
     {
     }
 
+    public class VerticalLayoutGroup : LayoutGroup
+    {
+        /// <summary>Unity places the children down the group; no layout is computed here.</summary>
+        public void SetLayoutVertical()
+        {
+        }
+    }
+
     public static class LayoutRebuilder
     {
         /// <summary>Unity recomputes the sizes and places of the layout at once; no layout is computed here.</summary>
