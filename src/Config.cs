@@ -97,6 +97,14 @@ public static class Config
         }
 
         /// <summary>
+        /// Identifiants des menus où le terrain passe en hiver : "modules": { "snow": ["ski"] }.
+        /// </summary>
+        public static string[] GetSnowMenuIds()
+        {
+            return ReadList(mRoot["modules"]["snow"]).ToArray();
+        }
+
+        /// <summary>
         /// Calcul d'itinéraires (Instant System) : "modules": { "mobility": { "is_url", "is_key", "here" (nom de la borne) } }.
         /// </summary>
         public static class Mobility

@@ -767,6 +767,7 @@ public class DepartementalMenuManager : MenuManager
         }
 
         menuFullSize = target.x == 1000 * ScreenScale;
+        IsFullSize = menuFullSize;
 
         UpdateBreacrumbsSize(CurrentUrl);
 

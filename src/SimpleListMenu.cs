@@ -59,7 +59,7 @@ public class SimpleListMenu : MonoBehaviour, IMenu<InfosEnum, InfosEnum>
         yield return lOpenItems.DoAnimation();
     }
 
-    public IEnumerator OnClose()
+    public virtual IEnumerator OnClose()
     {
         foreach (DataNode lChild in CurrentData.Children)
         {

@@ -182,7 +182,7 @@ public class Style
     /// Texture du média nommé par la clé (adresse ou nom de fichier, cherché parmi les médias téléchargés) ; null si la
     /// clé est absente ou le média introuvable.
     /// </summary>
-    public Texture2D GetTexture2D(InfosEnum pKey, FilterMode pFilter, TextureWrapMode pWrap)
+    public Texture2D GetTexture2D(InfosEnum pKey, FilterMode pFilter = FilterMode.Bilinear, TextureWrapMode pWrap = TextureWrapMode.Repeat)
     {
         return MediaManager.GetInstance().GetTexture(GetRaw(pKey.Value), pFilter, pWrap);
     }

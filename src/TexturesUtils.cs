@@ -49,6 +49,19 @@ public static class TexturesUtils
     }
 
     /// <summary>
+    /// Pose sur pImage la texture du fichier pPath, une image de jeu plus tard, comme SpriteFromFile_Coroutine.
+    /// </summary>
+    public static IEnumerator TextureFromFile_Coroutine(string pPath, RawImage pImage)
+    {
+        yield return null;
+        Texture2D lTexture = TextureFromFile(pPath, FilterMode.Trilinear, TextureWrapMode.Clamp);
+        if (pImage != null)
+        {
+            pImage.texture = lTexture;
+        }
+    }
+
+    /// <summary>
     /// Réécrit sur place une image téléchargée : réduite (proportions gardées) à au plus pMaxWidth x pMaxHeight si pResize,
     /// et réencodée en PNG si ce n'est ni un PNG ni un JPEG (BMP), pour que LoadImage la lise. Une image illisible lève
     /// une exception.

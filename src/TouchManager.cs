@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -13,10 +14,27 @@ public class TouchManager : MonoBehaviour
     private Vector2 mStartPosition;
     private Vector2 mLastPosition;
     private Plane mDragPlane;
+    private readonly List<Vector2> mIgnoredPositions = new List<Vector2>();
+
+    /// <summary>
+    /// Position d'un toucher pris par un élément de l'interface (RadialSliderSnow) pendant cette image : le geste en
+    /// cours ne déplace plus la carte et ne sélectionne rien.
+    /// </summary>
+    public void AddIgnoredPosition(Vector2 pPosition)
+    {
+        mIgnoredPositions.Add(pPosition);
+    }
 
     private void Update()
     {
         Vector2 lPosition = Input.mousePosition;
+        bool lIgnored = mIgnoredPositions.Contains(lPosition);
+        mIgnoredPositions.Clear();
+        if (lIgnored)
+        {
+            mPressed = false;
+            return;
+        }
         if (Input.GetMouseButtonDown(0))
         {
             mPressed = true;

@@ -7,7 +7,7 @@ public class UIAnim_CallCoroutine : UIAnimation
 {
     private readonly IEnumerator mRoutine;
 
-    public UIAnim_CallCoroutine(IEnumerator pRoutine, bool pWaitFrame) : base(pWaitFrame)
+    public UIAnim_CallCoroutine(IEnumerator pRoutine, bool pWaitFrame = true) : base(pWaitFrame)
     {
         mRoutine = pRoutine;
     }

@@ -9,7 +9,7 @@ public class UIAnim_Group : UIAnimation
     private readonly List<UIAnimation> mAnimations = new List<UIAnimation>();
     private int mRunning;
 
-    public UIAnim_Group(bool pWaitFrame) : base(pWaitFrame)
+    public UIAnim_Group(bool pWaitFrame = true) : base(pWaitFrame)
     {
     }
 

@@ -77,6 +77,8 @@ namespace UnityEngine.EventSystems
         public Vector2 delta { get; set; }
         public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
+        /// <summary>The touch's id: the player's one touch is 0.</summary>
+        public int pointerId { get; set; }
     }
 
     public interface IPointerDownHandler

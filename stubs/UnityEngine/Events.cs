@@ -5,6 +5,7 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
+    public delegate void UnityAction<T0>(T0 arg0);
 
     [Serializable]
     public class UnityEvent
@@ -22,6 +23,25 @@ namespace UnityEngine.Events
             foreach (UnityAction lListener in mListeners.ToArray())
             {
                 lListener();
+            }
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0>
+    {
+        [NonSerialized] private readonly List<UnityAction<T0>> mListeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call)
+        {
+            mListeners.Add(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> lListener in mListeners.ToArray())
+            {
+                lListener(arg0);
             }
         }
     }

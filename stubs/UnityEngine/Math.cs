@@ -16,6 +16,7 @@ namespace UnityEngine
         }
 
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
+        public static Vector2 up { get { return new Vector2(0f, 1f); } }
         public static Vector2 one { get { return new Vector2(1f, 1f); } }
 
         public float this[int pIndex]
@@ -36,9 +37,34 @@ namespace UnityEngine
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
+        public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
         public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
         public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
         public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
+        public static bool operator ==(Vector2 lhs, Vector2 rhs) { return (lhs - rhs).sqrMagnitude < 1e-10f; }
+        public static bool operator !=(Vector2 lhs, Vector2 rhs) { return !(lhs == rhs); }
+
+        public override bool Equals(object other)
+        {
+            return other is Vector2 lOther && x == lOther.x && y == lOther.y;
+        }
+
+        public override int GetHashCode()
+        {
+            return x.GetHashCode() ^ (y.GetHashCode() << 2);
+        }
+
+        /// <summary>The angle in degrees from one vector to the other, positive counterclockwise.</summary>
+        public static float SignedAngle(Vector2 from, Vector2 to)
+        {
+            float lDenominator = (float)Math.Sqrt(from.sqrMagnitude * to.sqrMagnitude);
+            if (lDenominator < 1e-15f)
+            {
+                return 0f;
+            }
+            float lAngle = (float)(Math.Acos(Math.Clamp((from.x * to.x + from.y * to.y) / lDenominator, -1f, 1f)) * 180.0 / Math.PI);
+            return from.x * to.y - from.y * to.x < 0f ? -lAngle : lAngle;
+        }
         public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 
         public override string ToString()
@@ -295,6 +321,7 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Infinity = float.PositiveInfinity;
         public const float Deg2Rad = PI / 180f;
+        public const float Rad2Deg = 180f / PI;
 
         public static float Min(float a, float b) { return a < b ? a : b; }
         public static float Max(float a, float b) { return a > b ? a : b; }
@@ -314,6 +341,7 @@ namespace UnityEngine
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Tan(float f) { return (float)Math.Tan(f); }
         public static float Atan(float f) { return (float)Math.Atan(f); }
+        public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 
         public static float SmoothStep(float from, float to, float t)
         {

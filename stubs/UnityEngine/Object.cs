@@ -108,6 +108,19 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The first active and enabled behaviour of that type in the scene, else null.</summary>
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            foreach (MonoBehaviour lBehaviour in PlayerLoop.mBehaviours)
+            {
+                if (lBehaviour is T lFound && lBehaviour.isActiveAndEnabled)
+                {
+                    return lFound;
+                }
+            }
+            return null;
+        }
+
         /// <summary>The stand-in has one scene, never unloaded: every object already lives on.</summary>
         public static void DontDestroyOnLoad(Object target)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine (not rebuilt here): the UI components as plain state (Graphic, Image, RawImage, Text, Mask, Button, Slider, ScrollRect).
+// Stand-in for Unity's engine (not rebuilt here): the UI components as plain state (Graphic, Image, RawImage, Text, Mask, Button, Slider, InputField, ScrollRect).
 using System;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -53,6 +53,8 @@ namespace UnityEngine.UI
         }
 
         public override Texture mainTexture { get { return mSprite == null ? null : mSprite.texture; } }
+
+        public float fillAmount { get; set; } = 1f;
     }
 
     public class RawImage : Graphic
@@ -147,6 +149,64 @@ namespace UnityEngine.UI
         {
             get { return mValue; }
             set { mValue = Mathf.Clamp01(value); }
+        }
+    }
+
+    /// <summary>
+    /// A text field: a click gives it the focus; setting its text shows it in textComponent and raises onValueChanged.
+    /// The stand-in has no hardware keyboard: what types into it is the program's own (an on-screen keyboard).
+    /// </summary>
+    [RequireComponent(typeof(RectTransform))]
+    public class InputField : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        private string mText = "";
+        private OnChangeEvent mOnValueChanged = new OnChangeEvent();
+
+        public Text textComponent;
+
+        public OnChangeEvent onValueChanged
+        {
+            get { return mOnValueChanged; }
+            set { mOnValueChanged = value; }
+        }
+
+        public bool isFocused { get; private set; }
+
+        public string text
+        {
+            get { return mText; }
+            set
+            {
+                string lText = value ?? "";
+                if (lText == mText)
+                {
+                    return;
+                }
+                mText = lText;
+                if (textComponent != null)
+                {
+                    textComponent.text = mText;
+                }
+                mOnValueChanged.Invoke(mText);
+            }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && isActiveAndEnabled && interactable)
+            {
+                isFocused = true;
+            }
+        }
+
+        public void DeactivateInputField()
+        {
+            isFocused = false;
         }
     }
 

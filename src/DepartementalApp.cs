@@ -1,0 +1,31 @@
+using System.Collections;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// Application au gabarit Departemental : le menu (prefab DepartementalMenu) dans un Canvas avec son EventSystem ; le bouton
+/// de largeur du panneau appelle OnSwitchSizeClick.
+/// </summary>
+public class DepartementalApp : BaseApplication
+{
+    protected override void InitApp()
+    {
+        GameObject goDepartemental = new GameObject("Departemental");
+        MainCanvas = goDepartemental.AddComponent<Canvas>();
+        MainCanvas.renderMode = RenderMode.ScreenSpaceOverlay;
+        goDepartemental.AddComponent<EventSystem>();
+        goDepartemental.AddComponent<StandaloneInputModule>();
+        GameObject lMenu = (GameObject)Instantiate(Resources.Load<GameObject>("DepartementalMenu"), goDepartemental.transform);
+        lMenu.name = "DepartementalMenu";
+        DepartementalMenuManager lManager = lMenu.GetComponent<DepartementalMenuManager>();
+        lMenu.transform.Find("MainMenu/ResizeMenuButton").GetComponent<Button>().onClick.AddListener(lManager.OnSwitchSizeClick);
+        MenuMgr = lManager;
+    }
+
+    protected override IEnumerator StartApp()
+    {
+        // La carte se remplit à la navigation : l'accueil montre les offices, chaque menu ses objets.
+        yield break;
+    }
+}
