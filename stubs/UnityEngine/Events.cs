@@ -26,4 +26,23 @@ namespace UnityEngine.Events
             }
         }
     }
+
+    [Serializable]
+    public class UnityEvent<T0>
+    {
+        [NonSerialized] private readonly List<UnityAction<T0>> mListeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call)
+        {
+            mListeners.Add(call);
+        }
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (UnityAction<T0> lListener in mListeners.ToArray())
+            {
+                lListener(arg0);
+            }
+        }
+    }
 }
