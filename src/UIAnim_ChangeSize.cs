@@ -1,9 +1,10 @@
 using System.Collections;
 using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
 /// Change la taille d'un élément de celle du moment vers pSize en pDuration secondes (interpolation Lerp), après pDelay :
-/// sa largeur si pAffectWidth, sa hauteur si pAffectHeight ; si affectParent, le parent grandit ou rétrécit d'autant.
+/// sa largeur si pAffectWidth, sa hauteur si pAffectHeight ; si affectParent, la mise en page du parent est recalculée.
 /// </summary>
 public class UIAnim_ChangeSize : UIAnimation
 {
@@ -38,7 +39,6 @@ public class UIAnim_ChangeSize : UIAnimation
             {
                 return;
             }
-            Vector2 lSize = mTarget.rect.size;
             for (int lAxis = 0; lAxis < 2; lAxis++)
             {
                 if (!mAffectAxis[lAxis])
@@ -47,10 +47,10 @@ public class UIAnim_ChangeSize : UIAnimation
                 }
                 float lNewSize = Mathf.Lerp(lStart[lAxis], mSize[lAxis], pProgress);
                 mTarget.SetSizeWithCurrentAnchors((RectTransform.Axis)lAxis, lNewSize);
-                if (mAffectParent && mTarget.parent is RectTransform lParent)
-                {
-                    lParent.SetSizeWithCurrentAnchors((RectTransform.Axis)lAxis, lParent.rect.size[lAxis] + lNewSize - lSize[lAxis]);
-                }
+            }
+            if (mAffectParent && mTarget.parent is RectTransform lParent)
+            {
+                LayoutRebuilder.ForceRebuildLayoutImmediate(lParent);
             }
         });
     }

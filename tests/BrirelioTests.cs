@@ -149,13 +149,11 @@ public class BrirelioTests
     public void AnimationsMoveAndResizeOverFramesTogetherThenInTurn()
     {
         PlayerLoop.Reset();
-        RectTransform lParent = new GameObject("Parent").AddComponent<RectTransform>();
         RectTransform lTarget = new GameObject("Target").AddComponent<RectTransform>();
-        lTarget.SetParent(lParent, false);
         bool lDone = false;
         UIAnim_Group lGroup = new UIAnim_Group(false);
         lGroup.AddAnimation(new UIAnim_GoToPosition(0.2f, lTarget, new Vector3(100, 50)));
-        lGroup.AddAnimation(new UIAnim_ChangeSize(0.2f, lTarget, new Vector2(300, 40), InterpolationType.Lerp, 0, true, false, affectParent: true));
+        lGroup.AddAnimation(new UIAnim_ChangeSize(0.2f, lTarget, new Vector2(300, 40), InterpolationType.Lerp, 0, true, false));
         UIAnim_Sequence lSequence = new UIAnim_Sequence(false);
         lSequence.AddAnimation(lGroup);
         lSequence.AddAnimation(new UIAnim_CallAction(() => lDone = true, false));
@@ -164,13 +162,11 @@ public class BrirelioTests
         PlayerLoop.Run(0.1f);
         Assert.Equal(50f, lTarget.anchoredPosition.x, 3);
         Assert.Equal(200f, lTarget.rect.width, 3);
-        Assert.Equal(200f, lParent.rect.width, 3);
         Assert.False(lDone);
         PlayerLoop.Run(0.2f);
         Assert.Equal(50f, lTarget.anchoredPosition.y, 3);
         Assert.Equal(300f, lTarget.rect.width, 3);
         Assert.Equal(100f, lTarget.rect.height, 3);
-        Assert.Equal(300f, lParent.rect.width, 3);
         Assert.True(lDone);
     }
 }

@@ -137,12 +137,14 @@ public class DepartementalTests
 
         string lNarrow = Click(cMenu + "MainMenu/ResizeMenuButton");
         Assert.False(lManager.IsFullSize);
+        Assert.Equal(308f, ((RectTransform)lManager.transform.Find("MainMenu")).rect.width, 3);
         Assert.Equal(new Rect(0.2f, 0.1f, 0.65f, 0.8f), BaseApplication.GetInstance().CameraMgr.RectView);
         Assert.Equal(new Rect(308, 0, 1612, 75), lCompass.displayRect);
         Assert.Contains(cList + "Paging/Page(Clone)/Text \"4\"", lNarrow);
 
         string lWide = Click(cMenu + "MainMenu/ResizeMenuButton");
         Assert.True(lManager.IsFullSize);
+        Assert.Equal(1000f, ((RectTransform)lManager.transform.Find("MainMenu")).rect.width, 3);
         Assert.Equal(new Rect(0.6f, 0.1f, 0.3f, 0.8f), BaseApplication.GetInstance().CameraMgr.RectView);
         Assert.Equal(new Rect(1000, 0, 920, 75), lCompass.displayRect);
         Assert.DoesNotContain(cList + "Paging/Page(Clone)/Text \"3\"", lWide);
