@@ -25,6 +25,14 @@ public class CameraManager : MonoBehaviour
     public CamMode Mode { get; private set; } = CamMode.Basic;
 
     /// <summary>
+    /// Vrai quand la caméra est arrivée là où on l'a envoyée (aucun déplacement animé en cours).
+    /// </summary>
+    public bool alignmentCompleted
+    {
+        get { return mGoTo == null; }
+    }
+
+    /// <summary>
     /// Partie de l'écran (en fractions) où l'on centre ce qu'on montre, hors des menus.
     /// </summary>
     public Rect RectView { get; private set; } = new Rect(0f, 0f, 1f, 1f);

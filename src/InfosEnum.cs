@@ -38,6 +38,7 @@ public abstract class InfosEnum
         All,
         Brirelio,
         Departemental,
+        Evlalin,
         Jalrobex
     }
 

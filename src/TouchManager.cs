@@ -14,12 +14,17 @@ public class TouchManager : MonoBehaviour
     private Vector2 mLastPosition;
     private Plane mDragPlane;
 
+    /// <summary>
+    /// Fenêtre de l'interface ouverte sur la carte (en pixels) : un appui sur l'interface hors d'elle ne touche pas la carte.
+    /// </summary>
+    public Rect UIMaskZone = new Rect(0, 0, 0, 0);
+
     private void Update()
     {
         Vector2 lPosition = Input.mousePosition;
         if (Input.GetMouseButtonDown(0))
         {
-            mPressed = true;
+            mPressed = !Utils.IsPointerOverUIObject(UIMaskZone.Contains(lPosition));
             mDragging = false;
             mStartPosition = lPosition;
             mLastPosition = lPosition;

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using SimpleJSON;
 using UnityEngine;
@@ -18,14 +17,7 @@ public class BrirelioTests
 
     private string Start(bool pPaging = false, string pLanguages = "[\"fr\",\"en\"]")
     {
-        mRoot = TerrainFolder.WriteSite();
-        string lData = Path.Combine(AppContext.BaseDirectory, "../../../data/brirelio");
-        foreach (string lFile in Directory.GetFiles(lData, "*.json", SearchOption.AllDirectories))
-        {
-            string lTarget = Path.Combine(mRoot, Path.GetRelativePath(lData, lFile));
-            Directory.CreateDirectory(Path.GetDirectoryName(lTarget));
-            File.Copy(lFile, lTarget, true);
-        }
+        mRoot = TerrainFolder.WriteSite("brirelio");
         JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(mRoot, Config.cFileName)));
         lConfig["flux"]["languages"] = JSON.Parse(pLanguages);
         lConfig["modules"]["activation"] = JSON.Parse("{\"YouAreHerePOI\":true,\"StatisticModule\":true,\"Paging\":" + (pPaging ? "true" : "false") + "}");

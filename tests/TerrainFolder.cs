@@ -70,6 +70,20 @@ public static class TerrainFolder
         return lRoot;
     }
 
+    /// <summary>The site of WriteSite, with the JSON files of tests/data/&lt;pData&gt; (content, styles, texts) over its own.</summary>
+    public static string WriteSite(string pData)
+    {
+        string lRoot = WriteSite();
+        string lData = Path.Combine(AppContext.BaseDirectory, "../../../data", pData);
+        foreach (string lFile in Directory.GetFiles(lData, "*.json", SearchOption.AllDirectories))
+        {
+            string lTarget = Path.Combine(lRoot, Path.GetRelativePath(lData, lFile));
+            Directory.CreateDirectory(Path.GetDirectoryName(lTarget));
+            File.Copy(lFile, lTarget, true);
+        }
+        return lRoot;
+    }
+
     /// <summary>67x67 little-endian UInt16, row 0 north, value = (metres + 1000) * 6.</summary>
     private static byte[] Heights(Func<int, Func<int, float>> pMetres)
     {

@@ -147,6 +147,13 @@ namespace UnityEngine
 
         public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
 
+        /// <summary>The point a fraction t (clamped) of the way from a to b.</summary>
+        public static Vector4 Lerp(Vector4 a, Vector4 b, float t)
+        {
+            t = Mathf.Clamp01(t);
+            return new Vector4(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
+        }
+
         public static bool operator ==(Vector4 a, Vector4 b)
         {
             float lX = a.x - b.x, lY = a.y - b.y, lZ = a.z - b.z, lW = a.w - b.w;
@@ -271,6 +278,27 @@ namespace UnityEngine
         {
             return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
         }
+    }
+
+    public struct RectInt
+    {
+        public int x;
+        public int y;
+        public int width;
+        public int height;
+
+        public RectInt(int xMin, int yMin, int width, int height)
+        {
+            x = xMin;
+            y = yMin;
+            this.width = width;
+            this.height = height;
+        }
+
+        public int xMin { get { return x; } }
+        public int yMin { get { return y; } }
+        public int xMax { get { return x + width; } }
+        public int yMax { get { return y + height; } }
     }
 
     public struct Ray
