@@ -91,13 +91,13 @@ public class EvlalinTests
         Click("Visiter");
         Click("Musées");
         string lPopup = Click("Musée dauphinois");
-        Assert.Contains("Evlalin/WelvavioFicheItinerary(Clone)/Title \"Musée dauphinois\"", lPopup);
+        Assert.Contains(cScroll + "WelvavioStopPointPopup(Clone)/Name \"Musée dauphinois\"", lPopup);
         Assert.Contains("ItemName \"Musée dauphinois\"", lPopup);
-        Assert.DoesNotContain("WelvavioFicheItinerary", Click("Musées"));
+        Assert.DoesNotContain("WelvavioStopPointPopup", Click("Musées"));
 
         Click("Musée dauphinois");
         string lBack = Click(cButtons + "Back");
-        Assert.DoesNotContain("WelvavioFicheItinerary", lBack);
+        Assert.DoesNotContain("WelvavioStopPointPopup", lBack);
         Assert.Contains("ItemName \"Musée dauphinois\"", lBack);
     }
 
