@@ -110,8 +110,8 @@ public class DragAndDropPin : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         string lon_f = gps.x.ToString("0.000").Replace(",", ".");
         string From = lon_f + "," + gps.y.ToString("0.000").Replace(",", ".");
         GPSCoords gps2 = Conversion.Lambert93ToWGS84(BaseApplication.GetInstance().CoordSystem.WorldToGPS(ObjOnMap.transform.position));
-        string lon_to = gps2.latitude.ToString("0.000").Replace(",", ".");
-        string To = lon_to + "," + gps2.longitude.ToString("0.000").Replace(",", ".");
+        string lon_to = gps2.longitude.ToString("0.000").Replace(",", ".");
+        string To = lon_to + "," + gps2.latitude.ToString("0.000").Replace(",", ".");
 
         string urlData = Config.Modules.Mobility.Mobility_IS_Url + "/journeys?key=" + Config.Modules.Mobility.Mobility_IS_Key;
         string dataTemplateOpti = dataTemplateDeparture ;

@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// Fonctions utilitaires communes : création d'objets depuis les prefabs, tests de types, interface sous le doigt, polylignes.
+/// Fonctions utilitaires communes : création d'objets depuis les prefabs, tests de types, interface sous le doigt ou à une position, polylignes.
 /// </summary>
 public static class Utils
 {
@@ -84,6 +84,23 @@ public static class Utils
         List<RaycastResult> lResults = new List<RaycastResult>();
         lEventSystem.RaycastAll(lEventData, lResults);
         return lResults.Count > 0;
+    }
+
+    /// <summary>
+    /// Vrai si un élément de l'interface (calque "UI") qui reçoit les touchers est à la position pPosition de l'écran.
+    /// </summary>
+    public static bool PositionIsOverUIObject(Vector2 pPosition)
+    {
+        EventSystem lEventSystem = EventSystem.current;
+        if (lEventSystem == null)
+        {
+            return false;
+        }
+        PointerEventData lEventData = new PointerEventData(lEventSystem);
+        lEventData.position = pPosition;
+        List<RaycastResult> lResults = new List<RaycastResult>();
+        lEventSystem.RaycastAll(lEventData, lResults);
+        return lResults.Exists(pResult => pResult.gameObject.layer == LayerMask.NameToLayer("UI"));
     }
 
     /// <summary>

@@ -52,7 +52,7 @@ public class TransportTests : IDisposable
     }
 
     /// <summary>Starts the stand-in server stubs/Servers/pName on the folder and waits for its port.</summary>
-    private int Serve(string pName, string pFolder)
+    internal int Serve(string pName, string pFolder)
     {
         int lPort = FreePort();
         string lConfiguration = Path.GetFileName(Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)));
@@ -82,7 +82,7 @@ public class TransportTests : IDisposable
         throw new TimeoutException(pName + " did not start");
     }
 
-    private void StopServers()
+    internal void StopServers()
     {
         mServers.ForEach(pServer => { pServer.Kill(true); pServer.WaitForExit(); });
         mServers.Clear();

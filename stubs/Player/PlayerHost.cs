@@ -55,6 +55,7 @@ public class PlayerHost
                     PlayerLoop.mRoots.ForEach(pRoot => PrintScreen(pRoot, pRoot.name, false));
                     PlayerLoop.mRoots.ForEach(pRoot => PrintTerrain(pRoot, pRoot.name));
                     PlayerLoop.mRoots.ForEach(pRoot => PrintMapObjects(pRoot));
+                    PlayerLoop.mRoots.ForEach(pRoot => PrintWorldObject(pRoot));
                 });
             case "click" when lArgument.Length > 0:
                 return Capture(() => Click(lArgument));
@@ -154,6 +155,28 @@ public class PlayerHost
         foreach (Transform lChild in pObject.transform.mChildren.ToArray())
         {
             PrintMapObjects(lChild.gameObject);
+        }
+    }
+
+    /// <summary>
+    /// A shown object that the program draws in the world apart from the content and the terrain (a computed track, a flag,
+    /// a pin): "line <name> from <first point> to <last point>" or "object <name> at <place>".
+    /// </summary>
+    private static void PrintWorldObject(GameObject pRoot)
+    {
+        LineRenderer lLine = pRoot.GetComponent<LineRenderer>();
+        Renderer lRenderer = pRoot.GetComponentInChildren<Renderer>();
+        if (!pRoot.activeSelf || pRoot.GetComponentsInChildren<MapObject>(true).Length > 0)
+        {
+            return;
+        }
+        if (lLine != null && lLine.positionCount > 0)
+        {
+            Console.WriteLine("line " + pRoot.name + " from " + lLine.GetPosition(0) + " to " + lLine.GetPosition(lLine.positionCount - 1));
+        }
+        else if (lRenderer != null && lRenderer.gameObject.layer != LayerMask.NameToLayer("Terrain"))
+        {
+            Console.WriteLine("object " + pRoot.name + " at " + pRoot.transform.position);
         }
     }
 

@@ -35,14 +35,15 @@ namespace UnityEngine.EventSystems
             }
         }
 
-        /// <summary>The UI under the pointer's position: here the topmost raycast target only.</summary>
+        /// <summary>The UI under the pointer's position, topmost first.</summary>
         public void RaycastAll(PointerEventData eventDataCurrentPosition, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
-            GameObject lHit = PointerInput.RaycastAll(eventDataCurrentPosition.position);
-            if (lHit != null)
+            List<GameObject> lHits = new List<GameObject>();
+            PointerInput.RaycastAll(eventDataCurrentPosition.position, lHits);
+            for (int i = lHits.Count - 1; i >= 0; i--)
             {
-                raycastResults.Add(new RaycastResult { gameObject = lHit });
+                raycastResults.Add(new RaycastResult { gameObject = lHits[i] });
             }
         }
     }
@@ -246,18 +247,21 @@ namespace UnityEngine.EventSystems
             return false;
         }
 
-        /// <summary>The topmost (last drawn) active Graphic that is a raycast target under the point, on an overlay Canvas.</summary>
-        internal static GameObject RaycastAll(Vector2 pScreenPosition)
+        /// <summary>
+        /// The topmost (last drawn) active Graphic that is a raycast target under the point, on an overlay Canvas; pHits
+        /// receives all of them, in drawing order.
+        /// </summary>
+        internal static GameObject RaycastAll(Vector2 pScreenPosition, List<GameObject> pHits = null)
         {
-            GameObject lHit = null;
+            pHits = pHits ?? new List<GameObject>();
             foreach (GameObject lRoot in PlayerLoop.mRoots.ToArray())
             {
-                Raycast(lRoot, pScreenPosition, false, ref lHit);
+                Raycast(lRoot, pScreenPosition, false, pHits);
             }
-            return lHit;
+            return pHits.Count > 0 ? pHits[pHits.Count - 1] : null;
         }
 
-        private static void Raycast(GameObject pObject, Vector2 pPosition, bool pInCanvas, ref GameObject pHit)
+        private static void Raycast(GameObject pObject, Vector2 pPosition, bool pInCanvas, List<GameObject> pHits)
         {
             if (!pObject.activeSelf)
             {
@@ -269,15 +273,15 @@ namespace UnityEngine.EventSystems
             {
                 foreach (Graphic lGraphic in pObject.GetComponents<Graphic>())
                 {
-                    if (lGraphic.enabled && lGraphic.raycastTarget && Contains(lGraphic.transform, pPosition))
+                    if (lGraphic.enabled && lGraphic.raycastTarget && Contains(lGraphic.transform, pPosition) && !pHits.Contains(pObject))
                     {
-                        pHit = pObject;
+                        pHits.Add(pObject);
                     }
                 }
             }
             foreach (Transform lChild in pObject.transform.mChildren)
             {
-                Raycast(lChild.mGameObject, pPosition, pInCanvas, ref pHit);
+                Raycast(lChild.mGameObject, pPosition, pInCanvas, pHits);
             }
         }
 

@@ -15,6 +15,11 @@ namespace UnityEngine
             set { System.Array.Resize(ref mPositions, value); }
         }
 
+        public Vector3 GetPosition(int index)
+        {
+            return mPositions[index];
+        }
+
         public void SetPositions(Vector3[] positions)
         {
             System.Array.Copy(positions, mPositions, System.Math.Min(positions.Length, mPositions.Length));

@@ -78,6 +78,11 @@ namespace UnityEngine
                 {
                     AddComponents(pName, lObject, lText.Substring(lColon + 1), lWires);
                 }
+                if (lObject.transform is RectTransform)
+                {
+                    // A prefab's UI objects are on the "UI" layer, as Unity makes them.
+                    lObject.layer = LayerMask.NameToLayer("UI");
+                }
             }
             GameObject lRoot = lLevels.Count > 0 ? lLevels[0] : null;
             foreach ((Component lComponent, string lField, string lPath) in lWires)
@@ -160,7 +165,7 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>A value that the inspector sets, given as numbers: "size=10 0 10" (a Vector3) or "radius=2" (a float).</summary>
+        /// <summary>A value that the inspector sets, given as numbers: "size=10 0 10" (a Vector3), "pivot=1 0" (a Vector2) or "radius=2" (a float).</summary>
         private static bool SetNumbers(Component pComponent, string pMember, string pText)
         {
             string[] lWords = pText.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -173,6 +178,7 @@ namespace UnityEngine
                 }
             }
             object lValue = lNumbers.Length == 1 ? lNumbers[0] : (lNumbers.Length == 3 ? new Vector3(lNumbers[0], lNumbers[1], lNumbers[2]) : (object)null);
+            lValue = lNumbers.Length == 2 ? new Vector2(lNumbers[0], lNumbers[1]) : lValue;
             PropertyInfo lProperty = pComponent.GetType().GetProperty(pMember);
             if (lValue == null || lProperty == null || lProperty.PropertyType != lValue.GetType())
             {

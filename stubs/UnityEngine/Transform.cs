@@ -160,6 +160,18 @@ namespace UnityEngine
             get { return rotation * new Vector3(0f, 0f, 1f); }
         }
 
+        public Vector3 right
+        {
+            get { return rotation * new Vector3(1f, 0f, 0f); }
+        }
+
+        /// <summary>Turns the forward axis towards the point, without roll (the up axis stays in the vertical plane).</summary>
+        public void LookAt(Vector3 worldPosition)
+        {
+            Vector3 lDirection = (worldPosition - position).normalized;
+            rotation = Quaternion.Euler((float)-System.Math.Asin(lDirection.y) / Mathf.Deg2Rad, (float)System.Math.Atan2(lDirection.x, lDirection.z) / Mathf.Deg2Rad, 0f);
+        }
+
         public Vector3 localScale
         {
             get { return mLocalScale; }

@@ -6,8 +6,9 @@
 //   GET <base>/lines/<line>/todInformation                   the zone of an on-demand line (GeoJSON in a string)
 //   GET <base>/stopAreas                                     the stop areas
 //   GET <base>/stopAreas/<stop area>/departures              the next departures from now, by line and direction
-// Each endpoint is a method that builds its answer from the network; another endpoint (POST <base>/journeys) is one more
-// case in Answer. Usage: dotnet run --project stubs/Servers/InstantSystem -- <folder> <port>
+//   POST <base>/journeys                                     a journey on foot between the body's from and to, at its time
+// Each endpoint is a method that builds its answer from the network or the request. Usage:
+// dotnet run --project stubs/Servers/InstantSystem -- <folder> <port>
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -24,6 +25,8 @@ public static class InstantSystemServer
 {
     public const string cNetworkFile = "network.json";
     private const int cDepartureCount = 3;
+    private const double cWalkSpeed = 1.25;
+    private const double cEarthRadius = 6371000;
 
     // network.json: { "lines": [ { "id", "sName", "lName", "color", "textColor", "operatorId",
     //     "directions": [ { "direction": "OUTWARD"|"RETURN", "display", "first": "HH:mm", "last": "HH:mm", "every": minutes,
@@ -49,7 +52,8 @@ public static class InstantSystemServer
         lApp.Run(async pContext =>
         {
             Console.WriteLine(pContext.Request.Method + " " + pContext.Request.Path + pContext.Request.QueryString);
-            JsonNode lAnswer = Answer(pContext.Request.Method, pContext.Request.Path.Value.Trim('/').Split('/'));
+            string lBody = await new StreamReader(pContext.Request.Body).ReadToEndAsync();
+            JsonNode lAnswer = Answer(pContext.Request.Method, pContext.Request.Path.Value.Trim('/').Split('/'), lBody);
             pContext.Response.StatusCode = lAnswer == null ? StatusCodes.Status404NotFound : StatusCodes.Status200OK;
             pContext.Response.ContentType = "application/json; charset=utf-8";
             await pContext.Response.WriteAsync(lAnswer == null ? "{\"error\":\"not found\"}" : lAnswer.ToJsonString(), Encoding.UTF8);
@@ -60,9 +64,13 @@ public static class InstantSystemServer
     }
 
     /// <summary>The answer to the request, by the last segments of its path; null: nothing there.</summary>
-    private static JsonNode Answer(string pMethod, string[] pPath)
+    private static JsonNode Answer(string pMethod, string[] pPath, string pBody)
     {
         string Segment(int pFromEnd) => pPath.Length >= pFromEnd ? pPath[pPath.Length - pFromEnd] : null;
+        if (pMethod == "POST" && Segment(1) == "journeys")
+        {
+            return Journeys(JsonNode.Parse(pBody));
+        }
         if (pMethod != "GET")
         {
             return null;
@@ -239,6 +247,55 @@ public static class InstantSystemServer
             }
         }
         return new JsonObject { ["stopAreas"] = new JsonArray(new JsonObject { ["stopArea"] = pStopArea.DeepClone(), ["lines"] = lLines }) };
+    }
+
+    /// <summary>
+    /// The journey on foot from the request's "from" to its "to" ({"id": "ADDRESS|lon,lat"}), straight between them: its
+    /// distance on the sphere, its duration at walking speed, leaving at departureDateTime or arriving at arrivalDateTime
+    /// (UTC), given as local date-times as the API does.
+    /// </summary>
+    private static JsonNode Journeys(JsonNode pRequest)
+    {
+        double[] lFrom = Coordinates(pRequest["from"]);
+        double[] lTo = Coordinates(pRequest["to"]);
+        bool lArriving = pRequest["arrivalDateTime"] != null;
+        DateTime lTime = DateTime.Parse((string)(pRequest["departureDateTime"] ?? pRequest["arrivalDateTime"]), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal).ToLocalTime();
+        double lLat1 = lFrom[1] * Math.PI / 180, lLat2 = lTo[1] * Math.PI / 180;
+        double lHaversine = Math.Pow(Math.Sin((lLat2 - lLat1) / 2), 2) + Math.Cos(lLat1) * Math.Cos(lLat2) * Math.Pow(Math.Sin((lTo[0] - lFrom[0]) * Math.PI / 360), 2);
+        double lDistance = 2 * cEarthRadius * Math.Asin(Math.Sqrt(lHaversine));
+        int lSeconds = (int)Math.Round(lDistance / cWalkSpeed);
+        string lStart = (lArriving ? lTime.AddSeconds(-lSeconds) : lTime).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+        string lArrival = (lArriving ? lTime : lTime.AddSeconds(lSeconds)).ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+        JsonObject lPath = new JsonObject
+        {
+            ["mode"] = "WALK",
+            ["shape"] = EncodePolyline(new JsonArray(new JsonArray(lFrom[0], lFrom[1]), new JsonArray(lTo[0], lTo[1]))),
+            ["distance"] = Math.Round(lDistance),
+            ["startdatetime"] = lStart,
+            ["arrivaldatetime"] = lArrival
+        };
+        JsonObject lJourney = new JsonObject
+        {
+            ["modes"] = new JsonArray("WALK"),
+            ["realstartdatetime"] = lStart,
+            ["arrivaldatetime"] = lArrival,
+            ["totaltime"] = lSeconds,
+            ["totaltimewalker"] = lSeconds,
+            ["paths"] = new JsonArray(lPath)
+        };
+        return new JsonObject { ["from"] = Place(pRequest["from"], lFrom), ["to"] = Place(pRequest["to"], lTo), ["journeys"] = new JsonArray(lJourney) };
+    }
+
+    /// <summary>[lon, lat] of a place given as {"id": "ADDRESS|lon,lat"}.</summary>
+    private static double[] Coordinates(JsonNode pPlace)
+    {
+        string[] lLonLat = ((string)pPlace["id"]).Split('|').Last().Split(',');
+        return new[] { double.Parse(lLonLat[0], CultureInfo.InvariantCulture), double.Parse(lLonLat[1], CultureInfo.InvariantCulture) };
+    }
+
+    private static JsonObject Place(JsonNode pPlace, double[] pLonLat)
+    {
+        return new JsonObject { ["type"] = "ADDRESS", ["id"] = pPlace["id"].DeepClone(), ["name"] = pLonLat[0].ToString(CultureInfo.InvariantCulture) + ", " + pLonLat[1].ToString(CultureInfo.InvariantCulture), ["lon"] = pLonLat[0], ["lat"] = pLonLat[1] };
     }
 
     /// <summary>Encoded polyline (Google's algorithm, 5 decimals, latitude then longitude) of [lon, lat] points.</summary>
