@@ -74,16 +74,7 @@ public static class Utils
     /// </summary>
     public static bool IsPointerOverUIObject(bool pInMapWindow)
     {
-        EventSystem lEventSystem = EventSystem.current;
-        if (pInMapWindow || lEventSystem == null)
-        {
-            return false;
-        }
-        PointerEventData lEventData = new PointerEventData(lEventSystem);
-        lEventData.position = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
-        List<RaycastResult> lResults = new List<RaycastResult>();
-        lEventSystem.RaycastAll(lEventData, lResults);
-        return lResults.Count > 0;
+        return !pInMapWindow && RaycastUI(new Vector2(Input.mousePosition.x, Input.mousePosition.y)).Count > 0;
     }
 
     /// <summary>
@@ -91,16 +82,23 @@ public static class Utils
     /// </summary>
     public static bool PositionIsOverUIObject(Vector2 pPosition)
     {
-        EventSystem lEventSystem = EventSystem.current;
-        if (lEventSystem == null)
-        {
-            return false;
-        }
-        PointerEventData lEventData = new PointerEventData(lEventSystem);
-        lEventData.position = pPosition;
+        return RaycastUI(pPosition).Exists(pResult => pResult.gameObject.layer == LayerMask.NameToLayer("UI"));
+    }
+
+    /// <summary>
+    /// Les éléments actifs de l'interface qui reçoivent les touchers à la position pPosition de l'écran.
+    /// </summary>
+    private static List<RaycastResult> RaycastUI(Vector2 pPosition)
+    {
         List<RaycastResult> lResults = new List<RaycastResult>();
-        lEventSystem.RaycastAll(lEventData, lResults);
-        return lResults.Exists(pResult => pResult.gameObject.layer == LayerMask.NameToLayer("UI"));
+        EventSystem lEventSystem = EventSystem.current;
+        if (lEventSystem != null)
+        {
+            PointerEventData lEventData = new PointerEventData(lEventSystem);
+            lEventData.position = pPosition;
+            lEventSystem.RaycastAll(lEventData, lResults);
+        }
+        return lResults;
     }
 
     /// <summary>
