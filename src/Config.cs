@@ -121,6 +121,23 @@ public static class Config
                 return new SearchAdressInfo(mRoot["modules"]["mobility"]["here"], "here", "ADDRESS", null, lHere.ToVector2(), "ADDRESS");
             }
         }
+
+        /// <summary>
+        /// Service d'itinéraires openrouteservice (JourneyModule, IsochroneModule) :
+        /// "modules": { "routing": { "ors_url" (adresse, sans /v2), "ors_key" (clé, en-tête Authorization) } }.
+        /// </summary>
+        public static class Routing
+        {
+            public static string ORS_Url
+            {
+                get { return mRoot["modules"]["routing"]["ors_url"].Value; }
+            }
+
+            public static string ORS_Key
+            {
+                get { return mRoot["modules"]["routing"]["ors_key"].Value; }
+            }
+        }
     }
 
     public static class Other

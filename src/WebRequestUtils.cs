@@ -10,9 +10,10 @@ using UnityEngine.Networking;
 public static class WebRequestUtils
 {
     /// <summary>
-    /// Envoie pBody (JSON) avec la méthode pMethod puis appelle pCallback(erreur, réponse).
+    /// Envoie pBody (JSON) avec la méthode pMethod, et la clé pAuthorization si elle est donnée, puis appelle
+    /// pCallback(erreur, réponse).
     /// </summary>
-    public static IEnumerator SendRequest(string pUrl, string pMethod, string pBody, Action<bool, string> pCallback)
+    public static IEnumerator SendRequest(string pUrl, string pMethod, string pBody, Action<bool, string> pCallback, string pAuthorization = null)
     {
         using (UnityWebRequest lRequest = new UnityWebRequest(pUrl, pMethod))
         {
@@ -22,6 +23,10 @@ public static class WebRequestUtils
             }
             lRequest.downloadHandler = new DownloadHandlerBuffer();
             lRequest.SetRequestHeader("Content-Type", "application/json");
+            if (!string.IsNullOrEmpty(pAuthorization))
+            {
+                lRequest.SetRequestHeader("Authorization", pAuthorization);
+            }
             yield return lRequest.SendWebRequest();
 
             bool lError = lRequest.result != UnityWebRequest.Result.Success;

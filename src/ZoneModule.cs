@@ -92,7 +92,7 @@ public class ZoneModule : MonoBehaviour, IModule
         return lFound.ConvertAll(pPair => pPair.Value).ToArray();
     }
 
-    private static bool RingContains(List<Vector3> pRing, Vector3 pPosition)
+    internal static bool RingContains(List<Vector3> pRing, Vector3 pPosition)
     {
         bool lInside = false;
         for (int i = 0, j = pRing.Count - 1; i < pRing.Count; j = i++)

@@ -138,7 +138,7 @@ public class PlayerHost
         }
     }
 
-    /// <summary>Each shown map object: its kind, its node's URL and its place in the world.</summary>
+    /// <summary>Each shown map object: its kind, its node's URL and its place in the world; each line drawn apart from them (TrackBuilder's tracks): its ends.</summary>
     private static void PrintMapObjects(GameObject pObject)
     {
         if (!pObject.activeSelf)
@@ -149,6 +149,11 @@ public class PlayerHost
         if (lMapObject != null)
         {
             Console.WriteLine("map " + lMapObject.GetType().Name + " " + (lMapObject.Data != null ? lMapObject.Data.Url : pObject.name) + " at " + lMapObject.WorldCoordinates);
+        }
+        LineRenderer lLine = pObject.transform.parent == null ? pObject.GetComponent<LineRenderer>() : null;
+        if (lLine != null && lLine.positionCount > 0)
+        {
+            Console.WriteLine("map line " + pObject.name + " from " + lLine.GetPosition(0) + " to " + lLine.GetPosition(lLine.positionCount - 1));
         }
         foreach (Transform lChild in pObject.transform.mChildren.ToArray())
         {

@@ -6,6 +6,8 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
+    public delegate void UnityAction<T0>(T0 arg0);
+
     [Serializable]
     public class UnityEvent
     {

@@ -19,5 +19,10 @@ namespace UnityEngine
         {
             System.Array.Copy(positions, mPositions, System.Math.Min(positions.Length, mPositions.Length));
         }
+
+        public Vector3 GetPosition(int index)
+        {
+            return mPositions[index];
+        }
     }
 }
