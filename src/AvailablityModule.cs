@@ -123,7 +123,11 @@ public class AvailablityModule : MonoBehaviour, IModule
 
     public void UpdateLanguage()
     {
-        
+        // Les infos suivent les mêmes noeuds (même adresse) dans la nouvelle langue.
+        foreach (DataNode lNode in new List<DataNode>(allInfos.Keys))
+        {
+            allInfos[DataManager.GetInstance().GetNode(lNode.Url) ?? lNode] = allInfos[lNode];
+        }
     }
 
     public void UpdateModule()

@@ -16,7 +16,8 @@ public class ZoneModule : MonoBehaviour, IModule
         {
             foreach (DataNode lNode in pNode)
             {
-                if (lNode.MapObject is Zone)
+                // Comme MenuManager pour les points et les traces : une zone non sélectionnable n'est pas proposée.
+                if (lNode.MapObject is Zone && (lNode.ModulesNode[ModulesInfos.selectable.Value] == null || lNode.ModulesNode[ModulesInfos.selectable.Value].AsBool))
                 {
                     mZones.Add(lNode);
                 }

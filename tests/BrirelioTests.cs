@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// The Brirelio layout through BrirelioApp in the player, on the test content tests/data/brirelio (French and English,
-/// styles) with the kiosk position and statistics modules.
+/// styles, today's availabilities of two shops) with the kiosk position, statistics and availability modules.
 /// </summary>
 public class BrirelioTests
 {
@@ -24,11 +24,11 @@ public class BrirelioTests
         {
             string lTarget = Path.Combine(mRoot, Path.GetRelativePath(lData, lFile));
             Directory.CreateDirectory(Path.GetDirectoryName(lTarget));
-            File.Copy(lFile, lTarget, true);
+            File.WriteAllText(lTarget, File.ReadAllText(lFile).Replace("{site}", new Uri(mRoot).AbsoluteUri).Replace("{today}", DateTime.Now.ToString("yyyy-MM-dd")));
         }
         JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(mRoot, Config.cFileName)));
         lConfig["flux"]["languages"] = JSON.Parse(pLanguages);
-        lConfig["modules"]["activation"] = JSON.Parse("{\"YouAreHerePOI\":true,\"StatisticModule\":true,\"Paging\":" + (pPaging ? "true" : "false") + "}");
+        lConfig["modules"]["activation"] = JSON.Parse("{\"YouAreHerePOI\":true,\"StatisticModule\":true,\"AvailablityModule\":true,\"Paging\":" + (pPaging ? "true" : "false") + "}");
         File.WriteAllText(Path.Combine(mRoot, Config.cFileName), lConfig.ToString());
         return mPlayer.Start("BrirelioApp", mRoot) + mPlayer.Execute("wait 10") + mPlayer.Execute("screen");
     }
@@ -131,7 +131,7 @@ public class BrirelioTests
     }
 
     [Fact]
-    public void TheLanguageStripListsTheLanguagesAndShowsTheMenusInTheChosenOne()
+    public void TheLanguageStripListsTheLanguagesAndShowsTheMenusAndAvailabilitiesInTheChosenOne()
     {
         string lFrench = Start();
         Assert.Contains(cLanguages + "Button/Icon", lFrench);
@@ -141,6 +141,10 @@ public class BrirelioTests
         Assert.Contains("Langue : en", lEnglish);
         Assert.Contains("ItemName \"Tourism\"", lEnglish);
         Assert.DoesNotContain("Tourisme", lEnglish);
+        Click("Mobility");
+        string lShops = Click("Shops");
+        Assert.Contains("/Dispo/Image/Text \"Availability_Open\"", lShops);
+        Assert.Contains("/Dispo/Image/Text \"Availability_Close\"", lShops);
 
         Assert.DoesNotContain("LanguageMenu", Start(pLanguages: "[\"fr\"]"));
     }

@@ -100,14 +100,15 @@ public class MapTests
     }
 
     [Fact]
-    public void ZoneModuleFindsTheContainingZonesNearestBorderFirst()
+    public void ZoneModuleFindsTheContainingSelectableZonesNearestBorderFirst()
     {
         PlayerLoop.Reset();
         DataNode lBig = Node("big", "/big", "{\"type\":\"Polygon\",\"coordinates\":[" + Square(0, 100) + "," + Square(60, 80) + "]}");
         DataNode lSmall = Node("small", "/small", "{\"type\":\"Polygon\",\"coordinates\":[" + Square(10, 30) + "]}");
         DataNode lPoint = Node("poi", "/poi", "{\"type\":\"Point\",\"coordinates\":[12,12]}");
+        DataNode lClosed = Node("closed", "/closed", "{\"type\":\"Polygon\",\"coordinates\":[" + Square(40, 60) + "]}", ",\"modules\":{\"selectable\":false}");
         ZoneModule lModule = new GameObject("ZoneModule").AddComponent<ZoneModule>();
-        System.Collections.IEnumerator lRoutine = lModule.Setup(Style.GetStyle("default"), new List<DataNode> { lBig, lSmall, lPoint });
+        System.Collections.IEnumerator lRoutine = lModule.Setup(Style.GetStyle("default"), new List<DataNode> { lBig, lSmall, lPoint, lClosed });
         while (lRoutine.MoveNext())
         {
         }
@@ -161,7 +162,7 @@ public class MapTests
     }
 
     [Fact]
-    public void ContentLiesOnTheTerrainAndATapOnAPointOpensItsNode()
+    public void ContentLiesOnTheTerrainAndATapOnAPointOrInAZoneOpensItsNode()
     {
         PlayerHost lPlayer = new PlayerHost();
         lPlayer.Start("EmptyApp", TerrainFolder.WriteSite());
@@ -180,5 +181,8 @@ public class MapTests
         Vector3 lOnScreen = lApp.CameraMgr.WorldToScreenPoint(lGround);
         Assert.Contains("Navigate to : /home/poi", lPlayer.Execute("tap " + (int)(lOnScreen.x + 20f) + " " + (int)lOnScreen.y));
         Assert.DoesNotContain("Navigate to : /home/poi", lPlayer.Execute("tap " + (int)(lOnScreen.x + 60f) + " " + (int)lOnScreen.y));
+        // La tuile sous le toucher est trouvée aussi par le rayon inverse, parti de 10000 unités.
+        Vector3 lInZone = lApp.CameraMgr.WorldToScreenPoint(lApp.WorldMng.VerticalProjectPositionsOnTerrain(lApp.CoordSystem.GPSToWorld(new GPSCoords(920500f, 0f, 6579850f))));
+        Assert.Contains("Navigate to : /home/zone", lPlayer.Execute("tap " + (int)lInZone.x + " " + (int)lInZone.y));
     }
 }

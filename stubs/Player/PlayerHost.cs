@@ -53,7 +53,7 @@ public class PlayerHost
                 return Capture(() =>
                 {
                     PlayerLoop.mRoots.ForEach(pRoot => PrintScreen(pRoot, pRoot.name, false));
-                    PlayerLoop.mRoots.ForEach(pRoot => PrintTerrain(pRoot, pRoot.name));
+                    PlayerLoop.mRoots.ForEach(pRoot => PrintWorld(pRoot, pRoot.name));
                     PlayerLoop.mRoots.ForEach(pRoot => PrintMapObjects(pRoot));
                 });
             case "click" when lArgument.Length > 0:
@@ -102,7 +102,7 @@ public class PlayerHost
         return lCaptured.ToString();
     }
 
-    /// <summary>Each active object under a Canvas, by path, with its text.</summary>
+    /// <summary>Each active object under a Canvas, by path, with its text, or its image's sprite and colour (0-255).</summary>
     private static void PrintScreen(GameObject pObject, string pPath, bool pInCanvas)
     {
         if (!pObject.activeSelf)
@@ -113,7 +113,21 @@ public class PlayerHost
         if (pInCanvas)
         {
             Text lText = pObject.GetComponent<Text>();
-            Console.WriteLine(lText != null && lText.enabled ? pPath + " \"" + lText.text.Replace("\n", "\\n") + "\"" : pPath);
+            Image lImage = pObject.GetComponent<Image>();
+            if (lText != null && lText.enabled)
+            {
+                Console.WriteLine(pPath + " \"" + lText.text.Replace("\n", "\\n") + "\"");
+            }
+            else if (lImage != null && lImage.enabled && lImage.sprite != null)
+            {
+                Color lColor = lImage.color;
+                Console.WriteLine(pPath + " image \"" + lImage.sprite.name + "\" (" + Mathf.RoundToInt(lColor.r * 255f) + ", " + Mathf.RoundToInt(lColor.g * 255f)
+                    + ", " + Mathf.RoundToInt(lColor.b * 255f) + ", " + Mathf.RoundToInt(lColor.a * 255f) + ")");
+            }
+            else
+            {
+                Console.WriteLine(pPath);
+            }
         }
         foreach (Transform lChild in pObject.transform.mChildren.ToArray())
         {
@@ -121,8 +135,8 @@ public class PlayerHost
         }
     }
 
-    /// <summary>Each active object drawn on the "Terrain" layer (the terrain's tiles), by path, with its place.</summary>
-    private static void PrintTerrain(GameObject pObject, string pPath)
+    /// <summary>Each active object drawn on the "Terrain" layer (the terrain's tiles) and each active particle system, by path, with its place.</summary>
+    private static void PrintWorld(GameObject pObject, string pPath)
     {
         if (!pObject.activeSelf)
         {
@@ -132,9 +146,13 @@ public class PlayerHost
         {
             Console.WriteLine("terrain " + pPath + " at " + pObject.transform.position);
         }
+        if (pObject.GetComponent<ParticleSystem>() != null)
+        {
+            Console.WriteLine("particles " + pPath + " at " + pObject.transform.position);
+        }
         foreach (Transform lChild in pObject.transform.mChildren.ToArray())
         {
-            PrintTerrain(lChild.gameObject, pPath + "/" + lChild.name);
+            PrintWorld(lChild.gameObject, pPath + "/" + lChild.name);
         }
     }
 
@@ -156,7 +174,10 @@ public class PlayerHost
         }
     }
 
-    /// <summary>Pointer down, up and click on the first handlers at or above the object, then a frame.</summary>
+    /// <summary>
+    /// Pointer down, up and click on the first handlers at or above the object, then a frame in which the touch ends at
+    /// the object's place: the program's Input sees a touch of the screen, as in a tap's last frame.
+    /// </summary>
     private static void Click(string pPathOrText)
     {
         GameObject lTarget = null;
@@ -183,7 +204,9 @@ public class PlayerHost
         {
             Console.WriteLine("Error: nothing at or above '" + pPathOrText + "' handles a click");
         }
+        Input.SetTouch(TouchPhase.Ended, lCenter);
         PlayerLoop.Step();
+        Input.Clear();
     }
 
     private static GameObject FindByPath(GameObject pObject, string[] pNames, int pIndex)

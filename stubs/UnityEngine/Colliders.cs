@@ -6,11 +6,16 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
 
-        /// <summary>Slab test in the box's local space: the local ray keeps the world parameter, so t is the world distance.</summary>
+        /// <summary>
+        /// Slab test in the box's local space: the local ray keeps the world parameter, so t is the world distance. The ray
+        /// is taken from its point nearest the box, so that a far origin keeps the local direction precise.
+        /// </summary>
         internal override bool Raycast(Ray pRay, out float pDistance)
         {
-            Vector3 lOrigin = transform.InverseTransformPoint(pRay.origin);
-            Vector3 lDirection = transform.InverseTransformPoint(pRay.origin + pRay.direction) - lOrigin;
+            float lShift = Vector3.Dot(transform.position - pRay.origin, pRay.direction);
+            Vector3 lNear = pRay.GetPoint(lShift);
+            Vector3 lOrigin = transform.InverseTransformPoint(lNear);
+            Vector3 lDirection = transform.InverseTransformPoint(lNear + pRay.direction) - lOrigin;
             Vector3 lMin = center - size / 2f;
             Vector3 lMax = center + size / 2f;
             float lEnter = float.NegativeInfinity;
@@ -36,8 +41,8 @@ namespace UnityEngine
                 lExit = Mathf.Min(lExit, Mathf.Max(lT1, lT2));
             }
             // Comme Unity, un rayon qui part de l'intérieur ne touche pas le collider.
-            pDistance = lEnter;
-            return lEnter >= 0f && lEnter <= lExit;
+            pDistance = lShift + lEnter;
+            return pDistance >= 0f && lEnter <= lExit;
         }
     }
 }

@@ -13,7 +13,8 @@ namespace UnityEngine
             float lRadius = radius * Mathf.Max(Mathf.Abs(lScale.x), Mathf.Max(Mathf.Abs(lScale.y), Mathf.Abs(lScale.z)));
             Vector3 lToCenter = transform.TransformPoint(center) - pRay.origin;
             float lAlong = Vector3.Dot(lToCenter, pRay.direction);
-            float lSquaredGap = Vector3.Dot(lToCenter, lToCenter) - lAlong * lAlong;
+            Vector3 lGap = lToCenter - pRay.direction * lAlong;
+            float lSquaredGap = Vector3.Dot(lGap, lGap);
             float lSquaredRadius = lRadius * lRadius;
             pDistance = lAlong - Mathf.Sqrt(Mathf.Max(0f, lSquaredRadius - lSquaredGap));
             return lSquaredGap <= lSquaredRadius && pDistance >= 0f;
