@@ -70,7 +70,10 @@ public static class TerrainFolder
         return lRoot;
     }
 
-    /// <summary>The site of WriteSite, with the JSON files of tests/data/&lt;pData&gt; (content, styles, texts) over its own.</summary>
+    /// <summary>
+    /// The site of WriteSite, with the JSON files of tests/data/&lt;pData&gt; (content, styles, texts) over its own; in them,
+    /// {site} becomes the site's URL and {today} today's date.
+    /// </summary>
     public static string WriteSite(string pData)
     {
         string lRoot = WriteSite();
@@ -79,7 +82,7 @@ public static class TerrainFolder
         {
             string lTarget = Path.Combine(lRoot, Path.GetRelativePath(lData, lFile));
             Directory.CreateDirectory(Path.GetDirectoryName(lTarget));
-            File.Copy(lFile, lTarget, true);
+            File.WriteAllText(lTarget, File.ReadAllText(lFile).Replace("{site}", new Uri(lRoot).AbsoluteUri).Replace("{today}", DateTime.Now.ToString("yyyy-MM-dd")));
         }
         return lRoot;
     }
