@@ -1,11 +1,13 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using QRCoder;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// Fonctions utilitaires communes : création d'objets depuis les prefabs, tests de types, interface sous le doigt ou à une position, polylignes.
+/// Fonctions utilitaires communes : création d'objets depuis les prefabs, tests de types, interface sous le doigt ou à une position, polylignes, QR codes.
 /// </summary>
 public static class Utils
 {
@@ -107,5 +109,33 @@ public static class Utils
     public static List<GPSCoords> DecodePolylinePoints(string pEncoded)
     {
         return Conversion.DecodePolyline(pEncoded);
+    }
+
+    /// <summary>
+    /// Le QR code de pText (correction d'erreurs Q, marge comprise), carré de pSize pixels : modules pFront sur fond pBack.
+    /// </summary>
+    public static Sprite StringToQRCode(string pText, Color pBack, Color pFront, int pSize)
+    {
+        List<BitArray> lModules;
+        using (QRCodeGenerator lGenerator = new QRCodeGenerator())
+        using (QRCodeData lData = lGenerator.CreateQrCode(pText, QRCodeGenerator.ECCLevel.Q))
+        {
+            lModules = lData.ModuleMatrix;
+        }
+        int lCount = lModules.Count;
+        Color[] lPixels = new Color[pSize * pSize];
+        for (int lRow = 0; lRow < pSize; lRow++)
+        {
+            for (int lColumn = 0; lColumn < pSize; lColumn++)
+            {
+                // Les rangées de la texture partent du bas, celles du QR code du haut.
+                lPixels[lRow * pSize + lColumn] = lModules[lCount - 1 - lRow * lCount / pSize][lColumn * lCount / pSize] ? pFront : pBack;
+            }
+        }
+        Texture2D lTexture = new Texture2D(pSize, pSize);
+        lTexture.filterMode = FilterMode.Point;
+        lTexture.SetPixels(lPixels);
+        lTexture.Apply();
+        return Sprite.Create(lTexture, new Rect(0, 0, pSize, pSize), new Vector2(0.5f, 0.5f));
     }
 }

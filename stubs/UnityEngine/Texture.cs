@@ -129,6 +129,18 @@ namespace UnityEngine
             Array.Copy(colors, mPixels, colors.Length);
         }
 
+        /// <summary>Rows from the bottom; the count must be width * height.</summary>
+        public void SetPixels(Color[] colors)
+        {
+            SetPixels32(Array.ConvertAll(colors, pColor => new Color32((byte)Mathf.RoundToInt(Mathf.Clamp01(pColor.r) * 255f), (byte)Mathf.RoundToInt(Mathf.Clamp01(pColor.g) * 255f),
+                (byte)Mathf.RoundToInt(Mathf.Clamp01(pColor.b) * 255f), (byte)Mathf.RoundToInt(Mathf.Clamp01(pColor.a) * 255f))));
+        }
+
+        /// <summary>Unity sends the pixels to the graphics card; here they are read where they were set.</summary>
+        public void Apply()
+        {
+        }
+
         public byte[] EncodeToPNG()
         {
             using (MemoryStream lStream = new MemoryStream())
