@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -136,7 +137,11 @@ public abstract class BaseApplication : MonoBehaviour
         }
         foreach (IModule lModule in mModules)
         {
-            lModule.UpdateModule();
+            // Un module qui a sa propre Update (CamRotatorModule, LandmarkModule, MinimapModule) s'y met à jour lui-même.
+            if (lModule.GetType().GetMethod("Update", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
+            {
+                lModule.UpdateModule();
+            }
         }
     }
 }

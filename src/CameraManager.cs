@@ -172,6 +172,49 @@ public class CameraManager : MonoBehaviour
     }
 
     /// <summary>
+    /// Le point de la carte au centre de la vue : là où l'axe de la caméra coupe le plan horizontal y = 0.
+    /// </summary>
+    public Vector3 CamCenterOnMap()
+    {
+        Ray lRay = new Ray(transform.position, transform.forward);
+        float lDistance;
+        new Plane(Vector3.up, Vector3.zero).Raycast(lRay, out lDistance);
+        return lRay.GetPoint(lDistance);
+    }
+
+    /// <summary>
+    /// Tourne la caméra de pAngle degrés (sens horaire vu d'en haut) autour de la verticale du centre de la vue.
+    /// </summary>
+    public void RotateCamAround(float pAngle)
+    {
+        Vector3 lCenter = CamCenterOnMap();
+        Quaternion lTurn = Quaternion.Euler(0f, pAngle, 0f);
+        transform.position = lCenter + lTurn * (transform.position - lCenter);
+        transform.rotation = lTurn * transform.rotation;
+    }
+
+    /// <summary>
+    /// La même rotation, étalée sur pDuration secondes.
+    /// </summary>
+    public void AnimateRotAround(float pAngle, float pDuration)
+    {
+        StartCoroutine(RotAroundAnimation(pAngle, pDuration));
+    }
+
+    private IEnumerator RotAroundAnimation(float pAngle, float pDuration)
+    {
+        float lStartTime = Time.time;
+        float lTurned = 0f;
+        while (lTurned != pAngle)
+        {
+            yield return null;
+            float lAngle = pAngle * Mathf.Clamp01((Time.time - lStartTime) / pDuration);
+            RotateCamAround(lAngle - lTurned);
+            lTurned = lAngle;
+        }
+    }
+
+    /// <summary>
     /// Unités du monde par mètre.
     /// </summary>
     private static float WorldScale()

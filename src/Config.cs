@@ -97,6 +97,33 @@ public static class Config
         }
 
         /// <summary>
+        /// Mini-carte (MinimapModule) : "modules": { "minimap": { "image" (le média de la carte), "position" ("(x,y)", sa place
+        /// depuis le coin haut droit de l'écran ; (-25,-25) sans elle), "boundaries" ([xmin, xmax, ymin, ymax] : l'étendue de
+        /// l'image en Lambert-93) } }. Sans image, pas de mini-carte.
+        /// </summary>
+        public static class MiniMap
+        {
+            public static string Image
+            {
+                get { return mRoot["modules"]["minimap"]["image"].Value; }
+            }
+
+            public static string BlocPosition
+            {
+                get { return mRoot["modules"]["minimap"]["position"].Value; }
+            }
+
+            public static TerrainBoundaries Boundaries
+            {
+                get
+                {
+                    JSONNode lBounds = mRoot["modules"]["minimap"]["boundaries"];
+                    return new TerrainBoundaries(lBounds[0].AsInt, lBounds[1].AsInt, lBounds[2].AsInt, lBounds[3].AsInt, 0, 0);
+                }
+            }
+        }
+
+        /// <summary>
         /// Identifiants des menus où le terrain passe en hiver : "modules": { "snow": ["ski"] }.
         /// </summary>
         public static string[] GetSnowMenuIds()

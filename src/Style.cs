@@ -234,7 +234,7 @@ public class Style
     /// <summary>
     /// "(a,b,...)" : les nombres manquants valent pDefault.
     /// </summary>
-    private static float[] ParseNumbers(string pValue, int pCount, float pDefault = 0f)
+    internal static float[] ParseNumbers(string pValue, int pCount, float pDefault = 0f)
     {
         float[] lValues = new float[pCount];
         string[] lParts = (pValue ?? "").Trim().TrimStart('(').TrimEnd(')').Split(',');

@@ -7,7 +7,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// Fonctions utilitaires communes : création d'objets depuis les prefabs, tests de types, interface sous le doigt ou à une position, polylignes, QR codes.
+/// Fonctions utilitaires communes : création d'objets depuis les prefabs, vecteurs écrits en texte, tests de types, interface sous le doigt ou à une position, polylignes, QR codes.
 /// </summary>
 public static class Utils
 {
@@ -59,6 +59,24 @@ public static class Utils
         lRect.anchorMin = lRect.anchorMax = lRect.pivot = new Vector2(0.5f, 0.5f);
         lRect.anchoredPosition = Vector2.zero;
         lRect.sizeDelta = lSize;
+    }
+
+    /// <summary>
+    /// "(x,y,z)" en Vector3 (ex. la position de la mini-carte) ; les nombres manquants valent 0.
+    /// </summary>
+    public static Vector3 Str2Vec3(string pValue)
+    {
+        float[] lValues = Style.ParseNumbers(pValue, 3);
+        return new Vector3(lValues[0], lValues[1], lValues[2]);
+    }
+
+    /// <summary>
+    /// "(x,y,z,w)" en Vector4 (ex. le rectangle d'un nom de lieu dans son atlas, en pixels) ; les nombres manquants valent 0.
+    /// </summary>
+    public static Vector4 Str2Vec4(string pValue)
+    {
+        float[] lValues = Style.ParseNumbers(pValue, 4);
+        return new Vector4(lValues[0], lValues[1], lValues[2], lValues[3]);
     }
 
     /// <summary>

@@ -35,7 +35,7 @@ public class PlayerHost
         });
     }
 
-    /// <summary>Runs one command line: wait, screen, click, tap, drag or key.</summary>
+    /// <summary>Runs one command line: wait, screen, where, click, tap, drag or key.</summary>
     public string Execute(string pCommandLine)
     {
         string[] lWords = pCommandLine.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -55,8 +55,11 @@ public class PlayerHost
                     PlayerLoop.mRoots.ForEach(pRoot => PrintScreen(pRoot, pRoot.name, false));
                     PlayerLoop.mRoots.ForEach(pRoot => PrintWorld(pRoot, pRoot.name));
                     PlayerLoop.mRoots.ForEach(pRoot => PrintMapObjects(pRoot));
+                    PlayerLoop.mRoots.ForEach(pRoot => PrintLabels(pRoot));
                     PlayerLoop.mRoots.ForEach(pRoot => PrintWorldObject(pRoot));
                 });
+            case "where" when lArgument.Length > 0:
+                return Capture(() => Where(lArgument));
             case "click" when lArgument.Length > 0:
                 return Capture(() => Click(lArgument));
             case "tap" when lWords.Length == 3 && !float.IsNaN(lNumbers[1] + lNumbers[2]):
@@ -72,11 +75,12 @@ public class PlayerHost
                 });
             case "wait":
             case "screen":
+            case "where":
             case "click":
             case "tap":
             case "drag":
             case "key":
-                return "Error: usage: wait <seconds> | screen | click <path or text> | tap <x> <y> | drag <x1> <y1> <x2> <y2> | key <KeyCode>" + Environment.NewLine;
+                return "Error: usage: wait <seconds> | screen | where <path> | click <path or text> | tap <x> <y> | drag <x1> <y1> <x2> <y2> | key <KeyCode>" + Environment.NewLine;
             default:
                 return "Error: unknown command '" + lWords[0] + "'" + Environment.NewLine;
         }
@@ -177,6 +181,50 @@ public class PlayerHost
     }
 
     /// <summary>
+    /// Each place-name label that the landmarks' shader would show (LandmarksGroup: its alpha, which the group writes in its
+    /// "_Infos" texture, above zero): "label <name> at <place> alpha <alpha>".
+    /// </summary>
+    private static void PrintLabels(GameObject pObject)
+    {
+        if (!pObject.activeSelf)
+        {
+            return;
+        }
+        LandmarksGroup lGroup = pObject.GetComponent<LandmarksGroup>();
+        Landmark[] lLandmarks = lGroup == null ? null : (Landmark[])typeof(LandmarksGroup).GetField("mLandmarks", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(lGroup);
+        foreach (Landmark lLandmark in lLandmarks ?? new Landmark[0])
+        {
+            if (lLandmark.alpha > 0f)
+            {
+                Console.WriteLine("label " + lLandmark.landmarkName + " at " + lLandmark.worldPos + " alpha " + Mathf.Format(lLandmark.alpha));
+            }
+        }
+        foreach (Transform lChild in pObject.transform.mChildren.ToArray())
+        {
+            PrintLabels(lChild.gameObject);
+        }
+    }
+
+    /// <summary>
+    /// The place and rotation of an active object, by path: "<path> at (x, y, z) rotation (x, y, z)" (an object of the
+    /// interface is placed in screen pixels, origin bottom-left; the rotation is in degrees, the camera's y its heading).
+    /// </summary>
+    private static void Where(string pPath)
+    {
+        GameObject lTarget = null;
+        foreach (GameObject lRoot in PlayerLoop.mRoots)
+        {
+            lTarget = lTarget ?? FindByPath(lRoot, pPath.Split('/'), 0);
+        }
+        if (lTarget == null)
+        {
+            Console.WriteLine("Error: no active object '" + pPath + "'");
+            return;
+        }
+        Console.WriteLine(pPath + " at " + lTarget.transform.position + " rotation " + lTarget.transform.eulerAngles);
+    }
+
+    /// <summary>
     /// A shown object that the program draws in the world apart from the content and the terrain (a computed track, a flag,
     /// a pin): "line <name> from <first point> to <last point>" or "object <name> at <place>".
     /// </summary>
@@ -184,7 +232,7 @@ public class PlayerHost
     {
         LineRenderer lLine = pRoot.GetComponent<LineRenderer>();
         Renderer lRenderer = pRoot.GetComponentInChildren<Renderer>();
-        if (!pRoot.activeSelf || pRoot.GetComponentsInChildren<MapObject>(true).Length > 0)
+        if (!pRoot.activeSelf || pRoot.GetComponentsInChildren<MapObject>(true).Length > 0 || pRoot.GetComponentsInChildren<LandmarksGroup>(true).Length > 0)
         {
             return;
         }

@@ -29,4 +29,13 @@ namespace UnityEngine
     public sealed class ExecuteAlways : Attribute
     {
     }
+
+    // The inspector's slider bounds; nothing reads them here.
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class RangeAttribute : Attribute
+    {
+        public RangeAttribute(float min, float max)
+        {
+        }
+    }
 }

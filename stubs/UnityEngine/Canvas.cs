@@ -49,6 +49,17 @@ namespace UnityEngine
             mName = shader == null ? "" : shader.name;
         }
 
+        // Resources' placeholder for missing art.
+        private Material() : this(null)
+        {
+        }
+
+        public Texture mainTexture
+        {
+            get { return mProperties.TryGetValue("_MainTex", out object lValue) ? lValue as Texture : null; }
+            set { SetTexture("_MainTex", value); }
+        }
+
         public Color color { get; set; } = Color.white;
 
         public void SetVector(string name, Vector4 value)

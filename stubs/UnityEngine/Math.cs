@@ -178,6 +178,10 @@ namespace UnityEngine
 
         public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
 
+        public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
+        public static implicit operator Vector4(Vector2 v) { return new Vector4(v.x, v.y, 0f, 0f); }
+        public static Vector4 operator /(Vector4 a, float d) { return new Vector4(a.x / d, a.y / d, a.z / d, a.w / d); }
+
         /// <summary>The point a fraction t (clamped) of the way from a to b.</summary>
         public static Vector4 Lerp(Vector4 a, Vector4 b, float t)
         {
@@ -249,6 +253,18 @@ namespace UnityEngine
             Quaternion lResult = new Quaternion(a.x * lWa + b.x * lWb, a.y * lWa + b.y * lWb, a.z * lWa + b.z * lWb, a.w * lWa + b.w * lWb);
             float lNorm = (float)Math.Sqrt(lResult.x * lResult.x + lResult.y * lResult.y + lResult.z * lResult.z + lResult.w * lResult.w);
             return new Quaternion(lResult.x / lNorm, lResult.y / lNorm, lResult.z / lNorm, lResult.w / lNorm);
+        }
+
+        /// <summary>The angles of Euler (degrees, 0 to 360) that give this rotation.</summary>
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                float lX = (float)Math.Asin(Mathf.Clamp(2f * (w * x - y * z), -1f, 1f));
+                float lY = Mathf.Atan2(2f * (w * y + x * z), 1f - 2f * (x * x + y * y));
+                float lZ = Mathf.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z));
+                return new Vector3((lX * Mathf.Rad2Deg + 360f) % 360f, (lY * Mathf.Rad2Deg + 360f) % 360f, (lZ * Mathf.Rad2Deg + 360f) % 360f);
+            }
         }
 
         public static Quaternion Inverse(Quaternion q)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine (not rebuilt here): a mesh as a plain holder of its arrays, since nothing is drawn.
+// Stand-in for Unity's engine (not rebuilt here): a mesh and its filter as plain holders of its arrays, since nothing is drawn.
 namespace UnityEngine
 {
     public sealed class Mesh : Object
@@ -8,6 +8,13 @@ namespace UnityEngine
         public int[] triangles { get; set; }
         public Vector3[] normals { get; set; }
         public Vector2[] uv { get; set; }
+        public Vector4[] tangents { get; set; }
+        public Color[] colors { get; set; }
+    }
+
+    public sealed class MeshFilter : Component
+    {
+        public Mesh mesh { get; set; }
     }
 }
 

@@ -50,6 +50,10 @@ namespace UnityEngine
             Resize(width, height, new Color32(205, 205, 205, 205));
         }
 
+        public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height)
+        {
+        }
+
         // Resources' placeholder for missing art.
         private Texture2D() : this(1, 1)
         {

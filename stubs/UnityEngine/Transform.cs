@@ -155,6 +155,12 @@ namespace UnityEngine
             set { mLocalRotation = mParent == null ? value : Quaternion.Inverse(mParent.rotation) * value; }
         }
 
+        public Vector3 eulerAngles
+        {
+            get { return rotation.eulerAngles; }
+            set { rotation = Quaternion.Euler(value.x, value.y, value.z); }
+        }
+
         public Vector3 forward
         {
             get { return rotation * new Vector3(0f, 0f, 1f); }

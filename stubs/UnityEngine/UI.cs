@@ -55,11 +55,16 @@ namespace UnityEngine.UI
         public override Texture mainTexture { get { return mSprite == null ? null : mSprite.texture; } }
 
         public float fillAmount { get; set; } = 1f;
+
+        public bool preserveAspect { get; set; }
     }
 
     public class RawImage : Graphic
     {
         public Texture texture { get; set; }
+
+        /// <summary>The part of the texture shown, in UV (a repeating texture may be shown beyond 0-1).</summary>
+        public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
         public override Texture mainTexture { get { return texture; } }
     }

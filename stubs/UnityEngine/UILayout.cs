@@ -7,6 +7,7 @@ namespace UnityEngine
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1f;
+        public bool blocksRaycasts { get; set; } = true;
     }
 
     [Serializable]
