@@ -175,6 +175,15 @@ public static class Config
         }
 
         /// <summary>
+        /// Vrai : le dénivelé d'une randonnée sans dénivelé dans son contenu est la somme de ses montées ; faux (par défaut) :
+        /// l'écart entre ses altitudes extrêmes.
+        /// </summary>
+        public static bool UseCumulativeHeight
+        {
+            get { return mRoot["other"]["UseCumulativeHeight"].AsBool; }
+        }
+
+        /// <summary>
         /// Nom du gabarit de l'application (par exemple "Komura").
         /// </summary>
         public static string Template

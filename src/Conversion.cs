@@ -77,6 +77,26 @@ public static class Conversion
     }
 
     /// <summary>
+    /// Lien "geo:latitude,longitude" (WGS84) vers le noeud, pour un QR code : son point, le départ de son tracé ou le centre
+    /// de sa zone.
+    /// </summary>
+    public static string GetGeoQRCode(DataNode pNode)
+    {
+        GPSCoords lLambert;
+        if (pNode.MapObject is Point lPoint)
+        {
+            lLambert = lPoint.GPSCoord;
+        }
+        else
+        {
+            ORS.ORSClient.GetPosition(pNode, out Vector3 lPosition);
+            lLambert = BaseApplication.GetInstance().CoordSystem.WorldToGPS(lPosition);
+        }
+        GPSCoords lGps = Lambert93ToWGS84(lLambert);
+        return "geo:" + lGps.latitude.ToString(CultureInfo.InvariantCulture) + "," + lGps.longitude.ToString(CultureInfo.InvariantCulture);
+    }
+
+    /// <summary>
     /// Décode une polyligne encodée (format Google, 5 décimales, latitude puis longitude) en points WGS84.
     /// </summary>
     public static List<GPSCoords> DecodePolyline(string pEncoded)

@@ -8,7 +8,6 @@ using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
 using ORS;
-using ExtensionFunctions;
 using UnityEngine.Events;
 using Journey = JourneyModule.Journey;
 

@@ -94,8 +94,7 @@ public class IsochroneModule : MonoBehaviour, IModule
         }
         else
         {
-            int lMinutes = Mathf.RoundToInt(lSmallest / 60f);
-            lText = lMinutes < 60 ? lMinutes + " min" : lMinutes / 60 + "h" + (lMinutes % 60 > 0 ? (lMinutes % 60).ToString("00") : "");
+            lText = Utils.SecondDurationToString(lSmallest);
         }
         return (pLessThan ? "< " : "") + lText;
     }

@@ -2,15 +2,17 @@ using System.Collections;
 using System.Collections.Generic;
 
 /// <summary>
-/// Animations jouées ensemble : le groupe finit quand toutes ont fini.
+/// Animations jouées ensemble, après pDelay secondes : le groupe finit quand toutes ont fini.
 /// </summary>
 public class UIAnim_Group : UIAnimation
 {
     private readonly List<UIAnimation> mAnimations = new List<UIAnimation>();
+    private readonly float mDelay;
     private int mRunning;
 
-    public UIAnim_Group(bool pWaitFrame = true) : base(pWaitFrame)
+    public UIAnim_Group(bool pWaitFrame = true, float pDelay = 0f) : base(pWaitFrame)
     {
+        mDelay = pDelay;
     }
 
     public void AddAnimation(UIAnimation pAnimation)
@@ -20,6 +22,10 @@ public class UIAnim_Group : UIAnimation
 
     protected override IEnumerator Play()
     {
+        if (mDelay > 0f)
+        {
+            yield return new UnityEngine.WaitForSeconds(mDelay);
+        }
         mRunning = mAnimations.Count;
         foreach (UIAnimation lAnimation in mAnimations)
         {

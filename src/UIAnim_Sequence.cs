@@ -8,7 +8,7 @@ public class UIAnim_Sequence : UIAnimation
 {
     private readonly List<UIAnimation> mAnimations = new List<UIAnimation>();
 
-    public UIAnim_Sequence(bool pWaitFrame) : base(pWaitFrame)
+    public UIAnim_Sequence(bool pWaitFrame = true) : base(pWaitFrame)
     {
     }
 

@@ -112,6 +112,15 @@ public static class Utils
     }
 
     /// <summary>
+    /// Une durée en secondes, en minutes entamées : "25 min", "1h30", "2h" (itinéraires, zones accessibles).
+    /// </summary>
+    public static string SecondDurationToString(float pSeconds)
+    {
+        int lMinutes = Mathf.CeilToInt(pSeconds / 60f);
+        return lMinutes < 60 ? lMinutes + " min" : lMinutes / 60 + "h" + (lMinutes % 60 > 0 ? (lMinutes % 60).ToString("00") : "");
+    }
+
+    /// <summary>
     /// Le QR code de pText (correction d'erreurs Q, marge comprise), carré de pSize pixels : modules pFront sur fond pBack.
     /// </summary>
     public static Sprite StringToQRCode(string pText, Color pBack, Color pFront, int pSize)

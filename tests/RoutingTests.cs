@@ -15,7 +15,7 @@ using Xunit;
 /// </summary>
 public class RoutingTests : IDisposable
 {
-    private const string cKey = "cle-de-test";
+    internal const string cKey = "cle-de-test";
 
     private readonly PlayerHost mPlayer = new PlayerHost();
     private Process mServer;
@@ -32,23 +32,7 @@ public class RoutingTests : IDisposable
     /// <summary>The stand-in server, then the kiosk with these modules, pointed at the server, at the kiosk position given.</summary>
     private void Start(string pModules, string pTabCoord = "[920312, 6579687]")
     {
-        TcpListener lListener = new TcpListener(IPAddress.Loopback, 0);
-        lListener.Start();
-        int lPort = ((IPEndPoint)lListener.LocalEndpoint).Port;
-        lListener.Stop();
-        string lConfiguration = Path.GetFileName(Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)));
-        ProcessStartInfo lStart = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-        lStart.ArgumentList.Add(Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/Servers/RoutingServer/bin", lConfiguration, "net10.0/RoutingServer.dll")));
-        lStart.ArgumentList.Add(lPort.ToString());
-        lStart.ArgumentList.Add(cKey);
-        mServer = Process.Start(lStart);
-        mServer.BeginOutputReadLine();
-        mServer.BeginErrorReadLine();
-        for (Stopwatch lWatch = Stopwatch.StartNew(); !Listens(lPort); System.Threading.Thread.Sleep(100))
-        {
-            Assert.True(lWatch.Elapsed.TotalSeconds < 30, "RoutingServer did not start");
-        }
-
+        mServer = StartServer(out int lPort);
         string lRoot = TerrainFolder.WriteSite();
         JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(lRoot, Config.cFileName)));
         lConfig["modules"]["activation"] = JSON.Parse(pModules);
@@ -56,6 +40,28 @@ public class RoutingTests : IDisposable
         lConfig["other"]["TabCoord"] = JSON.Parse(pTabCoord);
         File.WriteAllText(Path.Combine(lRoot, Config.cFileName), lConfig.ToString());
         Assert.Contains("Application prête", mPlayer.Start("EmptyApp", lRoot) + mPlayer.Execute("wait 10"));
+    }
+
+    /// <summary>The stand-in routing server on a free port, with the key cKey, once it listens.</summary>
+    internal static Process StartServer(out int pPort)
+    {
+        TcpListener lListener = new TcpListener(IPAddress.Loopback, 0);
+        lListener.Start();
+        pPort = ((IPEndPoint)lListener.LocalEndpoint).Port;
+        lListener.Stop();
+        string lConfiguration = Path.GetFileName(Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)));
+        ProcessStartInfo lStart = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+        lStart.ArgumentList.Add(Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/Servers/RoutingServer/bin", lConfiguration, "net10.0/RoutingServer.dll")));
+        lStart.ArgumentList.Add(pPort.ToString());
+        lStart.ArgumentList.Add(cKey);
+        Process lServer = Process.Start(lStart);
+        lServer.BeginOutputReadLine();
+        lServer.BeginErrorReadLine();
+        for (Stopwatch lWatch = Stopwatch.StartNew(); !Listens(pPort); System.Threading.Thread.Sleep(100))
+        {
+            Assert.True(lWatch.Elapsed.TotalSeconds < 30, "RoutingServer did not start");
+        }
+        return lServer;
     }
 
     private static bool Listens(int pPort)

@@ -98,9 +98,10 @@ public static class TerrainFolder
         return lBytes;
     }
 
-    private static void WritePng(string pPath, byte pGreen)
+    /// <summary>A square PNG of pSize pixels, all of the same green.</summary>
+    internal static void WritePng(string pPath, byte pGreen, int pSize = 4)
     {
-        byte[] lPixels = new byte[4 * 4 * 4];
+        byte[] lPixels = new byte[pSize * pSize * 4];
         for (int i = 0; i < lPixels.Length; i += 4)
         {
             lPixels[i + 1] = pGreen;
@@ -108,7 +109,7 @@ public static class TerrainFolder
         }
         using (FileStream lStream = File.Create(pPath))
         {
-            new ImageWriter().WritePng(lPixels, 4, 4, ColorComponents.RedGreenBlueAlpha, lStream);
+            new ImageWriter().WritePng(lPixels, pSize, pSize, ColorComponents.RedGreenBlueAlpha, lStream);
         }
     }
 }

@@ -144,4 +144,9 @@ namespace UnityEngine
     public sealed class WaitForEndOfFrame
     {
     }
+
+    /// <summary>Unity resumes after the next physics step; here, at the next frame.</summary>
+    public sealed class WaitForFixedUpdate
+    {
+    }
 }

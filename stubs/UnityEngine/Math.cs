@@ -178,6 +178,8 @@ namespace UnityEngine
 
         public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
 
+        public static Vector4 operator *(Vector4 a, float d) { return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d); }
+
         /// <summary>The point a fraction t (clamped) of the way from a to b.</summary>
         public static Vector4 Lerp(Vector4 a, Vector4 b, float t)
         {
@@ -369,6 +371,7 @@ namespace UnityEngine
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
+        public static float Ceil(float f) { return (float)Math.Ceiling(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
         public static float Exp(float power) { return (float)Math.Exp(power); }
         public static float Sin(float f) { return (float)Math.Sin(f); }

@@ -1,7 +1,35 @@
-// Stand-in for Unity's engine (not rebuilt here): the UI components as plain state (Graphic, Image, RawImage, Text, Mask, Button, Slider, InputField, ScrollRect).
+// Stand-in for Unity's engine (not rebuilt here): the UI components as plain state (Graphic, Image, RawImage, Text, Mask, Button, Slider, InputField, ScrollRect), and a TextGenerator that measures text roughly.
 using System;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
+
+namespace UnityEngine
+{
+    public struct TextGenerationSettings
+    {
+        public Font font;
+        public int fontSize;
+        public Vector2 generationExtents;
+    }
+
+    public class TextGenerator
+    {
+        /// <summary>
+        /// Unity lays the text out with its font; the stand-in has no glyphs: each character is half the font size wide,
+        /// each line (wrapped at the width of the extents) the font size high.
+        /// </summary>
+        public float GetPreferredHeight(string str, TextGenerationSettings settings)
+        {
+            int lPerLine = Math.Max(1, (int)(settings.generationExtents.x / (settings.fontSize * 0.5f)));
+            int lLines = 0;
+            foreach (string lLine in str.Split('\n'))
+            {
+                lLines += Math.Max(1, (lLine.Length + lPerLine - 1) / lPerLine);
+            }
+            return lLines * settings.fontSize;
+        }
+    }
+}
 
 namespace UnityEngine.UI
 {
@@ -76,6 +104,11 @@ namespace UnityEngine.UI
 
         public Font font;
         public int fontSize = 14;
+
+        public TextGenerationSettings GetGenerationSettings(Vector2 extents)
+        {
+            return new TextGenerationSettings { font = font, fontSize = fontSize, generationExtents = extents };
+        }
     }
 
     /// <summary>Clips raycasts (and, in Unity, drawing) of its children to its rect.</summary>
