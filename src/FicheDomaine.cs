@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using Paroxe.PdfRenderer.WebGL;
 using SimpleJSON;
 using UITemplateUsageCustom;
 using UnityEngine;

@@ -31,16 +31,25 @@ public static class TexturesUtils
     }
 
     /// <summary>
+    /// Sprite de l'image du fichier pPath (la texture d'erreur si elle est absente ou illisible).
+    /// </summary>
+    public static Sprite SpriteFromFile(string pPath)
+    {
+        Texture2D lTexture = TextureFromFile(pPath, FilterMode.Trilinear, TextureWrapMode.Clamp);
+        return Sprite.Create(lTexture, new Rect(0, 0, lTexture.width, lTexture.height), new Vector2(0.5f, 0.5f));
+    }
+
+    /// <summary>
     /// Pose sur pImage le sprite de l'image du fichier pPath, une image de jeu plus tard (les images d'une liste se
     /// chargent ainsi l'une après l'autre), puis appelle pOnLoaded.
     /// </summary>
     public static IEnumerator SpriteFromFile_Coroutine(string pPath, Image pImage, Action pOnLoaded = null)
     {
         yield return null;
-        Texture2D lTexture = TextureFromFile(pPath, FilterMode.Trilinear, TextureWrapMode.Clamp);
+        Sprite lSprite = SpriteFromFile(pPath);
         if (pImage != null)
         {
-            pImage.sprite = Sprite.Create(lTexture, new Rect(0, 0, lTexture.width, lTexture.height), new Vector2(0.5f, 0.5f));
+            pImage.sprite = lSprite;
         }
         if (pOnLoaded != null)
         {

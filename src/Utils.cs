@@ -2,12 +2,13 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using QRCoder;
+using SimpleJSON;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// Fonctions utilitaires communes : création d'objets depuis les prefabs, tests de types, interface sous le doigt ou à une position, polylignes, QR codes.
+/// Fonctions utilitaires communes : création d'objets depuis les prefabs, listes JSON, tests de types, interface sous le doigt ou à une position, polylignes, QR codes.
 /// </summary>
 public static class Utils
 {
@@ -39,6 +40,27 @@ public static class Utils
     {
         object lComponent = CreateObjectWithInterface(pPrefab, pInterface, out pObject);
         return lComponent is T lTyped ? lTyped : default(T);
+    }
+
+    /// <summary>
+    /// Instancie le prefab pPrefab (Resources) et renvoie son composant T (null sinon).
+    /// </summary>
+    public static T CreateObjectWithComponent<T>(string pPrefab) where T : Component
+    {
+        return CreateObjectWithInterface<T>(pPrefab, typeof(T), out GameObject lObject);
+    }
+
+    /// <summary>
+    /// Les valeurs d'un tableau JSON (vide si le noeud est absent).
+    /// </summary>
+    public static List<string> CreateListFromJSONTable(JSONNode pTable)
+    {
+        List<string> lValues = new List<string>();
+        for (int i = 0; pTable != null && i < pTable.Count; i++)
+        {
+            lValues.Add(pTable[i].Value);
+        }
+        return lValues;
     }
 
     /// <summary>

@@ -36,6 +36,13 @@ namespace UnityEngine
     }
 
     /// <summary>A font asset: a placeholder named after what was asked.</summary>
+    /// <summary>Where a text stands in its rect (the stand-in lays out no text).</summary>
+    public enum TextAnchor
+    {
+        UpperLeft,
+        LowerRight
+    }
+
     public sealed class Font : Object
     {
     }

@@ -31,6 +31,37 @@ namespace UnityEngine
 
         public Transform transform { get { return mTransform; } }
 
+        /// <summary>The first active object of that name in the scene (null if none).</summary>
+        public static GameObject Find(string name)
+        {
+            foreach (GameObject lRoot in PlayerLoop.mRoots)
+            {
+                Transform lFound = lRoot.activeSelf ? FindActive(lRoot.mTransform, name) : null;
+                if (lFound != null)
+                {
+                    return lFound.mGameObject;
+                }
+            }
+            return null;
+        }
+
+        private static Transform FindActive(Transform pTransform, string pName)
+        {
+            if (pTransform.mGameObject.mName == pName)
+            {
+                return pTransform;
+            }
+            foreach (Transform lChild in pTransform.mChildren)
+            {
+                Transform lFound = lChild.mGameObject.mActiveSelf ? FindActive(lChild, pName) : null;
+                if (lFound != null)
+                {
+                    return lFound;
+                }
+            }
+            return null;
+        }
+
         public GameObject gameObject { get { return this; } }
 
         public bool activeSelf { get { return mActiveSelf; } }

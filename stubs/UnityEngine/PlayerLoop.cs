@@ -251,6 +251,8 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; } = PlayerLoop.FrameTime;
+        /// <summary>Unity smooths the frame time; here every frame takes the same step.</summary>
+        public static float smoothDeltaTime { get { return deltaTime; } }
         public static int frameCount { get; internal set; }
     }
 }

@@ -87,7 +87,7 @@ namespace UnityEngine
             GameObject lRoot = lLevels.Count > 0 ? lLevels[0] : null;
             foreach ((Component lComponent, string lField, string lPath) in lWires)
             {
-                if (SetNumbers(lComponent, lField, lPath))
+                if (SetNumbers(lComponent, lField, lPath) || WireArray(pName, lRoot, lComponent, lField, lPath))
                 {
                     continue;
                 }
@@ -165,9 +165,15 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>A value that the inspector sets, given as numbers: "size=10 0 10" (a Vector3), "pivot=1 0" (a Vector2) or "radius=2" (a float).</summary>
+        /// <summary>A value that the inspector sets, given as numbers: "size=10 0 10" (a Vector3), "pivot=1 0" (a Vector2) or "radius=2" (a float), or "isOn=false" (a bool).</summary>
         private static bool SetNumbers(Component pComponent, string pMember, string pText)
         {
+            PropertyInfo lBool = pComponent.GetType().GetProperty(pMember);
+            if (lBool != null && lBool.PropertyType == typeof(bool) && bool.TryParse(pText, out bool lFlag))
+            {
+                lBool.SetValue(pComponent, lFlag);
+                return true;
+            }
             string[] lWords = pText.Split(' ', StringSplitOptions.RemoveEmptyEntries);
             float[] lNumbers = new float[lWords.Length];
             for (int i = 0; i < lWords.Length; i++)
@@ -185,6 +191,30 @@ namespace UnityEngine
                 return false;
             }
             lProperty.SetValue(pComponent, lValue);
+            return true;
+        }
+
+        /// <summary>An array field, given as paths joined by '|': "fitters=Top|Bottom" gets the component of each object.</summary>
+        private static bool WireArray(string pName, GameObject pRoot, Component pComponent, string pMember, string pPaths)
+        {
+            FieldInfo lField = pComponent.GetType().GetField(pMember, BindingFlags.Instance | BindingFlags.Public);
+            if (lField == null || !lField.FieldType.IsArray)
+            {
+                return false;
+            }
+            string[] lPaths = pPaths.Split('|', StringSplitOptions.RemoveEmptyEntries);
+            Array lValues = Array.CreateInstance(lField.FieldType.GetElementType(), lPaths.Length);
+            for (int i = 0; i < lPaths.Length; i++)
+            {
+                Transform lTarget = lPaths[i] == "." ? pRoot.transform : pRoot.transform.Find(lPaths[i]);
+                Component lValue = lTarget == null ? null : lTarget.GetComponent(lField.FieldType.GetElementType());
+                if (lValue == null)
+                {
+                    Debug.LogError("Prefab " + pName + ": no " + lField.FieldType.GetElementType().Name + " at '" + lPaths[i] + "' for " + pMember);
+                }
+                lValues.SetValue(lValue, i);
+            }
+            lField.SetValue(pComponent, lValues);
             return true;
         }
 

@@ -1,9 +1,10 @@
 // Stand-in for Unity's engine (not rebuilt here): Transform, the hierarchy and its local/world maths.
+using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component
+    public class Transform : Component, IEnumerable
     {
         internal Transform mParent;
         internal readonly List<Transform> mChildren = new List<Transform>();
@@ -22,6 +23,12 @@ namespace UnityEngine
         }
 
         public int childCount { get { return mChildren.Count; } }
+
+        /// <summary>The children, as they are when the loop starts.</summary>
+        public IEnumerator GetEnumerator()
+        {
+            return mChildren.ToArray().GetEnumerator();
+        }
 
         public Transform GetChild(int index)
         {

@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine (not rebuilt here): the UI components as plain state (Graphic, Image, RawImage, Text, Mask, Button, Slider, InputField, ScrollRect).
+// Stand-in for Unity's engine (not rebuilt here): the UI components as plain state (Graphic, Image, RawImage, Text, Outline, Mask, Button, Toggle, Slider, InputField, ScrollRect).
 using System;
 using UnityEngine.EventSystems;
 using UnityEngine.Events;
@@ -76,6 +76,13 @@ namespace UnityEngine.UI
 
         public Font font;
         public int fontSize = 14;
+        public TextAnchor alignment = TextAnchor.UpperLeft;
+    }
+
+    /// <summary>An outline around a text or an image (drawn by Unity; kept as its colour here).</summary>
+    public class Outline : UIBehaviour
+    {
+        public Color effectColor { get; set; } = Color.black;
     }
 
     /// <summary>Clips raycasts (and, in Unity, drawing) of its children to its rect.</summary>
@@ -97,6 +104,15 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         private bool mInteractable = true;
+
+        /// <summary>The Image that shows the Selectable: the object's own, unless one is set.</summary>
+        public Image image
+        {
+            get { return mImage != null ? mImage : GetComponent<Image>(); }
+            set { mImage = value; }
+        }
+
+        private Image mImage;
 
         public ColorBlock colors { get; set; } = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white, pressedColor = Color.white, selectedColor = Color.white };
 
@@ -136,6 +152,45 @@ namespace UnityEngine.UI
             if (eventData.button == PointerEventData.InputButton.Left && isActiveAndEnabled && interactable)
             {
                 mOnClick.Invoke();
+            }
+        }
+    }
+
+    /// <summary>A check box: a click switches isOn; each change of isOn raises onValueChanged.</summary>
+    public class Toggle : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        private bool mIsOn = true;
+        private ToggleEvent mOnValueChanged = new ToggleEvent();
+
+        public ToggleEvent onValueChanged
+        {
+            get { return mOnValueChanged; }
+            set { mOnValueChanged = value; }
+        }
+
+        public bool isOn
+        {
+            get { return mIsOn; }
+            set
+            {
+                if (mIsOn != value)
+                {
+                    mIsOn = value;
+                    mOnValueChanged.Invoke(mIsOn);
+                }
+            }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button == PointerEventData.InputButton.Left && isActiveAndEnabled && interactable)
+            {
+                isOn = !isOn;
             }
         }
     }
@@ -217,6 +272,14 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class ScrollRect : UIBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
     {
+        /// <summary>How the content behaves past its bounds; here it always goes straight back.</summary>
+        public enum MovementType
+        {
+            Unrestricted,
+            Elastic,
+            Clamped
+        }
+
         private RectTransform mContent;
         private RectTransform mViewport;
         [NonSerialized] private bool mDragging;
@@ -228,6 +291,8 @@ namespace UnityEngine.UI
             get { return mContent; }
             set { mContent = value; }
         }
+
+        public MovementType movementType { get; set; } = MovementType.Elastic;
 
         public RectTransform viewport
         {
