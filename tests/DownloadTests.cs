@@ -1,8 +1,5 @@
 using System;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using SimpleJSON;
 using StbImageWriteSharp;
@@ -17,15 +14,12 @@ public class DownloadTests : IDisposable
     private static int mPort;
     private static string mHost;
     private readonly string mServed = Path.Combine(Path.GetTempPath(), "kiosk-served-" + Guid.NewGuid().ToString("N"));
-    private Process mServer;
+    private StandInServer mServer;
 
     [ModuleInitializer]
     internal static void UseTheStandInAsProxy()
     {
-        TcpListener lListener = new TcpListener(IPAddress.Loopback, 0);
-        lListener.Start();
-        mPort = ((IPEndPoint)lListener.LocalEndpoint).Port;
-        lListener.Stop();
+        mPort = StandInServer.FreePort();
         mHost = "http://127.0.0.1:" + mPort;
         Environment.SetEnvironmentVariable("http_proxy", mHost);
         Environment.SetEnvironmentVariable("no_proxy", "127.0.0.1,localhost");
@@ -46,39 +40,12 @@ public class DownloadTests : IDisposable
         Write("App/Projets/fullLandmark_v2/38_landmarks_infos.json", "[]");
         Write("media/visite.mp4", "mp4");
         Write("media/guide.pdf", "%PDF-1.4");
-        string lConfiguration = Path.GetFileName(Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)));
-        ProcessStartInfo lStart = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-        lStart.ArgumentList.Add(Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/Servers/FileServer/bin", lConfiguration, "net10.0/FileServer.dll")));
-        lStart.ArgumentList.Add(mServed);
-        lStart.ArgumentList.Add(mPort.ToString());
-        mServer = Process.Start(lStart);
-        mServer.OutputDataReceived += (pSender, pLine) => { };
-        mServer.ErrorDataReceived += (pSender, pLine) => { };
-        mServer.BeginOutputReadLine();
-        mServer.BeginErrorReadLine();
-        for (Stopwatch lWatch = Stopwatch.StartNew(); lWatch.Elapsed.TotalSeconds < 30; System.Threading.Thread.Sleep(100))
-        {
-            try
-            {
-                using (new TcpClient("127.0.0.1", mPort))
-                {
-                    return;
-                }
-            }
-            catch (SocketException)
-            {
-            }
-        }
-        throw new TimeoutException("FileServer did not start");
+        mServer = new StandInServer("FileServer", mPort, mServed, mPort.ToString());
     }
 
     public void Dispose()
     {
-        if (mServer != null)
-        {
-            mServer.Kill(true);
-            mServer.WaitForExit();
-        }
+        mServer?.Dispose();
         if (Directory.Exists(mServed))
         {
             Directory.Delete(mServed, true);

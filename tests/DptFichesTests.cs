@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using SimpleJSON;
 using UnityEngine;
@@ -20,15 +19,11 @@ public class DptFichesTests : IDisposable
     private const string cDescription = "Tabs/DescriptionTab/Viewport/DescriptionTabContent/";
 
     private readonly PlayerHost mPlayer = new PlayerHost();
-    private Process mServer;
+    private StandInServer mServer;
 
     public void Dispose()
     {
-        if (mServer != null && !mServer.HasExited)
-        {
-            mServer.Kill(true);
-            mServer.WaitForExit();
-        }
+        mServer?.Dispose();
     }
 
     /// <summary>The routing server, then the kiosk on the content (its photos 4, 6 and 12 px wide), and the fiche opened from the office's list.</summary>

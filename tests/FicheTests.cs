@@ -1,9 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -17,15 +14,11 @@ public class FicheTests : IDisposable
     private const string cMenu = "Brirelio/BrirelioMenu/MenuPart/";
 
     private readonly PlayerHost mPlayer = new PlayerHost();
-    private Process mServer;
+    private StandInServer mServer;
 
     public void Dispose()
     {
-        if (mServer != null && !mServer.HasExited)
-        {
-            mServer.Kill(true);
-            mServer.WaitForExit();
-        }
+        mServer?.Dispose();
     }
 
     /// <summary>The site with the photos and the slope map in Media, these modules, the app started.</summary>
@@ -53,28 +46,9 @@ public class FicheTests : IDisposable
     /// <summary>The routing stand-in on a free port, as tests/RoutingTests.cs starts it (without a key).</summary>
     private int StartRoutingServer()
     {
-        TcpListener lListener = new TcpListener(IPAddress.Loopback, 0);
-        lListener.Start();
-        int lPort = ((IPEndPoint)lListener.LocalEndpoint).Port;
-        lListener.Stop();
-        string lConfiguration = Path.GetFileName(Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)));
-        ProcessStartInfo lStart = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
-        lStart.ArgumentList.Add(Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/Servers/RoutingServer/bin", lConfiguration, "net10.0/RoutingServer.dll")));
-        lStart.ArgumentList.Add(lPort.ToString());
-        mServer = Process.Start(lStart);
-        mServer.BeginOutputReadLine();
-        for (Stopwatch lWatch = Stopwatch.StartNew(); lWatch.Elapsed.TotalSeconds < 30; System.Threading.Thread.Sleep(100))
-        {
-            try
-            {
-                new TcpClient("127.0.0.1", lPort).Dispose();
-                return lPort;
-            }
-            catch (SocketException)
-            {
-            }
-        }
-        throw new TimeoutException("RoutingServer did not start");
+        int lPort = StandInServer.FreePort();
+        mServer = new StandInServer("RoutingServer", lPort, lPort.ToString());
+        return lPort;
     }
 
     /// <summary>The text of the QR code that the image shows, read from its pixels by ZXing.</summary>

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
-using System.Net;
-using System.Net.Sockets;
 using ORS;
 using SimpleJSON;
 using UnityEngine;
@@ -18,15 +15,11 @@ public class RoutingTests : IDisposable
     internal const string cKey = "cle-de-test";
 
     private readonly PlayerHost mPlayer = new PlayerHost();
-    private Process mServer;
+    private StandInServer mServer;
 
     public void Dispose()
     {
-        if (mServer != null && !mServer.HasExited)
-        {
-            mServer.Kill(true);
-            mServer.WaitForExit();
-        }
+        mServer?.Dispose();
     }
 
     /// <summary>The stand-in server, then the kiosk with these modules, pointed at the server, at the kiosk position given.</summary>
@@ -43,40 +36,10 @@ public class RoutingTests : IDisposable
     }
 
     /// <summary>The stand-in routing server on a free port, with the key cKey, once it listens.</summary>
-    internal static Process StartServer(out int pPort)
+    internal static StandInServer StartServer(out int pPort)
     {
-        TcpListener lListener = new TcpListener(IPAddress.Loopback, 0);
-        lListener.Start();
-        pPort = ((IPEndPoint)lListener.LocalEndpoint).Port;
-        lListener.Stop();
-        string lConfiguration = Path.GetFileName(Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)));
-        ProcessStartInfo lStart = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-        lStart.ArgumentList.Add(Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/Servers/RoutingServer/bin", lConfiguration, "net10.0/RoutingServer.dll")));
-        lStart.ArgumentList.Add(pPort.ToString());
-        lStart.ArgumentList.Add(cKey);
-        Process lServer = Process.Start(lStart);
-        lServer.BeginOutputReadLine();
-        lServer.BeginErrorReadLine();
-        for (Stopwatch lWatch = Stopwatch.StartNew(); !Listens(pPort); System.Threading.Thread.Sleep(100))
-        {
-            Assert.True(lWatch.Elapsed.TotalSeconds < 30, "RoutingServer did not start");
-        }
-        return lServer;
-    }
-
-    private static bool Listens(int pPort)
-    {
-        try
-        {
-            using (new TcpClient("127.0.0.1", pPort))
-            {
-                return true;
-            }
-        }
-        catch (SocketException)
-        {
-            return false;
-        }
+        pPort = StandInServer.FreePort();
+        return new StandInServer("RoutingServer", pPort, pPort.ToString(), cKey);
     }
 
     private static DataNode Node(string pId)
@@ -116,8 +79,7 @@ public class RoutingTests : IDisposable
 
         // No journey to a node that is not on the map, nor without the server.
         lModule.StartCoroutine(lModule.GetTrackFromDefaultCenter(Node("home"), TransportProfile.FootWalking, lJourneys.Add, () => lErrors++));
-        mServer.Kill(true);
-        mServer.WaitForExit();
+        mServer.Dispose();
         lModule.StartCoroutine(lModule.GetTrackFromDefaultCenter(Node("poi"), TransportProfile.CyclingRegular, lJourneys.Add, () => lErrors++));
         Assert.DoesNotContain("line Journey", mPlayer.Execute("wait 1") + mPlayer.Execute("screen"));
         Assert.Equal(2, lErrors);

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
 using SimpleJSON;
 using Xunit;
@@ -25,7 +22,7 @@ public class TransportTests : IDisposable
     private static readonly int[][] cStops = { new[] { 920100, 6579900 }, new[] { 920300, 6579700 }, new[] { 920500, 6579500 } };
 
     private string mServed;
-    private readonly List<Process> mServers = new List<Process>();
+    private readonly List<StandInServer> mServers = new List<StandInServer>();
     private readonly PlayerHost mPlayer = new PlayerHost();
     private string mRoot;
 
@@ -42,49 +39,17 @@ public class TransportTests : IDisposable
         return lLonLat[1] + "," + lLonLat[0];
     }
 
-    private static int FreePort()
-    {
-        TcpListener lListener = new TcpListener(IPAddress.Loopback, 0);
-        lListener.Start();
-        int lPort = ((IPEndPoint)lListener.LocalEndpoint).Port;
-        lListener.Stop();
-        return lPort;
-    }
-
-    /// <summary>Starts the stand-in server stubs/Servers/pName on the folder and waits for its port.</summary>
+    /// <summary>Starts the stand-in server stubs/Servers/pName on the folder and gives its port.</summary>
     internal int Serve(string pName, string pFolder)
     {
-        int lPort = FreePort();
-        string lConfiguration = Path.GetFileName(Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(AppContext.BaseDirectory)));
-        ProcessStartInfo lStart = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-        lStart.ArgumentList.Add(Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "../../../../stubs/Servers", pName, "bin", lConfiguration, "net10.0", pName + ".dll")));
-        lStart.ArgumentList.Add(pFolder);
-        lStart.ArgumentList.Add(lPort.ToString());
-        Process lServer = Process.Start(lStart);
-        lServer.OutputDataReceived += (pSender, pLine) => { };
-        lServer.ErrorDataReceived += (pSender, pLine) => { };
-        lServer.BeginOutputReadLine();
-        lServer.BeginErrorReadLine();
-        mServers.Add(lServer);
-        for (Stopwatch lWatch = Stopwatch.StartNew(); lWatch.Elapsed.TotalSeconds < 30; System.Threading.Thread.Sleep(100))
-        {
-            try
-            {
-                using (new TcpClient("127.0.0.1", lPort))
-                {
-                    return lPort;
-                }
-            }
-            catch (SocketException)
-            {
-            }
-        }
-        throw new TimeoutException(pName + " did not start");
+        int lPort = StandInServer.FreePort();
+        mServers.Add(new StandInServer(pName, lPort, pFolder, lPort.ToString()));
+        return lPort;
     }
 
     internal void StopServers()
     {
-        mServers.ForEach(pServer => { pServer.Kill(true); pServer.WaitForExit(); });
+        mServers.ForEach(pServer => pServer.Dispose());
         mServers.Clear();
     }
 
