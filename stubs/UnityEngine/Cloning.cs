@@ -107,7 +107,7 @@ namespace UnityEngine
             {
                 return pMap.TryGetValue(lObject, out Object lCopied) ? lCopied : lObject;
             }
-            if (pValue is UnityEvent)
+            if (pValue is UnityEventBase)
             {
                 // Only listeners added by code exist here, and Unity does not copy those.
                 return Activator.CreateInstance(pValue.GetType(), true);
@@ -155,7 +155,7 @@ namespace UnityEngine
             }
             if (pType.Assembly == typeof(Object).Assembly)
             {
-                return pType.IsValueType || typeof(UnityEvent).IsAssignableFrom(pType);
+                return pType.IsValueType || typeof(UnityEventBase).IsAssignableFrom(pType);
             }
             bool lSystem = pType.Namespace != null && pType.Namespace.StartsWith("System");
             return !lSystem && !typeof(Delegate).IsAssignableFrom(pType) && IsSerializable(pType) && !pType.IsAbstract;

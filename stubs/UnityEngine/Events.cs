@@ -7,8 +7,14 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
 
+    /// <summary>What every UnityEvent is: Instantiate gives each copy its own, without the listeners added by code.</summary>
     [Serializable]
-    public class UnityEvent
+    public abstract class UnityEventBase
+    {
+    }
+
+    [Serializable]
+    public class UnityEvent : UnityEventBase
     {
         // Listeners added by code are not copied by Instantiate, as in Unity.
         [NonSerialized] private readonly List<UnityAction> mListeners = new List<UnityAction>();
@@ -28,7 +34,7 @@ namespace UnityEngine.Events
     }
 
     [Serializable]
-    public class UnityEvent<T0>
+    public class UnityEvent<T0> : UnityEventBase
     {
         [NonSerialized] private readonly List<UnityAction<T0>> mListeners = new List<UnityAction<T0>>();
 
