@@ -14,6 +14,8 @@ public abstract class BaseApplication : MonoBehaviour
     private static BaseApplication mInstance;
 
     private readonly List<IModule> mModules = new List<IModule>();
+    // Les modules sans Update propre (CamRotatorModule, LandmarkModule, MinimapModule en ont une, qui les met à jour).
+    private readonly List<IModule> mUpdatedModules = new List<IModule>();
     private bool mStarted = false;
 
     public Canvas MainCanvas { get; protected set; }
@@ -124,6 +126,10 @@ public abstract class BaseApplication : MonoBehaviour
             }
             IModule lModule = (IModule)new GameObject(lActivation.Key).AddComponent(lType);
             mModules.Add(lModule);
+            if (lType.GetMethod("Update", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
+            {
+                mUpdatedModules.Add(lModule);
+            }
             LoadingManager.SetInfo("Chargement du module " + lActivation.Key);
             yield return StartCoroutine(lModule.Setup(Style.GetStyle(lActivation.Key), lNodes, LanguageManager.CurrentLanguage));
         }
@@ -135,13 +141,9 @@ public abstract class BaseApplication : MonoBehaviour
         {
             return;
         }
-        foreach (IModule lModule in mModules)
+        foreach (IModule lModule in mUpdatedModules)
         {
-            // Un module qui a sa propre Update (CamRotatorModule, LandmarkModule, MinimapModule) s'y met à jour lui-même.
-            if (lModule.GetType().GetMethod("Update", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) == null)
-            {
-                lModule.UpdateModule();
-            }
+            lModule.UpdateModule();
         }
     }
 }

@@ -94,7 +94,7 @@ public class CitizModule : MonoBehaviour, IModule
         return node;
     }
 
-    private JSONNode CreateParentStructure(DataNode pNode, out JSONNode lastMenu)
+    internal static JSONNode CreateParentStructure(DataNode pNode, out JSONNode lastMenu)
     {
         JSONNode root = new JSONObject();
         root["menu"] = new JSONArray();

@@ -20,22 +20,12 @@ public static class Config
         Debug.Log("Configuration : " + lPath);
     }
 
-    private static List<string> ReadList(JSONNode pNode)
-    {
-        List<string> lList = new List<string>();
-        for (int i = 0; i < pNode.Count; ++i)
-        {
-            lList.Add(pNode[i].Value);
-        }
-        return lList;
-    }
-
     /// <summary>
     /// Adresses des styles du projet.
     /// </summary>
     public static List<string> Styles()
     {
-        return ReadList(mRoot["styles"]);
+        return Utils.CreateListFromJSONTable(mRoot["styles"]);
     }
 
     /// <summary>
@@ -43,7 +33,7 @@ public static class Config
     /// </summary>
     public static IEnumerable<string> GetURLs()
     {
-        return ReadList(mRoot["urls"]);
+        return Utils.CreateListFromJSONTable(mRoot["urls"]);
     }
 
     public static bool GetModuleActivation(string pName, bool pDefault = true)
@@ -64,12 +54,12 @@ public static class Config
     {
         public static List<string> GetLanguages()
         {
-            return ReadList(mRoot["flux"]["languages"]);
+            return Utils.CreateListFromJSONTable(mRoot["flux"]["languages"]);
         }
 
         public static List<string> GetDataUrl(string pLanguage)
         {
-            return ReadList(mRoot["flux"]["data"][pLanguage]);
+            return Utils.CreateListFromJSONTable(mRoot["flux"]["data"][pLanguage]);
         }
     }
 
@@ -93,7 +83,7 @@ public static class Config
         /// </summary>
         public static string[] GetDptLandmarks()
         {
-            return ReadList(mRoot["modules"]["landmarks"]["dpts"]).ToArray();
+            return Utils.CreateListFromJSONTable(mRoot["modules"]["landmarks"]["dpts"]).ToArray();
         }
 
         /// <summary>
@@ -128,7 +118,7 @@ public static class Config
         /// </summary>
         public static string[] GetSnowMenuIds()
         {
-            return ReadList(mRoot["modules"]["snow"]).ToArray();
+            return Utils.CreateListFromJSONTable(mRoot["modules"]["snow"]).ToArray();
         }
 
         /// <summary>

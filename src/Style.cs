@@ -168,14 +168,12 @@ public class Style
 
     public Vector3 GetVec3(InfosEnum pKey)
     {
-        float[] lValues = ParseNumbers(GetRaw(pKey.Value), 3);
-        return new Vector3(lValues[0], lValues[1], lValues[2]);
+        return Utils.Str2Vec3(GetRaw(pKey.Value));
     }
 
     public Vector4 GetVec4(InfosEnum pKey)
     {
-        float[] lValues = ParseNumbers(GetRaw(pKey.Value), 4);
-        return new Vector4(lValues[0], lValues[1], lValues[2], lValues[3]);
+        return Utils.Str2Vec4(GetRaw(pKey.Value));
     }
 
     /// <summary>

@@ -18,26 +18,7 @@ public static class UtilsModule
     /// </summary>
     public static JSONNode CreateParentStructure(DataNode pNode, out JSONNode lastMenu)
     {
-        JSONNode lRoot = new JSONObject();
-        lRoot["menu"] = new JSONArray();
-        lastMenu = lRoot;
-
-        List<DataNode> lParents = new List<DataNode>();
-        for (DataNode lParent = pNode; lParent != null; lParent = DataManager.GetInstance().GetParentNode(lParent))
-        {
-            lParents.Insert(0, lParent);
-        }
-
-        foreach (DataNode lParent in lParents)
-        {
-            JSONNode lNode = new JSONObject();
-            lNode["id"] = lParent.Id;
-            lNode["name"] = lParent.Name;
-            lNode["menu"] = new JSONArray();
-            lastMenu["menu"].Add(lNode);
-            lastMenu = lNode;
-        }
-        return lRoot;
+        return CitizModule.CreateParentStructure(pNode, out lastMenu);
     }
 
     /// <summary>

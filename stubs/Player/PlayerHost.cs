@@ -186,22 +186,16 @@ public class PlayerHost
     /// </summary>
     private static void PrintLabels(GameObject pObject)
     {
-        if (!pObject.activeSelf)
+        foreach (LandmarksGroup lGroup in pObject.GetComponentsInChildren<LandmarksGroup>())
         {
-            return;
-        }
-        LandmarksGroup lGroup = pObject.GetComponent<LandmarksGroup>();
-        Landmark[] lLandmarks = lGroup == null ? null : (Landmark[])typeof(LandmarksGroup).GetField("mLandmarks", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(lGroup);
-        foreach (Landmark lLandmark in lLandmarks ?? new Landmark[0])
-        {
-            if (lLandmark.alpha > 0f)
+            Landmark[] lLandmarks = (Landmark[])typeof(LandmarksGroup).GetField("mLandmarks", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(lGroup);
+            foreach (Landmark lLandmark in lLandmarks ?? new Landmark[0])
             {
-                Console.WriteLine("label " + lLandmark.landmarkName + " at " + lLandmark.worldPos + " alpha " + Mathf.Format(lLandmark.alpha));
+                if (lLandmark.alpha > 0f)
+                {
+                    Console.WriteLine("label " + lLandmark.landmarkName + " at " + lLandmark.worldPos + " alpha " + Mathf.Format(lLandmark.alpha));
+                }
             }
-        }
-        foreach (Transform lChild in pObject.transform.mChildren.ToArray())
-        {
-            PrintLabels(lChild.gameObject);
         }
     }
 
@@ -211,11 +205,7 @@ public class PlayerHost
     /// </summary>
     private static void Where(string pPath)
     {
-        GameObject lTarget = null;
-        foreach (GameObject lRoot in PlayerLoop.mRoots)
-        {
-            lTarget = lTarget ?? FindByPath(lRoot, pPath.Split('/'), 0);
-        }
+        GameObject lTarget = FindByPath(pPath);
         if (lTarget == null)
         {
             Console.WriteLine("Error: no active object '" + pPath + "'");
@@ -252,11 +242,7 @@ public class PlayerHost
     /// </summary>
     private static void Click(string pPathOrText)
     {
-        GameObject lTarget = null;
-        foreach (GameObject lRoot in PlayerLoop.mRoots)
-        {
-            lTarget = lTarget ?? FindByPath(lRoot, pPathOrText.Split('/'), 0);
-        }
+        GameObject lTarget = FindByPath(pPathOrText);
         foreach (GameObject lRoot in PlayerLoop.mRoots)
         {
             lTarget = lTarget ?? FindByText(lRoot, pPathOrText);
@@ -279,6 +265,17 @@ public class PlayerHost
         Input.SetTouch(TouchPhase.Ended, lCenter);
         PlayerLoop.Step();
         Input.Clear();
+    }
+
+    /// <summary>The first active object at that path from a root of the scene, else null.</summary>
+    private static GameObject FindByPath(string pPath)
+    {
+        GameObject lTarget = null;
+        foreach (GameObject lRoot in PlayerLoop.mRoots)
+        {
+            lTarget = lTarget ?? FindByPath(lRoot, pPath.Split('/'), 0);
+        }
+        return lTarget;
     }
 
     private static GameObject FindByPath(GameObject pObject, string[] pNames, int pIndex)

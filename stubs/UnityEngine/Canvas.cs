@@ -35,7 +35,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A font asset: a placeholder named after what was asked.</summary>
     /// <summary>Where a text stands in its rect (the stand-in lays out no text).</summary>
     public enum TextAnchor
     {
@@ -43,6 +42,7 @@ namespace UnityEngine
         LowerRight
     }
 
+    /// <summary>A font asset: a placeholder named after what was asked.</summary>
     public sealed class Font : Object
     {
     }

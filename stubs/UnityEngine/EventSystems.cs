@@ -22,17 +22,7 @@ namespace UnityEngine.EventSystems
         /// <summary>The first active EventSystem of the scene.</summary>
         public static EventSystem current
         {
-            get
-            {
-                foreach (MonoBehaviour lBehaviour in PlayerLoop.mBehaviours)
-                {
-                    if (lBehaviour is EventSystem lSystem && lSystem.isActiveAndEnabled)
-                    {
-                        return lSystem;
-                    }
-                }
-                return null;
-            }
+            get { return FindObjectOfType<EventSystem>(); }
         }
 
         /// <summary>The UI under the pointer's position, topmost first.</summary>
@@ -142,7 +132,7 @@ namespace UnityEngine.EventSystems
 
         internal static void Process()
         {
-            if (!Input.mTouching || !HasEventSystem())
+            if (!Input.mTouching || EventSystem.current == null)
             {
                 return;
             }
@@ -237,18 +227,6 @@ namespace UnityEngine.EventSystems
             mHovered = lHovered;
         }
 
-        private static bool HasEventSystem()
-        {
-            foreach (MonoBehaviour lBehaviour in PlayerLoop.mBehaviours)
-            {
-                if (lBehaviour is EventSystem && lBehaviour.isActiveAndEnabled)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
         /// <summary>
         /// The topmost (last drawn) active Graphic that is a raycast target under the point, on an overlay Canvas; pHits
         /// receives all of them, in drawing order.
@@ -275,9 +253,10 @@ namespace UnityEngine.EventSystems
             {
                 foreach (Graphic lGraphic in pObject.GetComponents<Graphic>())
                 {
-                    if (lGraphic.enabled && lGraphic.raycastTarget && Contains(lGraphic.transform, pPosition) && !pHits.Contains(pObject))
+                    if (lGraphic.enabled && lGraphic.raycastTarget && Contains(lGraphic.transform, pPosition))
                     {
                         pHits.Add(pObject);
+                        break;
                     }
                 }
             }

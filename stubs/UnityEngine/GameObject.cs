@@ -36,27 +36,10 @@ namespace UnityEngine
         {
             foreach (GameObject lRoot in PlayerLoop.mRoots)
             {
-                Transform lFound = lRoot.activeSelf ? FindActive(lRoot.mTransform, name) : null;
+                Transform lFound = Array.Find(lRoot.GetComponentsInChildren<Transform>(), pTransform => pTransform.mGameObject.mName == name);
                 if (lFound != null)
                 {
                     return lFound.mGameObject;
-                }
-            }
-            return null;
-        }
-
-        private static Transform FindActive(Transform pTransform, string pName)
-        {
-            if (pTransform.mGameObject.mName == pName)
-            {
-                return pTransform;
-            }
-            foreach (Transform lChild in pTransform.mChildren)
-            {
-                Transform lFound = lChild.mGameObject.mActiveSelf ? FindActive(lChild, pName) : null;
-                if (lFound != null)
-                {
-                    return lFound;
                 }
             }
             return null;

@@ -91,7 +91,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                Transform lTarget = lPath == "." ? lRoot.transform : lRoot.transform.Find(lPath);
+                Transform lTarget = At(lRoot, lPath);
                 GameObject lPrefab = lTarget == null ? Resources.Load<GameObject>(lPath) : null;
                 if (lTarget == null && lPrefab == null)
                 {
@@ -168,10 +168,10 @@ namespace UnityEngine
         /// <summary>A value that the inspector sets, given as numbers: "size=10 0 10" (a Vector3), "pivot=1 0" (a Vector2) or "radius=2" (a float), or "isOn=false" (a bool).</summary>
         private static bool SetNumbers(Component pComponent, string pMember, string pText)
         {
-            PropertyInfo lBool = pComponent.GetType().GetProperty(pMember);
-            if (lBool != null && lBool.PropertyType == typeof(bool) && bool.TryParse(pText, out bool lFlag))
+            PropertyInfo lProperty = pComponent.GetType().GetProperty(pMember);
+            if (lProperty != null && lProperty.PropertyType == typeof(bool) && bool.TryParse(pText, out bool lFlag))
             {
-                lBool.SetValue(pComponent, lFlag);
+                lProperty.SetValue(pComponent, lFlag);
                 return true;
             }
             string[] lWords = pText.Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -183,15 +183,25 @@ namespace UnityEngine
                     return false;
                 }
             }
-            object lValue = lNumbers.Length == 1 ? lNumbers[0] : (lNumbers.Length == 3 ? new Vector3(lNumbers[0], lNumbers[1], lNumbers[2]) : (object)null);
-            lValue = lNumbers.Length == 2 ? new Vector2(lNumbers[0], lNumbers[1]) : lValue;
-            PropertyInfo lProperty = pComponent.GetType().GetProperty(pMember);
+            object lValue = lNumbers.Length switch
+            {
+                1 => lNumbers[0],
+                2 => new Vector2(lNumbers[0], lNumbers[1]),
+                3 => new Vector3(lNumbers[0], lNumbers[1], lNumbers[2]),
+                _ => null
+            };
             if (lValue == null || lProperty == null || lProperty.PropertyType != lValue.GetType())
             {
                 return false;
             }
             lProperty.SetValue(pComponent, lValue);
             return true;
+        }
+
+        /// <summary>The object at that path inside the prefab, "." being its root; null if none.</summary>
+        private static Transform At(GameObject pRoot, string pPath)
+        {
+            return pPath == "." ? pRoot.transform : pRoot.transform.Find(pPath);
         }
 
         /// <summary>An array field, given as paths joined by '|': "fitters=Top|Bottom" gets the component of each object.</summary>
@@ -206,7 +216,7 @@ namespace UnityEngine
             Array lValues = Array.CreateInstance(lField.FieldType.GetElementType(), lPaths.Length);
             for (int i = 0; i < lPaths.Length; i++)
             {
-                Transform lTarget = lPaths[i] == "." ? pRoot.transform : pRoot.transform.Find(lPaths[i]);
+                Transform lTarget = At(pRoot, lPaths[i]);
                 Component lValue = lTarget == null ? null : lTarget.GetComponent(lField.FieldType.GetElementType());
                 if (lValue == null)
                 {
