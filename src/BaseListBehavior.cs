@@ -53,12 +53,9 @@ namespace UITemplateUsageCustom
         }
 
         /// <summary>
-        /// Les noeuds que la liste montre : ceux qui ont un élément.
+        /// Les noeuds que la liste montre.
         /// </summary>
-        protected virtual List<DataNode> FilterNodes(List<DataNode> pNodes)
-        {
-            return pNodes.FindAll(pNode => pNode.Behaviour.MenuItemTemplate != SimpleListMenu.cNoMenuItem);
-        }
+        protected abstract List<DataNode> FilterNodes(List<DataNode> pNodes);
 
         /// <summary>
         /// L'élément de pNode dans pParent, avec le gabarit pOverrideTemplate (sinon celui du noeud) et le style pStyle

@@ -11,27 +11,21 @@ public class UIAnim_ChangeSize : UIAnimation
     private readonly float mDuration;
     private readonly RectTransform mTarget;
     private readonly Vector2 mSize;
-    private readonly float mDelay;
     private readonly bool[] mAffectAxis;
     private readonly bool mAffectParent;
 
     public UIAnim_ChangeSize(float pDuration, RectTransform pTarget, Vector2 pSize, InterpolationType pInterpolation = InterpolationType.Lerp, float pDelay = 0f,
-        bool pAffectWidth = true, bool pAffectHeight = true, bool affectParent = false) : base(false)
+        bool pAffectWidth = true, bool pAffectHeight = true, bool affectParent = false) : base(false, pDelay)
     {
         mDuration = pDuration;
         mTarget = pTarget;
         mSize = pSize;
-        mDelay = pDelay;
         mAffectAxis = new bool[] { pAffectWidth, pAffectHeight };
         mAffectParent = affectParent;
     }
 
     protected override IEnumerator Play()
     {
-        if (mDelay > 0f)
-        {
-            yield return new WaitForSeconds(mDelay);
-        }
         Vector2 lStart = mTarget.rect.size;
         yield return Progress(mDuration, pProgress =>
         {

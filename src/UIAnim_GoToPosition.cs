@@ -9,22 +9,16 @@ public class UIAnim_GoToPosition : UIAnimation
     private readonly float mDuration;
     private readonly RectTransform mTarget;
     private readonly Vector3 mPosition;
-    private readonly float mDelay;
 
-    public UIAnim_GoToPosition(float pDuration, RectTransform pTarget, Vector3 pPosition, InterpolationType pInterpolation = InterpolationType.Lerp, float pDelay = 0f) : base(false)
+    public UIAnim_GoToPosition(float pDuration, RectTransform pTarget, Vector3 pPosition, InterpolationType pInterpolation = InterpolationType.Lerp, float pDelay = 0f) : base(false, pDelay)
     {
         mDuration = pDuration;
         mTarget = pTarget;
         mPosition = pPosition;
-        mDelay = pDelay;
     }
 
     protected override IEnumerator Play()
     {
-        if (mDelay > 0f)
-        {
-            yield return new WaitForSeconds(mDelay);
-        }
         Vector3 lStart = mTarget.anchoredPosition3D;
         yield return Progress(mDuration, pProgress =>
         {

@@ -7,12 +7,10 @@ using System.Collections.Generic;
 public class UIAnim_Group : UIAnimation
 {
     private readonly List<UIAnimation> mAnimations = new List<UIAnimation>();
-    private readonly float mDelay;
     private int mRunning;
 
-    public UIAnim_Group(bool pWaitFrame = true, float pDelay = 0f) : base(pWaitFrame)
+    public UIAnim_Group(bool pWaitFrame = true, float pDelay = 0f) : base(pWaitFrame, pDelay)
     {
-        mDelay = pDelay;
     }
 
     public void AddAnimation(UIAnimation pAnimation)
@@ -22,10 +20,6 @@ public class UIAnim_Group : UIAnimation
 
     protected override IEnumerator Play()
     {
-        if (mDelay > 0f)
-        {
-            yield return new UnityEngine.WaitForSeconds(mDelay);
-        }
         mRunning = mAnimations.Count;
         foreach (UIAnimation lAnimation in mAnimations)
         {

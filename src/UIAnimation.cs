@@ -3,15 +3,18 @@ using System.Collections;
 using UnityEngine;
 
 /// <summary>
-/// Animation d'interface, jouée dans une coroutine par DoAnimation ; si pWaitFrame, elle attend une image avant de commencer.
+/// Animation d'interface, jouée dans une coroutine par DoAnimation ; si pWaitFrame, elle attend une image avant de commencer,
+/// puis pDelay secondes.
 /// </summary>
 public abstract class UIAnimation
 {
     private readonly bool mWaitFrame;
+    private readonly float mDelay;
 
-    protected UIAnimation(bool pWaitFrame)
+    protected UIAnimation(bool pWaitFrame, float pDelay = 0f)
     {
         mWaitFrame = pWaitFrame;
+        mDelay = pDelay;
     }
 
     public IEnumerator DoAnimation()
@@ -19,6 +22,10 @@ public abstract class UIAnimation
         if (mWaitFrame)
         {
             yield return null;
+        }
+        if (mDelay > 0f)
+        {
+            yield return new WaitForSeconds(mDelay);
         }
         yield return Play();
     }
