@@ -20,14 +20,7 @@ public class DepartementalTests
 
     private string Start()
     {
-        string lRoot = TerrainFolder.WriteSite();
-        string lData = Path.Combine(AppContext.BaseDirectory, "../../../data/departemental");
-        foreach (string lFile in Directory.GetFiles(lData, "*.json", SearchOption.AllDirectories))
-        {
-            string lTarget = Path.Combine(lRoot, Path.GetRelativePath(lData, lFile));
-            Directory.CreateDirectory(Path.GetDirectoryName(lTarget));
-            File.Copy(lFile, lTarget, true);
-        }
+        string lRoot = TerrainFolder.WriteSite("departemental");
         JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(lRoot, Config.cFileName)));
         lConfig["modules"]["activation"] = JSON.Parse("{\"YouAreHerePOI\":true,\"AvailablityModule\":true,\"DynamicCompassModule\":true}");
         lConfig["modules"]["snow"] = JSON.Parse("[\"ski\"]");

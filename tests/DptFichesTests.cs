@@ -35,7 +35,6 @@ public class DptFichesTests : IDisposable
         TerrainFolder.WritePng(Path.Combine(lRoot, "photo2.png"), 20, 6);
         TerrainFolder.WritePng(Path.Combine(lRoot, "photo3.png"), 30, 12);
         File.WriteAllText(Path.Combine(lRoot, "crete.pdf"), "%PDF-1.4");
-        File.WriteAllText(Path.Combine(lRoot, "crete.gpx"), "<gpx/>");
         JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(lRoot, Config.cFileName)));
         lConfig["modules"]["activation"] = JSON.Parse("{\"YouAreHerePOI\":true,\"AvailablityModule\":true,\"JourneyModule\":true,\"IsochroneModule\":true,\"SimulationModuleV2\":true}");
         lConfig["modules"]["routing"] = JSON.Parse("{\"ors_url\":\"http://127.0.0.1:" + lPort + "/\",\"ors_key\":\"" + RoutingTests.cKey + "\"}");

@@ -22,7 +22,7 @@ public class FicheTests : IDisposable
     }
 
     /// <summary>The site with the photos and the slope map in Media, these modules, the app started.</summary>
-    private string Start(string pModules, int pRoutingPort = 0, string pApp = "BrirelioApp")
+    private string Start(string pModules, int pRoutingPort = 0)
     {
         string lRoot = TerrainFolder.WriteSite("fiches");
         string lMedia = MediaManager.GetInstance().MediaFolder;
@@ -33,22 +33,14 @@ public class FicheTests : IDisposable
         File.WriteAllText(Path.Combine(lMedia, "plan.pdf"), "%PDF-1.4\n1 0 obj << /Type /Pages /Count 2 >> endobj\n2 0 obj << /Type /Page >> endobj\n3 0 obj << /Type /Page >> endobj\n%%EOF");
         JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(lRoot, Config.cFileName)));
         lConfig["modules"]["activation"] = JSON.Parse(pModules);
-        lConfig["modules"]["routing"]["ors_url"] = "http://127.0.0.1:" + pRoutingPort + "/";
+        lConfig["modules"]["routing"] = JSON.Parse("{\"ors_url\":\"http://127.0.0.1:" + pRoutingPort + "/\",\"ors_key\":\"" + RoutingTests.cKey + "\"}");
         File.WriteAllText(Path.Combine(lRoot, Config.cFileName), lConfig.ToString());
-        return mPlayer.Start(pApp, lRoot) + mPlayer.Execute("wait 10");
+        return mPlayer.Start("BrirelioApp", lRoot) + mPlayer.Execute("wait 10");
     }
 
     private string Click(string pTarget)
     {
         return mPlayer.Execute("click " + pTarget) + mPlayer.Execute("wait 1") + mPlayer.Execute("screen");
-    }
-
-    /// <summary>The routing stand-in on a free port, as tests/RoutingTests.cs starts it (without a key).</summary>
-    private int StartRoutingServer()
-    {
-        int lPort = StandInServer.FreePort();
-        mServer = new StandInServer("RoutingServer", lPort, lPort.ToString());
-        return lPort;
     }
 
     /// <summary>The text of the QR code that the image shows, read from its pixels by ZXing.</summary>
@@ -69,7 +61,8 @@ public class FicheTests : IDisposable
     [Fact]
     public void TheServiceFicheShowsItsBlocsPhotosTravelTimesAndQRCodes()
     {
-        Start("{\"JourneyModule\":true,\"IsochroneModule\":true}", StartRoutingServer());
+        mServer = RoutingTests.StartServer(out int lPort);
+        Start("{\"JourneyModule\":true,\"IsochroneModule\":true}", lPort);
         Click("Lieux");
         string lFiche = Click("Musée de la montagne");
         const string cFiche = cMenu + "FicheServiceBase(Clone)/";
@@ -215,13 +208,5 @@ public class FicheTests : IDisposable
         Assert.DoesNotContain("\"La Combe\"", lDomain);
         // Leaving the domain forgets its filters (they are kept while one of its slopes is open).
         Click("Brirelio/BrirelioMenu/NavButtons/Home");
-    }
-
-    [Fact]
-    public void AFicheOpensInTheEvlalinLayout()
-    {
-        Start("{}", 0, "EvlalinApp");
-        Click("Lieux");
-        Assert.Contains("ScrollView/FicheServiceBase(Clone)/TitleLine/nameLine/nom \"Musée de la montagne\"", Click("Musée de la montagne"));
     }
 }

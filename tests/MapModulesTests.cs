@@ -46,8 +46,8 @@ public class MapModulesTests
             + "{'id':'chalet','name':'Chalet','importance':1,'coords':[920272,6579687]},"
             + "{'id':'loin','name':'Loin','importance':2,'coords':[928312,6587687]},"
             + "{'id':'grenoble','name':'Grenoble','importance':9,'alwaysVisible':1,'coords':[950312,6609687]}]";
-        File.WriteAllText(Path.Combine(MediaManager.GetInstance().MediaFolder, "38_landmarks_infos.json"), lLabels.Replace('\'', '"'));
         string lRoot = TerrainFolder.WriteSite("departemental");
+        File.WriteAllText(Path.Combine(MediaManager.GetInstance().MediaFolder, "38_landmarks_infos.json"), lLabels.Replace('\'', '"'));
         string lContent = Path.Combine(lRoot, "json-fr", "20260101_data_0.json");
         File.WriteAllText(lContent, File.ReadAllText(lContent).Replace("\"name\":\"Isère\",\"behaviour\":{", "\"name\":\"Isère\",\"behaviour\":{\"world\":{\"geometry\":"
             + "{\"type\":\"Polygon\",\"coordinates\":[[[880000,6540000],[960000,6540000],[960000,6620000],[880000,6620000],[880000,6540000]]]}},"));
@@ -78,12 +78,8 @@ public class MapModulesTests
         Assert.Contains("label Grenoble at ", lHome);
         Assert.DoesNotContain("label Hameau", lHome);
         Assert.DoesNotContain("label Loin", lHome);
-    }
 
-    [Fact]
-    public void FarOutOnlyTheAlwaysVisibleLabelsStay()
-    {
-        StartDepartemental();
+        // Far out over the whole département, only the always visible labels stay.
         string lFar = Navigate("Departemental/DepartementalMenu/MainMenu/HomeDepartement");
         Assert.Contains("label Grenoble at ", lFar);
         Assert.Single(lFar.Split("label "), pPart => pPart.Contains(" alpha "));

@@ -67,6 +67,10 @@ public static class TerrainFolder
         Directory.CreateDirectory(Path.Combine(lRoot, "json-fr"));
         File.Copy(Path.Combine(AppContext.BaseDirectory, "../../../data/json-fr/20260101_data_0.json"), Path.Combine(lRoot, "json-fr", "20260101_data_0.json"));
         DataManager.GetInstance().Reset();
+        foreach (string lFile in Directory.GetFiles(MediaManager.GetInstance().MediaFolder))
+        {
+            File.Delete(lFile);
+        }
         return lRoot;
     }
 

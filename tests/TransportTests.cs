@@ -138,10 +138,6 @@ public class TransportTests : IDisposable
         lConfig["modules"]["activation"] = JSON.Parse("{\"GTFSModule\":true,\"InstantSystemModule\":true}");
         lConfig["other"]["ISStopArea_Distance"] = 100;
         File.WriteAllText(Path.Combine(mRoot, Config.cFileName), lConfig.ToString());
-        foreach (string lFile in Directory.GetFiles(MediaManager.GetInstance().MediaFolder))
-        {
-            File.Delete(lFile);
-        }
         return Restart(pApp);
     }
 
