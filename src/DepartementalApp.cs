@@ -21,6 +21,9 @@ public class DepartementalApp : BaseApplication
         DepartementalMenuManager lManager = lMenu.GetComponent<DepartementalMenuManager>();
         lMenu.transform.Find("MainMenu/ResizeMenuButton").GetComponent<Button>().onClick.AddListener(lManager.OnSwitchSizeClick);
         MenuMgr = lManager;
+
+        // Ce qu'on montre est centré à droite du panneau large, comme après un redimensionnement.
+        CameraMgr.SetRectView(new Rect(0.6f, 0.1f, 0.3f, 0.8f));
     }
 
     protected override IEnumerator StartApp()

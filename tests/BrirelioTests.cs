@@ -15,12 +15,15 @@ public class BrirelioTests
     private readonly PlayerHost mPlayer = new PlayerHost();
     private string mRoot;
 
-    private string Start(bool pPaging = false, string pLanguages = "[\"fr\",\"en\"]")
+    private string Start(bool pPaging = false, string pLanguages = "[\"fr\",\"en\"]", bool pMinimap = false)
     {
         mRoot = TerrainFolder.WriteSite("brirelio");
         JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(mRoot, Config.cFileName)));
         lConfig["flux"]["languages"] = JSON.Parse(pLanguages);
-        lConfig["modules"]["activation"] = JSON.Parse("{\"YouAreHerePOI\":true,\"StatisticModule\":true,\"AvailablityModule\":true,\"Paging\":" + (pPaging ? "true" : "false") + "}");
+        lConfig["modules"]["activation"] = JSON.Parse("{\"YouAreHerePOI\":true,\"StatisticModule\":true,\"AvailablityModule\":true,\"Paging\":" + (pPaging ? "true" : "false")
+            + ",\"MinimapModule\":" + (pMinimap ? "true" : "false") + "}");
+        lConfig["modules"]["minimap"] = JSON.Parse("{\"image\":\"carte.png\",\"boundaries\":[919000,922000,6578000,6581000]}");
+        File.Copy(Path.Combine(mRoot, "noData.png"), Path.Combine(MediaManager.GetInstance().MediaFolder, "carte.png"), true);
         File.WriteAllText(Path.Combine(mRoot, Config.cFileName), lConfig.ToString());
         return mPlayer.Start("BrirelioApp", mRoot) + mPlayer.Execute("wait 10") + mPlayer.Execute("screen");
     }
@@ -139,6 +142,14 @@ public class BrirelioTests
         Assert.Contains("/Dispo/Image/Text \"Availability_Close\"", lShops);
 
         Assert.DoesNotContain("LanguageMenu", Start(pLanguages: "[\"fr\"]"));
+    }
+
+    [Fact]
+    public void TheMinimapIsInTheScreensTopRightCorner()
+    {
+        Start(pMinimap: true);
+        Assert.Equal("Brirelio/BrirelioMenu/ModuleParts/Minimap(Clone) at (1895.0, 1055.0, 0.0) rotation (0.0, 0.0, 0.0)\n",
+            mPlayer.Execute("where Brirelio/BrirelioMenu/ModuleParts/Minimap(Clone)"));
     }
 
     [Fact]

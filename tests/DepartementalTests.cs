@@ -60,6 +60,21 @@ public class DepartementalTests
     }
 
     [Fact]
+    public void ThePanelIsOnTheLeftAndAnOfficeIsCentredRightOfItFromTheStart()
+    {
+        Start();
+        Assert.Equal(cMenu + "MainMenu at (0.0, 540.0, 0.0) rotation (0.0, 0.0, 0.0)\n", mPlayer.Execute("where " + cMenu + "MainMenu"));
+        Click("Office de Grenoble");
+        Assert.Equal(cMenu + "NavigationButtons at (784.0, 1080.0, 0.0) rotation (0.0, 0.0, 0.0)\n", mPlayer.Execute("where " + cMenu + "NavigationButtons"));
+
+        // The office, at the kiosk, is at the centre of the view right of the panel before any resize.
+        BaseApplication.GetModule(out YouAreHerePOI lHere);
+        Vector3 lOffice = BaseApplication.GetInstance().CameraMgr.WorldToScreenPoint(lHere.WorldCoordinates);
+        Assert.Equal(0.75f * Screen.width, lOffice.x, 0);
+        Assert.Equal(0.5f * Screen.height, lOffice.y, 0);
+    }
+
+    [Fact]
     public void ChoosingAnOfficeOpensItsMenuWithBreadcrumbs()
     {
         Start();

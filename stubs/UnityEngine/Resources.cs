@@ -87,7 +87,7 @@ namespace UnityEngine
             GameObject lRoot = lLevels.Count > 0 ? lLevels[0] : null;
             foreach ((Component lComponent, string lField, string lPath) in lWires)
             {
-                if (SetNumbers(lComponent, lField, lPath) || WireArray(pName, lRoot, lComponent, lField, lPath))
+                if (SetNumbers(lComponent, lField, lPath) || WireArray(pName, lRoot, lComponent, lField, lPath) || SetSprite(lComponent, lField, lPath))
                 {
                     continue;
                 }
@@ -165,10 +165,13 @@ namespace UnityEngine
             return null;
         }
 
-        /// <summary>A value that the inspector sets, given as numbers: "size=10 0 10" (a Vector3), "pivot=1 0" (a Vector2) or "radius=2" (a float), or "isOn=false" (a bool).</summary>
+        /// <summary>A value that the inspector sets, given as numbers: "size=10 0 10" (a Vector3), "pivot=1 0" (a Vector2),
+        /// "radius=2" (a float) or "OnHandleColor=1 1 1 1" (a Color, r g b a from 0 to 1, of a property or a field), or "isOn=false" (a bool).</summary>
         private static bool SetNumbers(Component pComponent, string pMember, string pText)
         {
             PropertyInfo lProperty = pComponent.GetType().GetProperty(pMember);
+            FieldInfo lField = lProperty == null ? pComponent.GetType().GetField(pMember) : null;
+            Type lMemberType = lProperty != null ? lProperty.PropertyType : lField?.FieldType;
             if (lProperty != null && lProperty.PropertyType == typeof(bool) && bool.TryParse(pText, out bool lFlag))
             {
                 lProperty.SetValue(pComponent, lFlag);
@@ -188,13 +191,33 @@ namespace UnityEngine
                 1 => lNumbers[0],
                 2 => new Vector2(lNumbers[0], lNumbers[1]),
                 3 => new Vector3(lNumbers[0], lNumbers[1], lNumbers[2]),
+                4 when lMemberType == typeof(Color) => new Color(lNumbers[0], lNumbers[1], lNumbers[2], lNumbers[3]),
                 _ => null
             };
-            if (lValue == null || lProperty == null || lProperty.PropertyType != lValue.GetType())
+            if (lValue == null || lMemberType != lValue.GetType())
             {
                 return false;
             }
-            lProperty.SetValue(pComponent, lValue);
+            if (lProperty != null)
+            {
+                lProperty.SetValue(pComponent, lValue);
+            }
+            else
+            {
+                lField.SetValue(pComponent, lValue);
+            }
+            return true;
+        }
+
+        /// <summary>A sprite field that the inspector sets, by the art's name: "OnSprite=ToggleOn" (a blank placeholder, as all art here).</summary>
+        private static bool SetSprite(Component pComponent, string pMember, string pName)
+        {
+            FieldInfo lField = pComponent.GetType().GetField(pMember);
+            if (lField == null || lField.FieldType != typeof(Sprite))
+            {
+                return false;
+            }
+            lField.SetValue(pComponent, Resources.Load<Sprite>(pName));
             return true;
         }
 
