@@ -7,7 +7,7 @@ using Xunit;
 
 /// <summary>
 /// The fiches through BrirelioApp in the player, on the test content tests/data/fiches (a service fiche with three
-/// photos, one without media, a static fiche, a ski domain with a station, three slopes and a ski lift).
+/// photos, one without media, a static fiche, a ski domain with two stations, three slopes and a ski lift).
 /// </summary>
 public class FicheTests : IDisposable
 {
@@ -179,6 +179,25 @@ public class FicheTests : IDisposable
         string lBack = Click("Brirelio/FakeBack");
         Assert.Contains(cDomain + "Title \"Domaine du Col\"", lBack);
         Assert.DoesNotContain("FiltersPart", lBack);
+    }
+
+    [Fact]
+    public void ATouchedStationOpensItsPopupWhoseButtonShowsOnlyItsSlopes()
+    {
+        Start("{}");
+        Click("Domaine du Col");
+        foreach (string[] lCase in new[] { new[] { "col", "Station du Col", "gentianes", "combe" }, new[] { "sud", "Station Sud", "combe", "gentianes" } })
+        {
+            Vector3 lPoint = BaseApplication.GetInstance().CameraMgr.WorldToScreenPoint(DataManager.GetInstance().GetNode(lCase[0]).MapObject.WorldCoordinates);
+            string lPopup = mPlayer.Execute("tap " + (int)lPoint.x + " " + (int)lPoint.y) + mPlayer.Execute("wait 1") + mPlayer.Execute("screen");
+            Assert.Contains(cMenu + "StationPopup(Clone)/Name \"" + lCase[1] + "\"", lPopup);
+            string lList = Click(cMenu + "StationPopup(Clone)/Button");
+            Assert.DoesNotContain("StationPopup", lList);
+            Assert.Contains("StationFilter(Clone)/Text \"" + lCase[1] + "\"" + Environment.NewLine + cMenu + "FiltersPart/Stations/Items/StationFilter(Clone)/CloseWrap", lList);
+            Assert.Contains("map Track /home/domaine/" + lCase[2], lList);
+            Assert.DoesNotContain("map Track /home/domaine/" + lCase[3], lList);
+            Click("Brirelio/FakeBack");
+        }
     }
 
     [Fact]
