@@ -95,11 +95,12 @@ public class CameraManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Position de la caméra, à l'altitude donnée et avec son orientation, qui montre pTarget au centre de RectView.
+    /// Position de la caméra, à l'altitude donnée et avec son orientation de départ (que GoTo lui rend avec pResetRotation),
+    /// qui montre pTarget au centre de RectView.
     /// </summary>
     public Vector3 CenteringCoordsOn(Vector3 pTarget, float pAltitude)
     {
-        Vector3 lDirection = RectViewCenterDirection();
+        Vector3 lDirection = mStartRotation * Quaternion.Inverse(transform.rotation) * RectViewCenterDirection();
         float lDistance = lDirection.y < -1e-4f ? (pAltitude - pTarget.y) / -lDirection.y : 0f;
         return pTarget - lDirection * lDistance;
     }

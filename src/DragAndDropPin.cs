@@ -92,9 +92,19 @@ public class DragAndDropPin : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         }
         else
         {
-            rectTr.anchoredPosition = startPos;
+            PutBack();
         }
         gameObject.layer = 5;
+    }
+
+    /// <summary>
+    /// Remet l'épingle à sa place dans le panneau, sans rien sur la carte.
+    /// </summary>
+    public void PutBack()
+    {
+        img.color = Color.white;
+        if (ObjOnMap != null) ObjOnMap.SetActive(false);
+        rectTr.anchoredPosition = startPos;
     }
 
     private void OnDestroy()

@@ -159,7 +159,7 @@ public class FicheServiceBase : MonoBehaviour, IMenu<FicheServiceBaseStyle, Fich
         {
             for (int i = 0; i < lLabelNode.Count; i++)
             {
-                Style lLabelStyle = Style.GetStyle(lLabelNode[i]);
+                Style lLabelStyle = Style.Find(lLabelNode[i]);
                 if (lLabelStyle != null)
                 {
                     string name = lLabelStyle.GetString(LabelStyle.Text);

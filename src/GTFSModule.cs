@@ -584,7 +584,7 @@ public class GTFSModule : MonoBehaviour, IModule
             List<StopTimes> result = new List<StopTimes>();
             List<Trips> lTrips = GetAssociatedTrips();
 
-            var lToday = System.DateTime.Now;
+            var lToday = System.DateTime.Now.Date;
 
             for (int i = 0; i < lTrips.Count; i++)
             {

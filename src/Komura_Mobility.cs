@@ -42,6 +42,7 @@ public class Komura_Mobility : MonoBehaviour, IMobilityMenu
         Result.SetActive(false);
         if (url != cResultUrl || !BaseApplication.GetModule(out lModule))
         {
+            GetComponentInChildren<DragAndDropPin>().PutBack();
             return;
         }
         Result.SetActive(true);

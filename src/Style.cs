@@ -74,7 +74,10 @@ public class Style
         }
     }
 
-    private static Style Find(string pName)
+    /// <summary>
+    /// Le style de ce nom, ou null s'il n'existe pas.
+    /// </summary>
+    public static Style Find(string pName)
     {
         Style lStyle;
         return pName != null && mStyles.TryGetValue(pName, out lStyle) ? lStyle : null;

@@ -37,7 +37,6 @@ public class WelvavioStopPointPopup : MonoBehaviour, IMenu<WelvavioStopPointPopu
         RectTr = GetComponent<RectTransform>();
         CurrentData = pDesc;
         RectTr.SetParent(pParent, false);
-        mOpenPopups.Add(this);
 
         Color lColor = pStyle.GetColor(WelvavioStopPointPopupStyle.Color);
         GetComponent<Image>().color = lColor;
@@ -67,6 +66,8 @@ public class WelvavioStopPointPopup : MonoBehaviour, IMenu<WelvavioStopPointPopu
 
     public IEnumerator OnOpen()
     {
+        // Ouverte seulement ici : la fiche de ligne que ferme la même navigation ne la ferme pas avec les autres (CloseAll).
+        mOpenPopups.Add(this);
         RectTr.SetAsLastSibling();
         yield break;
     }

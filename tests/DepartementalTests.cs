@@ -60,6 +60,18 @@ public class DepartementalTests
     }
 
     [Fact]
+    public void HomeAfterTheCameraTurnedShowsTheKioskAsAtStart()
+    {
+        Start();
+        CameraManager lCamera = BaseApplication.GetInstance().CameraMgr;
+        Vector3 lHome = lCamera.transform.position;
+        lCamera.RotateCamAround(-30f);
+        Click("Office de Grenoble");
+        Click(cMenu + "NavigationButtons/HomeButton");
+        Assert.True(Vector3.Distance(lHome, lCamera.transform.position) < 1e-3f, lCamera.transform.position.ToString());
+    }
+
+    [Fact]
     public void ChoosingAnOfficeOpensItsMenuWithBreadcrumbs()
     {
         Start();

@@ -75,6 +75,7 @@ public class FicheTests : IDisposable
         Assert.Contains("Ouverture_TitleAndTextBloc/Text \"10h-18h\"", lFiche);
         Assert.DoesNotContain("InfoSup_TitleAndTextBloc", lFiche);
         Assert.Contains("Equipment_TitleAndGridTextBloc/Grid/Text \"● Parking\"", lFiche);
+        // The first label, "LabelInconnu", names no style: skipped, the rest of the fiche set up.
         Assert.Contains("Labels/Grid/Famille Plus/Text \"Famille Plus\"", lFiche);
         Assert.Contains(cFiche + "TimeToGo/Text \"5 min à pied\\n5 min en vélo\\n5 min en voiture\"", lFiche);
 

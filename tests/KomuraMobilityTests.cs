@@ -147,5 +147,8 @@ public class KomuraMobilityTests : IDisposable
         Assert.DoesNotContain("line name", lScreen);
         Assert.DoesNotContain("ItineraryFlag", lScreen);
         Assert.Contains("map Track /mobility/mobility_lines/ligne1", lScreen);
+        // The pin back in the panel, nothing left on the map.
+        Assert.DoesNotContain("object DragPin", lScreen);
+        Assert.Equal(new Vector2(1670, 540), Pin().anchoredPosition);
     }
 }

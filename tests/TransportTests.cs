@@ -58,7 +58,8 @@ public class TransportTests : IDisposable
         StopServers();
     }
 
-    /// <summary>The GTFS zip: L1 (service S1, every day) with two trips out and one back, L2 (service S2, not today).</summary>
+    /// <summary>The GTFS zip: L1 (service S1, every day) with two trips out and one back, and from Gare at 15:22 on S3, whose
+    /// last day is today; L2 (service S2, not today).</summary>
     private void WriteGtfs()
     {
         string lStops = "stop_id,stop_name,stop_lat,stop_lon\nS1,Gare," + LatLon(0) + "\nS2,Mairie," + LatLon(1) + "\nS3,Lycée," + LatLon(2) + "\n";
@@ -72,11 +73,11 @@ public class TransportTests : IDisposable
             ["stops.txt"] = lStops,
             ["shapes.txt"] = lShapes,
             ["routes.txt"] = "route_id,route_short_name,route_long_name,route_color,route_text_color,route_sort_order\nL1,1,Gare - Lycée,E30613,FFFFFF,1\nL2,2,Navette,0055A4,FFFFFF,2\n",
-            ["trips.txt"] = "route_id,service_id,trip_id,direction_id,shape_id\nL1,S1,T1,0,SH1\nL1,S1,T2,0,SH1\nL1,S1,T3,1,SH2\nL2,S2,T4,0,SH1\n",
+            ["trips.txt"] = "route_id,service_id,trip_id,direction_id,shape_id\nL1,S1,T1,0,SH1\nL1,S1,T2,0,SH1\nL1,S1,T3,1,SH2\nL2,S2,T4,0,SH1\nL1,S3,T5,0,SH1\n",
             ["stop_times.txt"] = "trip_id,arrival_time,stop_id,stop_sequence\nT1,07:00:00,S1,1\nT1,07:05:00,S2,2\nT1,07:12:00,S3,3\nT2,08:30:00,S1,1\n"
-                + "T2,08:35:00,S2,2\nT2,08:42:00,S3,3\nT3,17:00:00,S3,1\nT3,17:07:00,S2,2\nT3,17:12:00,S1,3\nT4,10:00:00,S1,1\nT4,10:10:00,S3,2\n",
+                + "T2,08:35:00,S2,2\nT2,08:42:00,S3,3\nT3,17:00:00,S3,1\nT3,17:07:00,S2,2\nT3,17:12:00,S1,3\nT4,10:00:00,S1,1\nT4,10:10:00,S3,2\nT5,15:22:00,S1,1\n",
             ["calendar.txt"] = "service_id,monday,tuesday,wednesday,thursday,friday,saturday,sunday,start_date,end_date\n"
-                + "S1,1,1,1,1,1,1,1,20200101,20991231\nS2,0,0,0,0,0,0,0,20200101,20991231\n",
+                + "S1,1,1,1,1,1,1,1,20200101,20991231\nS2,0,0,0,0,0,0,0,20200101,20991231\nS3,1,1,1,1,1,1,1,20200101," + DateTime.Today.ToString("yyyyMMdd") + "\n",
             ["calendar_dates.txt"] = "service_id,date,exception_type\nS2," + DateTime.Today.AddDays(-1).ToString("yyyyMMdd") + ",1\n"
         };
         using (ZipArchive lZip = ZipFile.Open(Path.Combine(mServed, "bus.zip"), ZipArchiveMode.Create))
@@ -198,6 +199,7 @@ public class TransportTests : IDisposable
         string lReturn = Click("Brirelio/BrirelioMenu/" + cFiche + "SwitchDirection");
         Assert.True(lReturn.IndexOf("Button/Name \"Lycée\"") < lReturn.IndexOf("Button/Name \"Gare\""));
         Assert.Contains("map Track /home/mobilite/bus/L1/L1_return", lReturn);
+        Assert.Contains(cPopup + "Name \"Mairie\"", Click("Mairie"));
         Assert.DoesNotContain(cPopup, Click("Brirelio/BrirelioMenu/NavButtons/Home"));
     }
 
@@ -211,6 +213,14 @@ public class TransportTests : IDisposable
         Assert.Contains(cPopup + "Name \"Gare\"", lPopup);
         Assert.DoesNotContain("Hour", lPopup);
         Assert.Equal(0, DataManager.GetInstance().GetNode("L2-S1").ContentNode["times"].Count);
+    }
+
+    [Fact]
+    public void AServiceOnTheLastDayOfItsCalendarRunsToday()
+    {
+        Start("EmptyApp");
+        // Gare: 7h, 8h, 15h (S3), 17h.
+        Assert.Equal(15, DataManager.GetInstance().GetNode("L1-S1").ContentNode["times"][2]["hour"].AsInt);
     }
 
     [Fact]
