@@ -97,6 +97,19 @@ public class DragAndDropPin : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
         gameObject.layer = 5;
     }
 
+    /// <summary>
+    /// Remet l'épingle à sa place dans le panneau, sans rien sur la carte, comme quand on la lâche sur le panneau.
+    /// </summary>
+    public void PutBack()
+    {
+        img.color = Color.white;
+        if (ObjOnMap != null)
+        {
+            ObjOnMap.SetActive(false);
+        }
+        rectTr.anchoredPosition = startPos;
+    }
+
     private void OnDestroy()
     {
         Destroy(ObjOnMap);
