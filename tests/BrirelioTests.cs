@@ -20,10 +20,13 @@ public class BrirelioTests
         mRoot = TerrainFolder.WriteSite("brirelio");
         JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(mRoot, Config.cFileName)));
         lConfig["flux"]["languages"] = JSON.Parse(pLanguages);
-        lConfig["modules"]["activation"] = JSON.Parse("{\"YouAreHerePOI\":true,\"StatisticModule\":true,\"AvailablityModule\":true,\"Paging\":" + (pPaging ? "true" : "false")
-            + ",\"MinimapModule\":" + (pMinimap ? "true" : "false") + "}");
-        lConfig["modules"]["minimap"] = JSON.Parse("{\"image\":\"carte.png\",\"boundaries\":[919000,922000,6578000,6581000]}");
-        File.Copy(Path.Combine(mRoot, "noData.png"), Path.Combine(MediaManager.GetInstance().MediaFolder, "carte.png"), true);
+        lConfig["modules"]["activation"] = JSON.Parse("{\"YouAreHerePOI\":true,\"StatisticModule\":true,\"AvailablityModule\":true,\"Paging\":" + (pPaging ? "true" : "false") + "}");
+        if (pMinimap)
+        {
+            lConfig["modules"]["activation"]["MinimapModule"] = JSON.Parse("true");
+            lConfig["modules"]["minimap"] = JSON.Parse("{\"image\":\"carte.png\",\"boundaries\":[919000,922000,6578000,6581000]}");
+            File.Copy(Path.Combine(mRoot, "noData.png"), Path.Combine(MediaManager.GetInstance().MediaFolder, "carte.png"), true);
+        }
         File.WriteAllText(Path.Combine(mRoot, Config.cFileName), lConfig.ToString());
         return mPlayer.Start("BrirelioApp", mRoot) + mPlayer.Execute("wait 10") + mPlayer.Execute("screen");
     }
