@@ -10,6 +10,7 @@ public class CitizModule : MonoBehaviour, IModule
 {
     public IEnumerator Setup(Style pStyle, List<DataNode> pNode = null, string pLanguage = "fr")
     {
+        pNode = pNode ?? new List<DataNode>();
         for (int i = 0; i < pNode.Count; i++)
         {
             JSONNode currNode = pNode[i].ModulesNode["citiz"];
@@ -43,10 +44,12 @@ public class CitizModule : MonoBehaviour, IModule
         if (request.result != UnityWebRequest.Result.Success)
         {
             Debug.LogError(string.Format("fail to download {0} => {1} : {2}",url, request.result, request.error));
+            request.Dispose();
             yield break;
         }
 
         JSONNode result = JSON.Parse(request.downloadHandler.text);
+        request.Dispose();
 
         for(int i = 0; i < result.Count; ++i)
         {

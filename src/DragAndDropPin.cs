@@ -141,7 +141,15 @@ public class DragAndDropPin : MonoBehaviour, IDragHandler, IBeginDragHandler, IE
     {
         if (BaseApplication.GetModule<MobilityModule>(out MobilityModule mob))
         {
-            mob.TextToItineraries(pResult);
+            // Une requête en échec ne donne aucun itinéraire : son texte d'erreur n'est pas lu.
+            if (pRequestError)
+            {
+                mob.LastResearch = new System.Collections.Generic.List<MobilityModule.Itinerary>();
+            }
+            else
+            {
+                mob.TextToItineraries(pResult);
+            }
             BaseApplication.GetInstance().MenuMgr.NavigateTo("/mobility/result_itinerary");
         }
     }

@@ -9,6 +9,7 @@ using SimpleJSON;
 using System.Text;
 using System.Diagnostics;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using static Conversion;
 using Debug = UnityEngine.Debug;
 
@@ -28,7 +29,8 @@ public class GTFSModule : MonoBehaviour, IModule
         protected void InitializeFromFile(string descLine, string valuesLine, ref Dictionary<string, string> data)
         {
             string[] lDescLine = descLine.Split(',');
-            string[] lValuesLine = valuesLine.Split(',');
+            // A quoted value may hold commas: split on the commas outside quotes only
+            string[] lValuesLine = valuesLine.IndexOf('"') < 0 ? valuesLine.Split(',') : Regex.Split(valuesLine, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
             for(int i = 0; i < lValuesLine.Length; i++)
             {
                 if (data.ContainsKey(lDescLine[i]))
@@ -418,7 +420,7 @@ public class GTFSModule : MonoBehaviour, IModule
             get
             {
                 Color col;
-                ColorUtility.TryParseHtmlString("#" + values["route_color"], out col);
+                ColorUtility.TryParseHtmlString("#" + (values["route_color"] == "" ? "FFFFFF" : values["route_color"]), out col);
                 return col;
             }
         }
@@ -437,7 +439,7 @@ public class GTFSModule : MonoBehaviour, IModule
             get
             {
                 Color col;
-                ColorUtility.TryParseHtmlString("#" + values["route_text_color"], out col);
+                ColorUtility.TryParseHtmlString("#" + (values["route_text_color"] == "" ? "000000" : values["route_text_color"]), out col);
                 return col;
             }
         }
@@ -462,7 +464,7 @@ public class GTFSModule : MonoBehaviour, IModule
             Routes result = null;
             for (int a = 0; a < All.Count; a++)
             {
-                if (All[a].values["route_id"].Contains(id))
+                if (All[a].values["route_id"] == id)
                 {
                     result = All[a];
                     break;
@@ -481,7 +483,7 @@ public class GTFSModule : MonoBehaviour, IModule
                 if(i % 10 == 0)
                     yield return null;
 
-                routeById.Add(sortedAll[i].Id, sortedAll[i]);
+                routeById[sortedAll[i].Id] = sortedAll[i];
                 sortedAll[i].GetStops();
             }
         }
@@ -596,9 +598,9 @@ public class GTFSModule : MonoBehaviour, IModule
                 }
 
                 var lCalendarDate = CalendarDates.GetService(lTrips[i].ServiceId);
-                if (lCalendarDate != null && !lAvailability)
+                if (lCalendarDate != null)
                 {
-                    lAvailability |= (lCalendarDate.ExceptionType == 1);
+                    lAvailability = (lCalendarDate.ExceptionType == 1);
                 }
                 
                 if (lAvailability)
@@ -665,7 +667,7 @@ public class GTFSModule : MonoBehaviour, IModule
         public string Id => values["trip_id"];
         public string Headsign => values["trip_headsign"];
         public string ShortName => values["trip_short_name"];
-        public int DirectionId => int.Parse(values["direction_id"]);
+        public int DirectionId => int.TryParse(values["direction_id"], out int lDirection) ? lDirection : 0;
         public string BlockId => values["block_id"];
         public string ShapeId => values["shape_id"];
         public bool WheelChairAccesible => values["wheelchair_accessible"] == "1";
@@ -760,9 +762,9 @@ public class GTFSModule : MonoBehaviour, IModule
                 try
                 {
                     var val = values["arrival_time"];
-                    if (val.StartsWith("24:"))
-                        val = "00:" + val.Substring(3);
-                    result = System.DateTime.ParseExact(val, "HH:mm:ss", CultureInfo.InvariantCulture);
+                    // After midnight the service day goes on: 24:10:00, 25:35:00... are 00:10:00, 01:35:00
+                    val = (int.Parse(val.Substring(0, val.IndexOf(':'))) % 24) + val.Substring(val.IndexOf(':'));
+                    result = System.DateTime.ParseExact(val, "H:mm:ss", CultureInfo.InvariantCulture);
                 }
                 catch (System.Exception e)
                 {
@@ -940,6 +942,7 @@ public class GTFSModule : MonoBehaviour, IModule
     public IEnumerator Setup(Style pStyle, List<DataNode> pNode = null, string pLanguage = "fr")
     {
         Debug.Log("Setup GTFS");
+        pNode = pNode ?? new List<DataNode>();
         List<DataNode> GTFSNode = new List<DataNode>();
         for (int i = 0; i < pNode.Count; i++)
         {
@@ -1208,8 +1211,10 @@ public class GTFSModule : MonoBehaviour, IModule
         var lrequest = new UnityWebRequest(url);
         lrequest.downloadHandler = new DownloadHandlerFile(lPath);
         yield return lrequest.SendWebRequest();
+        bool lFailed = lrequest.result != UnityWebRequest.Result.Success;
+        lrequest.Dispose();
 
-        if (lrequest.result != UnityWebRequest.Result.Success && !File.Exists(lPath))
+        if (lFailed && !File.Exists(lPath))
             yield break;
 
         try

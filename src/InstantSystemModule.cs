@@ -31,6 +31,7 @@ public class InstantSystemModule : MonoBehaviour, IModule
     /// <returns></returns>
     public IEnumerator Setup(Style pStyle, List<DataNode> pNode = null, string pLanguage = "fr")
     {
+        pNode = pNode ?? new List<DataNode>();
         stylesNodes.Clear();
         List<string> fileToLoad = new List<string>();
         Dictionary<string, string> urlAndKey = new Dictionary<string, string>();
@@ -67,7 +68,7 @@ public class InstantSystemModule : MonoBehaviour, IModule
             jsonFilepath = Path.Combine(MediaManager.GetInstance().MediaFolder, "created_" + string.Concat(kv.Key.Name.Split(Path.GetInvalidFileNameChars())) + "_" + pLanguage + ".json");
           
             yield return CreateJSONFile(kv.Key, kv.Value, jsonFilepath);
-            fileToLoad.Add(jsonFilepath);
+            if (File.Exists(jsonFilepath)) fileToLoad.Add(jsonFilepath);
         }
 
         stylesNodes.RemoveAll(s => s == null);
@@ -110,6 +111,11 @@ public class InstantSystemModule : MonoBehaviour, IModule
             }
         }
 
+        //without the lines (download failed), the last file stays as it is
+        if (!linesNodeByUrl.ContainsKey(infos.baseURL))
+        {
+            yield break;
+        }
 
         JSONNode lastMenu;
         JSONNode lRoot = UtilsModule.CreateParentStructure(activationNode, out lastMenu);
@@ -298,7 +304,7 @@ public class InstantSystemModule : MonoBehaviour, IModule
                         saveResult["behaviour"]["world"]["geometry"] = geometryNode;
                         saveResult["id"] += "_return";
 
-                        saveResult["content"] = new JSONObject();
+                        if (saveResult["content"] == null) saveResult["content"] = new JSONObject();
 
                         saveResult["content"]["direction"] = returnDirection["display"];
                         CreateStopPoints(returnDirection, saveResult);
@@ -335,11 +341,11 @@ public class InstantSystemModule : MonoBehaviour, IModule
                 JSONNode returnJSON = JSON.Parse(request.downloadHandler.text);
                 for (int i = 0; i < returnJSON["stopPoints"].Count; i++)
                 {
-                    timeTableByStop.Add(returnJSON["stopPoints"][i]["id"],
-                        new Dictionary<int, List<int>>());
+                    timeTableByStop[returnJSON["stopPoints"][i]["id"]] =
+                        new Dictionary<int, List<int>>();
                 }
 
-                List<string> sPId = timeTableByStop.Keys.ToList();
+                List<string> sPId = Enumerable.Range(0, returnJSON["stopPoints"].Count).Select(i => (string)returnJSON["stopPoints"][i]["id"]).ToList();
 
                 for (int i = 0; i < returnJSON["journeys"].Count; i++)
                 {

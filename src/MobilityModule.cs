@@ -400,7 +400,7 @@ public class MobilityModule : MonoBehaviour, IModule
 
                 for(int j=0; j< itineraryNode["modes"].Count; j++)
                 {
-                    Itinerary.Mode mod = (Itinerary.Mode)Enum.Parse(typeof(Itinerary.Mode), itineraryNode["modes"][j]);
+                    Itinerary.Mode mod = Enum.TryParse((string)itineraryNode["modes"][j], out Itinerary.Mode lMode) ? lMode : Itinerary.Mode.UNKNOWN;
                     if (mod == Itinerary.Mode.TRAM) mod = Itinerary.Mode.BUS;
                     itineraryInfo.Modes.Add(mod);
                 }
@@ -471,7 +471,11 @@ public class MobilityModule : MonoBehaviour, IModule
         if (!pRequestError)
         {
             TextToItineraries(pResult);
-            ItineraryComputed?.Invoke();
         }
+        else
+        {
+            LastResearch = new List<Itinerary>();
+        }
+        ItineraryComputed?.Invoke();
     }
 }

@@ -46,5 +46,6 @@ public static class UtilsModule
         Texture2D lTexture = new Texture2D(cPinSize, cPinSize);
         lTexture.SetPixels32(lPixels);
         File.WriteAllBytes(lPath, lTexture.EncodeToPNG());
+        Object.Destroy(lTexture);
     }
 }

@@ -66,6 +66,15 @@ public class MobilityTests : IDisposable
     }
 
     [Fact]
+    public void AJourneyModeOutsideTheListIsUnknownAndItsJourneysAreRead()
+    {
+        List<MobilityModule.Itinerary> lItineraries = new GameObject("Mobility").AddComponent<MobilityModule>().TextToItineraries(cJourneys.Replace("\"WALK\"]", "\"BOAT\"]"));
+
+        Assert.Equal(2, lItineraries.Count);
+        Assert.Equal(new[] { MobilityModule.Itinerary.Mode.BUS, MobilityModule.Itinerary.Mode.UNKNOWN }, lItineraries[0].Modes);
+    }
+
+    [Fact]
     public void TimesheetsGroupDeparturesByHour()
     {
         MobilityModule lModule = new GameObject("Mobility").AddComponent<MobilityModule>();

@@ -5,6 +5,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using SimpleJSON;
 using Xunit;
 
@@ -25,6 +26,8 @@ public class TransportTests : IDisposable
     private readonly List<StandInServer> mServers = new List<StandInServer>();
     private readonly PlayerHost mPlayer = new PlayerHost();
     private string mRoot;
+    // What a case changes in a written file (a name of the GTFS zip, "network.json" or "content") before it is served.
+    private Func<string, string, string> mEdit = (pFile, pText) => pText;
 
     /// <summary>WGS84 "lon,lat" of a Lambert-93 point.</summary>
     private static string Wgs(int pX, int pY)
@@ -86,7 +89,7 @@ public class TransportTests : IDisposable
             {
                 using (StreamWriter lWriter = new StreamWriter(lZip.CreateEntry(lFile.Key).Open()))
                 {
-                    lWriter.Write(lFile.Value);
+                    lWriter.Write(mEdit(lFile.Key, lFile.Value));
                 }
             }
         }
@@ -112,7 +115,7 @@ public class TransportTests : IDisposable
             + "{'direction':'RETURN','display':'Gare','first':'07:00','last':'20:00','every':60,'shape':[" + lShape + "],'stopPoints':[" + lStopPoints + "]}]},"
             + "{'id':'TAD1','sName':'TAD','lName':'Transport à la demande','color':'F7A600','textColor':'000000','operatorId':'TAG','zone':[" + lZone + "]}],"
             + "'stopAreas':[" + lStopAreas + "{'id':'FAR','name':'Loin','lon':6.5,'lat':46.5}]}";
-        File.WriteAllText(Path.Combine(mServed, "network.json"), lNetwork.Replace('\'', '"'));
+        File.WriteAllText(Path.Combine(mServed, "network.json"), mEdit("network.json", lNetwork.Replace('\'', '"')));
     }
 
     /// <summary>
@@ -134,7 +137,7 @@ public class TransportTests : IDisposable
             + "{'id':'bus','name':'Bus','behaviour':{'main':'SimpleListMenu'," + lBehaviour + "},'modules':{'gtfs':{'url':'" + lFiles + "/bus.zip','routes_id':['L1','L2']," + lLine + "}}},"
             + "{'id':'tram','name':'Tram','behaviour':{'main':'SimpleListMenu'," + lBehaviour + "},'modules':{'instant-system':{'base_url':'" + lIS + "/lines','key':'k',"
             + "'lines':['TAG|1'],'zones':['TAD']," + lLine + ",'stopsDeparture':{'base_url':'" + lIS + "/stopAreas','key':'k','completeURL':'" + lIS + "/stopAreas/{0}/departures'}}}}]}]}]}";
-        File.WriteAllText(Path.Combine(mRoot, "json-fr", "20260101_data_0.json"), lContent.Replace('\'', '"'));
+        File.WriteAllText(Path.Combine(mRoot, "json-fr", "20260101_data_0.json"), mEdit("content", lContent.Replace('\'', '"')));
         JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(mRoot, Config.cFileName)));
         lConfig["modules"]["activation"] = JSON.Parse("{\"GTFSModule\":true,\"InstantSystemModule\":true}");
         lConfig["other"]["ISStopArea_Distance"] = 100;
@@ -223,6 +226,33 @@ public class TransportTests : IDisposable
         Assert.Equal(15, DataManager.GetInstance().GetNode("L1-S1").ContentNode["times"][2]["hour"].AsInt);
     }
 
+    /// <summary>
+    /// Routes L10 (before L1, whose id it holds) and "Navette, centre" (quoted), L2's trip without direction, a trip of L1
+    /// from Gare at 25:10, S3 removed today, and a second node (car) on the same feed, so with the same route ids.
+    /// </summary>
+    [Fact]
+    public void EachRouteOfAFeedWithQuotesLateTimesRemovalsAndRepeatedIdsComesWithItsTimes()
+    {
+        mEdit = (pFile, pText) => pFile switch
+        {
+            "routes.txt" => pText.Replace("\nL1,", "\nL10,10,Express,000000,FFFFFF,3\nL1,").Replace("Navette", "\"Navette, centre\""),
+            "trips.txt" => pText.Replace("T4,0", "T4,") + "L1,S1,T6,0,SH1\n",
+            "stop_times.txt" => pText + "T6,25:10:00,S1,1\n",
+            "calendar_dates.txt" => pText + "S3," + DateTime.Today.ToString("yyyyMMdd") + ",2\n",
+            "content" => pText.Insert(pText.IndexOf("{\"id\":\"tram\""), Regex.Match(pText, "\\{\"id\":\"bus\".*?,(?=\\{\"id\":\"tram\")").Value.Replace("\"bus\"", "\"car\"").Replace("Bus", "Car")),
+            _ => pText
+        };
+
+        string lScreen = Start("EmptyApp");
+        Assert.Equal("Gare - Lycée", DataManager.GetInstance().GetNode("L1").Name);
+        Assert.Equal("Navette, centre", DataManager.GetInstance().GetNode("L2").Name);
+        Assert.Contains("map Point /home/mobilite/bus/L2/L2-S3 at", lScreen);
+        Assert.NotNull(DataManager.GetInstance().GetNode("car"));
+        // Gare: 25:10 at 1h, 7h, 8h, 17h; not S3's 15h.
+        Assert.Equal("[{\"hour\":1,\"minutes\":[10]},{\"hour\":7,\"minutes\":[0]},{\"hour\":8,\"minutes\":[30]},{\"hour\":17,\"minutes\":[12]}]",
+            DataManager.GetInstance().GetNode("L1-S1").ContentNode["times"].ToString());
+    }
+
     [Fact]
     public void TheInstantSystemLineAndZoneShowOnTheMapAndAStopPopupShowsItsTimes()
     {
@@ -277,5 +307,22 @@ public class TransportTests : IDisposable
         Assert.Contains("map Track /home/mobilite/tram/LINE1 at", lScreen);
         Assert.Contains("map Zone /home/mobilite/tram/TAD1 at", lScreen);
         Assert.Equal(7, DataManager.GetInstance().GetNode("LINE1-SP1").ContentNode["times"][1]["hour"].AsInt);
+    }
+
+    /// <summary>Line 1 as a loop, back at Gare 12 minutes after it; then, without the servers, the menu file of yesterday.</summary>
+    [Fact]
+    public void AnInstantSystemLoopLineHasItsTimesAndWithoutTheServerYesterdaysLinesStay()
+    {
+        mEdit = (pFile, pText) => pFile != "network.json" ? pText
+            : pText.Replace("\"minutes\":8}", "\"minutes\":8}," + Regex.Match(pText, "\\{\"id\":\"SP0\"[^}]*").Value.Replace("\"minutes\":0", "\"minutes\":12}"));
+        Start("EmptyApp");
+        Assert.Equal("[30,42]", DataManager.GetInstance().GetNode("LINE1-SP0").ContentNode["times"][0]["minutes"].ToString());
+
+        StopServers();
+        File.SetLastWriteTime(Path.Combine(MediaManager.GetInstance().MediaFolder, "created_Tram_fr.json"), DateTime.Now.AddDays(-1));
+        string lScreen = Restart("EmptyApp");
+
+        Assert.Contains("Fail to download lines", lScreen);
+        Assert.Contains("map Track /home/mobilite/tram/LINE1 at", lScreen);
     }
 }
