@@ -166,6 +166,11 @@ public class BrirelioMenuManager : MenuManager
 
         NextUrl = url;
         DataNode lNode = DataManager.GetInstance().GetNode(url);
+        if (lNode == null)
+        {
+            mIsNavigating = false;
+            yield break;
+        }
 
         if(lNode != null && !string.IsNullOrEmpty((string)lNode.ModulesNode["redirect"]))
         {
@@ -351,7 +356,7 @@ public class BrirelioMenuManager : MenuManager
 
                     }
                 }
-                if (lIndexToRemove != -1) mCurrentMenus.RemoveAt(lIndexToRemove);
+                if (lIndexToRemove != -1) mCurrentMenus.RemoveAll(m => lParentNode.Children.Contains(m.CurrentData));
             }
             IMenu<InfosEnum, InfosEnum> lNewMenu = CreateMenu(lNode, MenuPart, "", "default");
             if (lNewMenu != null)
@@ -389,7 +394,7 @@ public class BrirelioMenuManager : MenuManager
 
             for (int i = 0; i < mBreadcrumbs.Count; i++)
             {
-                if (!originalUrl.Contains(mBreadcrumbs[i].CurrentData.Url))
+                if (!(originalUrl + "/").StartsWith(mBreadcrumbs[i].CurrentData.Url + "/", StringComparison.Ordinal))
                 {
                     breadcrumbToClose.Add(mBreadcrumbs[i]);
                 }

@@ -14,6 +14,7 @@ public class DepartementalApp : BaseApplication
         GameObject goDepartemental = new GameObject("Departemental");
         MainCanvas = goDepartemental.AddComponent<Canvas>();
         MainCanvas.renderMode = RenderMode.ScreenSpaceOverlay;
+        goDepartemental.AddComponent<GraphicRaycaster>();
         goDepartemental.AddComponent<EventSystem>();
         goDepartemental.AddComponent<StandaloneInputModule>();
         GameObject lMenu = (GameObject)Instantiate(Resources.Load<GameObject>("DepartementalMenu"), goDepartemental.transform);

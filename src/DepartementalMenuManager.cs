@@ -17,6 +17,7 @@ public class DepartementalMenuManager : MenuManager
     public bool isSearch = false;
 
     private Coroutine switchCoroutine;
+    private Coroutine freeResourcesCoroutine;
 
     List<IMenu<InfosEnum, InfosEnum>> mMenus = new List<IMenu<InfosEnum, InfosEnum>>();
     List<IResizable> resizableMenus = new List<IResizable>();
@@ -226,7 +227,10 @@ public class DepartementalMenuManager : MenuManager
 
     IEnumerator NavigatingTo(string url)
     {
-        StopCoroutine(FreeResources());
+        if (freeResourcesCoroutine != null)
+        {
+            StopCoroutine(freeResourcesCoroutine);
+        }
         StatisticModule lStat;
         if (BaseApplication.GetModule(out lStat))
         {
@@ -274,7 +278,7 @@ public class DepartementalMenuManager : MenuManager
 
             DptFicheList.ClearSavePosition(CurrentUrl);
             navigating = false;
-            StartCoroutine(FreeResources());
+            freeResourcesCoroutine = StartCoroutine(FreeResources());
             yield break;
         }
         else if (mIsHome || isSearch)
@@ -328,7 +332,7 @@ public class DepartementalMenuManager : MenuManager
         }
 
         YouAreHerePOI lYouHerePoi;
-        if (url == "/" && CurrentUrl != "/" && BaseApplication.GetModule(out lYouHerePoi))
+        if (url == "/" && (CurrentUrl != "/" || isSearch) && BaseApplication.GetModule(out lYouHerePoi))
         {
             float lNewHeight = lCamMgr.minAltitudeAboveTerrain + (lCamMgr.maxAltitude - lCamMgr.minAltitudeAboveTerrain) / 2;
             Vector3 lNewPos;

@@ -146,6 +146,7 @@ public class DynamicScreenModule : MonoBehaviour, IModule
         lRect.SetParent(mScreen.transform, false);
         Stretch(lRect);
         Text lText = lObject.AddComponent<Text>();
+        lText.font = Resources.Load<Font>("Fonts/Roboto-Light");
         lText.raycastTarget = false;
         return lText;
     }

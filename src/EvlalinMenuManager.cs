@@ -276,6 +276,7 @@ public class EvlalinMenuManager : MenuManager
 		if (CurrentMenu != null)
 		{
 			yield return CurrentMenu.OnClose();
+			CurrentMenu = null;
 		}
 
 		DataNode pMenu = DataManager.GetInstance().GetNode(this.CurrentUrl);

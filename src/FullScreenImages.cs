@@ -85,6 +85,8 @@ public class FullScreenImages : MonoBehaviour
 
     public void SetIndex(int SelectedIndex = -1)
     {
+        if (switching)
+            return;
         if (SelectedIndex != -1)
             mSelectedIndex = SelectedIndex;
         CoroutineObject.GetInstance().StartCoroutine(SwitchMedia());

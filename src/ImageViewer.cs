@@ -52,8 +52,11 @@ public class ImageViewer : MonoBehaviour
     {
         mRT = GetComponent<RectTransform>();
 
-        rightButton.gameObject.AddComponent<RepeatButton>().Clicked += RightClicked;
-        leftButton.gameObject.AddComponent<RepeatButton>().Clicked += LeftClicked;
+        if (rightButton.GetComponent<RepeatButton>() == null)
+        {
+            rightButton.gameObject.AddComponent<RepeatButton>().Clicked += RightClicked;
+            leftButton.gameObject.AddComponent<RepeatButton>().Clicked += LeftClicked;
+        }
 
         mScrollRect = GetComponentInChildren<ScrollRect>();
 
@@ -96,11 +99,11 @@ public class ImageViewer : MonoBehaviour
         }
         lTotalWidth -= 10;
 
-        if (pMedias.Count == 1)
+        if (mItems.Count == 1)
         {
             lTotalWidth = (mScrollRect.transform as RectTransform).rect.width;
 
-            RectTransform lRT = itemsFather.GetChild(0) as RectTransform;
+            RectTransform lRT = mItems[0].transform as RectTransform;
             lRT.pivot = new Vector2(0.5f, 0.5f);
             lRT.anchorMin = new Vector2(0.5f, 0);
             lRT.anchorMax = new Vector2(0.5f, 1);
@@ -114,7 +117,7 @@ public class ImageViewer : MonoBehaviour
 
         itemsFather.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, lTotalWidth);
 
-        CoroutineObject.GetInstance().StartCoroutine(SetVideos());
+        mSetVideos = CoroutineObject.GetInstance().StartCoroutine(SetVideos());
     }
 
     /// <summary>
@@ -141,10 +144,9 @@ public class ImageViewer : MonoBehaviour
         mPlayersAndFile.Clear();
         foreach (Button but in mItems)
         {
-            Sprite lSprite = but.image.sprite;
+            Texture lTexture = but.GetComponent<RawImage>().texture;
             Destroy(but.gameObject);
-            Destroy(lSprite);
-            Destroy(lSprite.texture);
+            Destroy(lTexture);
         }
         mItems.Clear();
         mMedias.Clear();
@@ -156,6 +158,10 @@ public class ImageViewer : MonoBehaviour
     private void OnDestroy()
     {
         StopAllCoroutines();
+        if (mSetVideos != null)
+        {
+            CoroutineObject.GetInstance().StopCoroutine(mSetVideos);
+        }
     }
 
     /// <summary>
@@ -304,6 +310,7 @@ public class ImageViewer : MonoBehaviour
     private RectTransform mRT;
     private ScrollRect mScrollRect;
     private Dictionary<UIVideoPlayer, string> mPlayersAndFile = new Dictionary<UIVideoPlayer, string>();
+    private Coroutine mSetVideos;
 
     #endregion
 

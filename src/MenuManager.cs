@@ -219,7 +219,7 @@ public abstract class MenuManager : MonoBehaviour
             lMenu = null;
         if (lMenu == null)
         {
-            Debug.LogWarning("Fail to create menu " + menuTemplate + " for node " + lNode.Name + "(id:" + lNode.Id + ") ");
+            Debug.LogWarning("Fail to create menu " + menuTemplate + " for node " + lNode?.Name + "(id:" + lNode?.Id + ") ");
         }
 
 

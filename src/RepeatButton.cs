@@ -62,6 +62,10 @@ public class RepeatButton : MonoBehaviour, IPointerDownHandler, IPointerUpHandle
     /// <param name="eventData"></param>
     public void OnPointerExit(PointerEventData eventData)
     {
+        if (!mClicked)
+        {
+            return;
+        }
         mClicked = false;
         if (EndClick != null)
         {

@@ -173,7 +173,7 @@ public class ScrollWithSwipe : ScrollRect
         {
             base.OnDrag(eventData);
         }
-        else
+        else if (mDragging)
         {
             OnEndDrag(eventData);
         }

@@ -89,7 +89,7 @@ public class SimpleListMenu : MonoBehaviour, IMenu<InfosEnum, InfosEnum>
             }
             else
             {
-                lItem.Deselect(pNode);
+                lItem.Deselect(lItem.CurrentData);
             }
         }
     }

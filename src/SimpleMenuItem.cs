@@ -131,6 +131,10 @@ public class SimpleMenuItem : MonoBehaviour,IMenu <SimpleMenuItemStyle,SimpleMen
                                 break;
                         }
                     }
+                    else
+                    {
+                        unknown = true;
+                    }
                 }
                 else{
                     img.color = currentStyle.GetColor(SimpleMenuItemStyle.ColorUnknown);

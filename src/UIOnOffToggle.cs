@@ -64,6 +64,7 @@ public class UIOnOffToggle : MonoBehaviour
         //For some reason the Slider component does not trigger the event when it is changed directly (very nasty)
         if (saveValue != mSlider.value)
         {
+            mValueChanged = Input.GetMouseButton(0);
             UpdateColors();
             saveValue = mSlider.value;
         }

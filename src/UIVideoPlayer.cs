@@ -37,6 +37,7 @@ public class UIVideoPlayer : MonoBehaviour
     public void Init(bool pPlayWhenSet)
     {
         mPlayWhenSet = pPlayWhenSet;
+        PlayButton.onClick.RemoveListener(PlayPause);
         PlayButton.onClick.AddListener(PlayPause);
     }
 
@@ -91,6 +92,11 @@ public class UIVideoPlayer : MonoBehaviour
         Player.Stop();
         Player.url = null;
         GetComponent<RawImage>().texture = null;
+    }
+
+    private void OnDestroy()
+    {
+        Destroy(Player.targetTexture);
     }
 
     private void PlayPause()

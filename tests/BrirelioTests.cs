@@ -5,7 +5,7 @@ using Xunit;
 
 /// <summary>
 /// The Brirelio layout through BrirelioApp in the player, on the test content tests/data/brirelio (French and English,
-/// styles, today's availabilities of two shops) with the kiosk position, statistics and availability modules.
+/// styles, today's availabilities of two shops, a past one of a third) with the kiosk position, statistics and availability modules.
 /// </summary>
 public class BrirelioTests
 {
@@ -145,6 +145,24 @@ public class BrirelioTests
         Assert.Contains("/Dispo/Image/Text \"Availability_Close\"", lShops);
 
         Assert.DoesNotContain("LanguageMenu", Start(pLanguages: "[\"fr\"]"));
+    }
+
+    [Fact]
+    public void AShopWithoutAnAvailabilityForTodayShowsNoBadge()
+    {
+        Start();
+        Click("Mobilité");
+        Assert.Equal(2, Click("Commerces").Split("/Dispo/Image/Text").Length - 1);
+    }
+
+    [Fact]
+    public void AnUrlOfNoNodeOpensNothingAndTheNavigationGoesOn()
+    {
+        Start();
+        BaseApplication.GetInstance().MenuMgr.NavigateTo("/home/inconnu");
+        mPlayer.Execute("wait 1");
+        Assert.Contains("ItemName \"Randonnées\"", Click("Tourisme"));
+        Assert.Null(BaseApplication.GetInstance().MenuMgr.CreateMenu(null, null));
     }
 
     [Fact]

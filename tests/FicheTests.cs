@@ -21,7 +21,7 @@ public class FicheTests : IDisposable
         mServer?.Dispose();
     }
 
-    /// <summary>The site with the photos and the slope map in Media, these modules, the app started.</summary>
+    /// <summary>The site with the photos, a video and the slope map in Media, these modules, the app started.</summary>
     private string Start(string pModules, int pRoutingPort = 0)
     {
         string lRoot = TerrainFolder.WriteSite("fiches");
@@ -30,6 +30,7 @@ public class FicheTests : IDisposable
         {
             File.WriteAllBytes(Path.Combine(lMedia, lName + ".png"), new Texture2D(300, 200).EncodeToPNG());
         }
+        File.WriteAllText(Path.Combine(lMedia, "film.mp4"), "");
         File.WriteAllText(Path.Combine(lMedia, "plan.pdf"), "%PDF-1.4\n1 0 obj << /Type /Pages /Count 2 >> endobj\n2 0 obj << /Type /Page >> endobj\n3 0 obj << /Type /Page >> endobj\n%%EOF");
         JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(lRoot, Config.cFileName)));
         lConfig["modules"]["activation"] = JSON.Parse(pModules);
@@ -100,6 +101,40 @@ public class FicheTests : IDisposable
         Assert.Contains("Brirelio/FullScreenView(Clone)/Title \"Salle 3\"", Click("Brirelio/FullScreenView(Clone)/Image/Right"));
         Assert.Equal(300, GameObject.Find("FullScreenView(Clone)").GetComponent<FullScreenImages>().imageView.texture.width);
         Assert.DoesNotContain("FullScreenView", Click("Brirelio/FullScreenView(Clone)/Image/Close"));
+    }
+
+    [Fact]
+    public void TheStripGivenItsMediasAgainShowsThemOnce()
+    {
+        Start("{}");
+        Click("Lieux");
+        Click("Musée de la montagne");
+        DataNode lMuseum = DataManager.GetInstance().GetNode("musee");
+        var lMedias = new System.Collections.Generic.List<MediaInfo>();
+        for (int i = 0; i < 3; i++)
+        {
+            lMedias.Add(new MediaInfo(lMuseum.ContentNode["medias"][i]));
+        }
+        ImageViewer lViewer = UnityEngine.Object.FindObjectOfType<ImageViewer>();
+        lViewer.SetItems(lMedias, lMuseum.Behaviour.MainStyle);
+        mPlayer.Execute("wait 1");
+        Assert.Equal(3, lViewer.itemsFather.childCount);
+    }
+
+    [Fact]
+    public void AVideoPlayerPlayingWhenSetPausesOnOneClickAndFreesItsImageWhenDestroyed()
+    {
+        Start("{}");
+        UIVideoPlayer lPlayer = UIVideoPlayer.CreateVideoPlayer(new GameObject("Strip").AddComponent<RectTransform>());
+        lPlayer.Init(true);
+        lPlayer.SetVideo("film.mp4");
+        Assert.True(lPlayer.Player.isPlaying);
+        lPlayer.PlayButton.onClick.Invoke();
+        Assert.False(lPlayer.Player.isPlaying);
+        RenderTexture lImage = lPlayer.Player.targetTexture;
+        UnityEngine.Object.Destroy(lPlayer.gameObject);
+        mPlayer.Execute("wait 0.1");
+        Assert.True(lImage == null);
     }
 
     [Fact]

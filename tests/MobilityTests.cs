@@ -153,6 +153,7 @@ public class MobilityTests : IDisposable
         string lScreen = lPlayer.Execute("screen");
         Assert.Contains("Empty/DynamicScreen/Title \"Bienvenue\"", lScreen);
         Assert.Contains("Empty/DynamicScreen/Text \"Touchez l'écran\"", lScreen);
+        Assert.NotNull(GameObject.Find("DynamicScreen").transform.Find("Title").GetComponent<UnityEngine.UI.Text>().font);
 
         lPlayer.Execute("wait " + DynamicScreenModule.cDisplayTime);
         Assert.Contains("Empty/DynamicScreen/Title \"Randonnées\"", lPlayer.Execute("screen"));

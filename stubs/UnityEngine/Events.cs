@@ -24,6 +24,12 @@ namespace UnityEngine.Events
             mListeners.Add(call);
         }
 
+        /// <summary>Removes every listener that is that call, as Unity does.</summary>
+        public void RemoveListener(UnityAction call)
+        {
+            mListeners.RemoveAll(pListener => pListener == call);
+        }
+
         public void Invoke()
         {
             foreach (UnityAction lListener in mListeners.ToArray())

@@ -129,6 +129,11 @@ namespace UnityEngine.UI
     {
     }
 
+    /// <summary>What lets the EventSystem find a Canvas's graphics under a touch; the stand-in raycasts every Canvas.</summary>
+    public class GraphicRaycaster : UIBehaviour
+    {
+    }
+
     /// <summary>The tints of a Selectable in its states.</summary>
     [Serializable]
     public struct ColorBlock
