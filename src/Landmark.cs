@@ -95,7 +95,7 @@ public class Landmark {
 
         sb.Append("{");
         sb.Append("\"" + cIdTag + "\":\"" + id + "\",");
-        sb.Append("\"" + cNameTag + "\":\"" + landmarkName + "\",");
+        sb.Append("\"" + cNameTag + "\":" + ((SimpleJSON.JSONNode)(landmarkName ?? "")).ToString() + ",");
         sb.Append(string.Format("\"" + cImportanceTag + "\":{0}," + "", importance));
         sb.Append(string.Format("\"" + cAlwaysVisible + "\":{0}," + "", tAlwaysVisible));
         sb.Append("\"" + cTextureCoord + "\":\"" + tC + "\",");

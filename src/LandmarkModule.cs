@@ -64,7 +64,7 @@ public class LandmarkModule : MonoBehaviour, IModule {
     }
 
     float Radius() {
-        var tCenterOfScreen = new Vector3(0.0f, 0.5f, 0.0f);
+        var tCenterOfScreen = new Vector3(0.0f, 0.5f * Screen.height, 0.0f);
         Ray tRay = cam.ScreenPointToRay(tCenterOfScreen);
         float tDist = 0;
         if (!mPlane.Raycast(tRay, out tDist)) {
@@ -163,7 +163,7 @@ public class LandmarkModule : MonoBehaviour, IModule {
                 Landmark[] tMarks = new Landmark[tNode.Count];
                 for (int i = 0; i < tNode.Count; i++) {
                     tMarks[i] = LoadLandmark(tNode[i]);
-                    tLandmarksById.Add(tMarks[i].id, tMarks[i]);
+                    tLandmarksById[tMarks[i].id] = tMarks[i];
                 }
                 tLandmarks.Add(new KeyValuePair<string, Landmark[]>(selectedDepartement[j], tMarks));
             } else {
@@ -172,8 +172,8 @@ public class LandmarkModule : MonoBehaviour, IModule {
         }
         mLandmarksByDpt = tLandmarks.ToArray();
 
-        foreach (string tId in tLandmarksById.Keys) {
-            tLandmarksById[tId].SetNeighbours(tLandmarksById);
+        foreach (Landmark tMark in mLandmarksByDpt.SelectMany(tPair => tPair.Value)) {
+            tMark.SetNeighbours(tLandmarksById);
         }
 
 

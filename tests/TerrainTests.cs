@@ -1,7 +1,9 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using Terrain_AutoDDS;
 using UnityEngine;
 using Xunit;
@@ -123,5 +125,29 @@ public class TerrainTests
         lWorld = StartWorld();
         Assert.False(lWorld.HasForest() || lWorld.HasWater());
         Assert.Equal("Unlit/height_snowy_67x67", lWorld.m_WinterMat.name);
+    }
+
+    [Fact]
+    public void ForestAndWaterDecimalsAreReadWithAPointWhateverTheCulture()
+    {
+        string lRoot = NewTerrain();
+        File.WriteAllText(Path.Combine(lRoot, "Terrain", "forest.txt"), "forest_scale_x=1.5\ntesselation=2.25\n");
+        File.WriteAllText(Path.Combine(lRoot, "Terrain", "water.txt"), "scale_x=0.5\n_WaveLenght=1.5\n");
+        WorldModule lWorld = StartWorld();
+        CultureInfo lCulture = CultureInfo.CurrentCulture;
+        try
+        {
+            foreach (string lName in new[] { "", "en-US", "fr-FR" })
+            {
+                CultureInfo.CurrentCulture = new CultureInfo(lName);
+                ForestConfig lForest = (ForestConfig)typeof(WorldModule).GetMethod("ReadForestConfig", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lWorld, null);
+                WaterConfig lWater = (WaterConfig)typeof(WorldModule).GetMethod("ReadWaterConfig", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(lWorld, null);
+                Assert.Equal(new[] { 1.5f, 2.25f, 0.5f, 1.5f }, new[] { lForest.m_ScaleOffset.x, lForest.m_Tess, lWater.m_ScaleOffset.x, lWater.m_WaveLenght });
+            }
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = lCulture;
+        }
     }
 }

@@ -570,14 +570,14 @@ namespace Terrain_AutoDDS
                         material.SetFloat("_WaveLenght", 0.0001f);
                 }
 
-                    if ( material.HasProperty( "_WaveLenght" ) ) {
+                    if ( !conf.m_NoWave && material.HasProperty( "_WaveLenght" ) ) {
                         material.SetFloat("_WaveLenght", conf.m_WaveLenght);
                     }
                     if ( material.HasProperty( "_BeachWaveSpeed" ) ) {
                         material.SetFloat("_BeachWaveSpeed", conf.m_BeachWaveSpeed);
                     }
-                    if ( material.HasProperty( "_BeachWaveEnd" ) ) {
-                        material.SetFloat("_BeachWaveEnd", conf.m_BeachWaveStart);
+                    if ( !conf.m_NoWave && material.HasProperty( "_BeachWaveStart" ) ) {
+                        material.SetFloat("_BeachWaveStart", conf.m_BeachWaveStart);
                     }
                     if ( material.HasProperty( "_BeachOrientationPerturbation" ) ) {
                         material.SetFloat("_BeachOrientationPerturbation", conf.m_BeachOrientationPerturbation);
@@ -1631,7 +1631,7 @@ namespace Terrain_AutoDDS
                             if (keyVal.Length == 2)
                             {
                                 float v = 0.0f;
-                                string f = keyVal[1].Trim().Replace(".", ",");
+                                string f = keyVal[1].Trim().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                                 switch (keyVal[0].Trim())
                                 {
                                     case "forest_scale_x": if (float.TryParse(f, out v)) { retval.m_ScaleOffset.x = v; } else { Debug.LogError(filepath + ": 'forest_scale_x' field could not be parsed"); } break;
@@ -1693,7 +1693,7 @@ namespace Terrain_AutoDDS
                                 if (keyVal.Length == 2)
                                 {
                                     float v = 0.0f;
-                                    string f = keyVal[1].Trim().Replace(".", ",");
+                                    string f = keyVal[1].Trim().Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                                     string r = keyVal[1].Trim();
                                     switch (keyVal[0].Trim())
                                     {
