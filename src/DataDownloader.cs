@@ -81,6 +81,7 @@ public class DataDownloader
     private static IEnumerator DownloadFiles(string dirTarget, List<string> urls, string nameFile = "_data_")
     {
         LoadingManager.isDownloading = true;
+        noError = true;
 
         int lTimeout = 60;
         if (Directory.GetFiles(dirTarget).Length == 0)
@@ -130,6 +131,7 @@ public class DataDownloader
             {
                 UnityEngine.Debug.LogError("erreur lors du chargement du fichier de données " + urls[i] + " : " + lWWW.error);
             }
+            lWWW.Dispose();
         }
 
         LoadingManager.isDownloading = false;

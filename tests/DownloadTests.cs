@@ -168,4 +168,17 @@ public class DownloadTests : IDisposable
         Assert.Equal("Office de tourisme", DataManager.GetInstance().GetNode("poi", "fr").Name);
         Assert.Equal(new UnityEngine.Color(0f, 0f, 1f, 1f), Style.GetStyle("default").GetColor(WorldModuleStyle.water_sea_color));
     }
+
+    [Fact]
+    public void AKeptOrFailedFolderDoesNotStopTheOtherDownloads()
+    {
+        Serve();
+        Start(Site(true));
+        Assert.Equal("Home", DataManager.GetInstance().GetNode("home", "en")?.Name);
+
+        File.Delete(Path.Combine(mServed, "json/fr.json"));
+        Start(Site());
+        Assert.Equal("Home", DataManager.GetInstance().GetNode("home", "en")?.Name);
+        Assert.Equal(new UnityEngine.Color(1f, 128f / 255f, 0f, 1f), Style.GetStyle("default").GetColor(WorldModuleStyle.water_sea_color));
+    }
 }
