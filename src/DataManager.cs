@@ -213,7 +213,8 @@ public class DataManager
         if (pInfo.Node["copy_id"] != null)
         {
             DataNode nodeToCopy = GetNode((string)pInfo.Node["copy_id"]);
-            DuplicateData(nodeToCopy, pInfo.URL, pLanguage, null, snap);
+            if (nodeToCopy != null)
+                DuplicateData(nodeToCopy, pInfo.URL, pLanguage, GetNode(pInfo.URL, pLanguage), snap);
         }
         else if (!mAllNodesById[pLanguage].ContainsKey(id))
         {
@@ -262,7 +263,8 @@ public class DataManager
         if (pData["copy_id"] != null)
         {
             DataNode nodeToCopy = GetNode((string)pData["copy_id"]);
-            DuplicateData(nodeToCopy, pUrl, pLanguage, pParent, snap);
+            if (nodeToCopy != null)
+                DuplicateData(nodeToCopy, pUrl, pLanguage, pParent, snap);
         }
         else if (!mAllNodesById[pLanguage].ContainsKey(id))
         {

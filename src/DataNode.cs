@@ -80,7 +80,7 @@ public class DataNode
     {
         Id = pId;
         Url = pURL;
-        JSONNode = null;
+        JSONNode = new JSONObject();
         Name = pName;
         Children = new List<DataNode>();
         SnapId = "-1";

@@ -27,6 +27,15 @@ public class DataNodeTests
     }
 
     [Fact]
+    public void NodeBuiltFromABehaviourHasEmptyContentAndModules()
+    {
+        DataNode lData = new DataNode("a", "/a", "A", new Behavior(null, null));
+
+        Assert.True(lData.ContentNode["text"] == null);
+        Assert.False(lData.ModulesNode[ModulesInfos.qrcode.Value].AsBool);
+    }
+
+    [Fact]
     public void BothIgnoreListsGoToIgnoreDisplay3DChildren()
     {
         JSONNode lNode = JSON.Parse("{\"ignoremenu3D\":[\"x\",\"y\"],\"ignorerepresentation3D\":[\"z\"]}");
