@@ -62,10 +62,14 @@ public class AvailablityModule : MonoBehaviour, IModule
         if (lWWW.result == UnityWebRequest.Result.Success)
         {
             JSONNode lRoot = JSON.Parse(lWWW.downloadHandler.text);
+            lWWW.Dispose();
             try
             {
                 if (lRoot["data"] == null || string.IsNullOrEmpty(lRoot["data"]["createdAt"]))
+                {
+                    CoroutineObject.GetInstance().StartCoroutine(GetInfo(refURL, secondsBetweenUpdate));
                     yield break;
+                }
                 DateTime createdTime = DateTime.Parse(lRoot["data"]["createdAt"]);
                 Debug.Log(refURL + " createdTime : " + createdTime.ToString());
                 JSONNode lNode = lRoot["data"]["dispos"];
@@ -106,6 +110,7 @@ public class AvailablityModule : MonoBehaviour, IModule
         else
         {
             Debug.LogError("Erreur lors du chargement du fichier de disponibilité " + refURL + " : " + lWWW.error);
+            lWWW.Dispose();
         }
         yield return new WaitForSeconds(secondsBetweenUpdate);
         CoroutineObject.GetInstance().StartCoroutine(GetInfo(refURL));

@@ -40,6 +40,7 @@ public class OpenCloseModule : MonoBehaviour, IModule
             if (lRequest.result != UnityWebRequest.Result.Success)
             {
                 Debug.LogError("Erreur lors du chargement du fichier d'ouverture " + lUrl + " : " + lRequest.error);
+                lRequest.Dispose();
                 continue;
             }
             foreach (KeyValuePair<string, JSONNode> lEntry in JSON.Parse(lRequest.downloadHandler.text))
@@ -49,6 +50,7 @@ public class OpenCloseModule : MonoBehaviour, IModule
                     mStates[lEntry.Key] = lState;
                 }
             }
+            lRequest.Dispose();
         }
     }
 

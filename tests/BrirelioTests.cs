@@ -15,7 +15,7 @@ public class BrirelioTests
     private readonly PlayerHost mPlayer = new PlayerHost();
     private string mRoot;
 
-    private string Start(bool pPaging = false, string pLanguages = "[\"fr\",\"en\"]", bool pMinimap = false)
+    private string Start(bool pPaging = false, string pLanguages = "[\"fr\",\"en\"]", bool pMinimap = false, string pDispos = null)
     {
         mRoot = TerrainFolder.WriteSite("brirelio");
         JSONNode lConfig = JSON.Parse(File.ReadAllText(Path.Combine(mRoot, Config.cFileName)));
@@ -28,6 +28,10 @@ public class BrirelioTests
             File.Copy(Path.Combine(mRoot, "noData.png"), Path.Combine(MediaManager.GetInstance().MediaFolder, "carte.png"), true);
         }
         File.WriteAllText(Path.Combine(mRoot, Config.cFileName), lConfig.ToString());
+        if (pDispos != null)
+        {
+            File.WriteAllText(Path.Combine(mRoot, "dispos.json"), pDispos);
+        }
         return mPlayer.Start("BrirelioApp", mRoot) + mPlayer.Execute("wait 10") + mPlayer.Execute("screen");
     }
 
@@ -145,6 +149,16 @@ public class BrirelioTests
         Assert.Contains("/Dispo/Image/Text \"Availability_Close\"", lShops);
 
         Assert.DoesNotContain("LanguageMenu", Start(pLanguages: "[\"fr\"]"));
+    }
+
+    [Fact]
+    public void AnAvailabilityFileWithoutDataIsFetchedAgainAnHourLater()
+    {
+        Start(pDispos: "{\"data\":{}}");
+        File.WriteAllText(Path.Combine(mRoot, "dispos.json"), "{\"data\":{\"createdAt\":\"2026-01-02\",\"dispos\":{\"c1\":{\"" + System.DateTime.Now.ToString("yyyy-MM-dd") + "\":1}}}}");
+        mPlayer.Execute("wait 3600");
+        Click("Mobilité");
+        Assert.Contains("/Dispo/Image/Text \"Availability_Open\"", Click("Commerces"));
     }
 
     [Fact]
