@@ -217,8 +217,6 @@ public class MediaManager
         }
         catch (System.ArgumentException e) // more than one file can be donwload at the same time...
         {
-            filesToDelete.Add(lPath);
-
             UnityEngine.Debug.LogWarning("Issue when downloading : " + url + "\nError : " + e.Message);
             downloadCount--;
             downloadFinish++;
@@ -245,11 +243,13 @@ public class MediaManager
                     }
                 }
             }
-            catch
+            catch (System.Exception e)
             {
+                Debug.LogWarning("Error when generating thumbnail : " + e.GetType() + " : " + e.Message);
                 filesToDelete.Add(lPath);
             }
         }
+        lrequest.Dispose();
         downloadCount--;
         downloadFinish++;
     }
@@ -343,8 +343,8 @@ public class MediaManager
 
     private Mesh Deserialize(string file)
     {
-        FileStream meshStream = new FileStream(file, FileMode.Open);
-        BinaryReader cMeshReader = new BinaryReader(meshStream);
+        using FileStream meshStream = new FileStream(file, FileMode.Open);
+        using BinaryReader cMeshReader = new BinaryReader(meshStream);
 
         int vertCount = cMeshReader.ReadInt32();
         int trianglesCount = cMeshReader.ReadInt32();
@@ -697,6 +697,11 @@ public class MediaManager
         }
 
         var lAsset = lBundle.LoadAsset<GameObject>(pName);
+        if (lAsset == null)
+        {
+            lBundle.Unload(false);
+            return null;
+        }
         GameObject output = GameObject.Instantiate(lAsset);
         output.name = pName;
         lBundle.Unload(false);

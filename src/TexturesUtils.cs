@@ -80,19 +80,23 @@ public static class TexturesUtils
         Texture2D lTexture = new Texture2D(2, 2);
         if (!lTexture.LoadImage(File.ReadAllBytes(pPath)))
         {
+            UnityEngine.Object.Destroy(lTexture);
             throw new InvalidDataException("Image illisible : " + pPath);
         }
         string lExtension = Path.GetExtension(pPath).ToLowerInvariant();
         bool lChanged = lExtension != ".png" && lExtension != ".jpg" && lExtension != ".jpeg";
         if (pResize && (lTexture.width > pMaxWidth || lTexture.height > pMaxHeight))
         {
-            lTexture = ScaleToFit(lTexture, pMaxWidth, pMaxHeight);
+            Texture2D lScaled = ScaleToFit(lTexture, pMaxWidth, pMaxHeight);
+            UnityEngine.Object.Destroy(lTexture);
+            lTexture = lScaled;
             lChanged = true;
         }
         if (lChanged)
         {
             File.WriteAllBytes(pPath, Encode(lTexture, pPath));
         }
+        UnityEngine.Object.Destroy(lTexture);
     }
 
     /// <summary>
@@ -105,9 +109,13 @@ public static class TexturesUtils
         if (!File.Exists(pSource) || !lTexture.LoadImage(File.ReadAllBytes(pSource)))
         {
             Debug.LogWarning("Pas de miniature pour l'image illisible : " + pSource);
+            UnityEngine.Object.Destroy(lTexture);
             return;
         }
-        File.WriteAllBytes(pTarget, Encode(ScaleToFit(lTexture, pWidth, pHeight), pTarget));
+        Texture2D lThumbnail = ScaleToFit(lTexture, pWidth, pHeight);
+        File.WriteAllBytes(pTarget, Encode(lThumbnail, pTarget));
+        UnityEngine.Object.Destroy(lTexture);
+        UnityEngine.Object.Destroy(lThumbnail);
     }
 
     private static byte[] Encode(Texture2D pTexture, string pPath)
