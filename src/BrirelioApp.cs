@@ -1,9 +1,10 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 /// <summary>
-/// Application au gabarit Brirelio : le menu (prefab BrirelioMenu) dans un Canvas avec son EventSystem.
+/// Application au gabarit Brirelio : le menu (prefab BrirelioMenu) dans un Canvas avec son GraphicRaycaster et son EventSystem.
 /// </summary>
 public class BrirelioApp : BaseApplication
 {
@@ -12,6 +13,7 @@ public class BrirelioApp : BaseApplication
         GameObject goBrirelio = new GameObject("Brirelio");
         MainCanvas = goBrirelio.AddComponent<Canvas>();
         MainCanvas.renderMode = RenderMode.ScreenSpaceOverlay;
+        goBrirelio.AddComponent<GraphicRaycaster>();
         goBrirelio.AddComponent<EventSystem>();
         goBrirelio.AddComponent<StandaloneInputModule>();
         GameObject lMenu = (GameObject)Instantiate(Resources.Load<GameObject>("BrirelioMenu"), goBrirelio.transform);

@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 /// <summary>
-/// Application au gabarit Departemental : le menu (prefab DepartementalMenu) dans un Canvas avec son EventSystem ; le bouton
+/// Application au gabarit Departemental : le menu (prefab DepartementalMenu) dans un Canvas avec son GraphicRaycaster et son EventSystem ; le bouton
 /// de largeur du panneau appelle OnSwitchSizeClick.
 /// </summary>
 public class DepartementalApp : BaseApplication

@@ -11,6 +11,7 @@ public class EmptyApp : BaseApplication
         GameObject goEmpty = new GameObject("Empty");
         MainCanvas = goEmpty.AddComponent<Canvas>();
         MainCanvas.renderMode = RenderMode.ScreenSpaceOverlay;
+        goEmpty.AddComponent<GraphicRaycaster>();
         goEmpty.AddComponent<EventSystem>();
         goEmpty.AddComponent<StandaloneInputModule>();
         MenuMgr = goEmpty.AddComponent<EmptyMenuManager>();

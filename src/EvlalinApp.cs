@@ -1,9 +1,10 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 /// <summary>
-/// Application au gabarit Evlalin : le menu (prefab EvlalinMenu) dans un Canvas avec son EventSystem.
+/// Application au gabarit Evlalin : le menu (prefab EvlalinMenu) dans un Canvas avec son GraphicRaycaster et son EventSystem.
 /// </summary>
 public class EvlalinApp : BaseApplication
 {
@@ -12,6 +13,7 @@ public class EvlalinApp : BaseApplication
         GameObject goEvlalin = new GameObject("Evlalin");
         MainCanvas = goEvlalin.AddComponent<Canvas>();
         MainCanvas.renderMode = RenderMode.ScreenSpaceOverlay;
+        goEvlalin.AddComponent<GraphicRaycaster>();
         goEvlalin.AddComponent<EventSystem>();
         goEvlalin.AddComponent<StandaloneInputModule>();
         GameObject lMenu = (GameObject)Instantiate(Resources.Load<GameObject>("EvlalinMenu"), goEvlalin.transform);

@@ -217,6 +217,9 @@ public class MediaManager
         }
         catch (System.ArgumentException e) // more than one file can be donwload at the same time...
         {
+            if (!File.Exists(lPath)) // the file of the other download is its own to keep or delete
+                filesToDelete.Add(lPath);
+
             UnityEngine.Debug.LogWarning("Issue when downloading : " + url + "\nError : " + e.Message);
             downloadCount--;
             downloadFinish++;

@@ -95,8 +95,6 @@ public class DownloadTests : IDisposable
         {
             File.Delete(lFile);
         }
-        // A new player process: the download round starts without error.
-        typeof(DataDownloader).GetField("noError", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, true);
         return lRoot;
     }
 
