@@ -147,7 +147,7 @@ public class DptFicheListItem : MonoBehaviour, IMenu<DptFicheListItemStyle, DptF
             lGroupHide.AddAnimation(new UIAnim_ChangeSize(animDuration, (RectTransform)RectTr.Find("Text"), new Vector2(160, 50) * DepartementalMenuManager.ScreenScale, InterpolationType.Lerp, 0, true, true));
             AvailablityModule lModule;
             BaseApplication.GetModule(out lModule);
-            AvailablityModule.AvailableInfos lavailabilityInfos = lModule.GetAvailablity(CurrentData);
+            AvailablityModule.AvailableInfos lavailabilityInfos = lModule?.GetAvailablity(CurrentData);
 
 
             Transform tTR = RectTr.Find("Dispo");

@@ -91,12 +91,12 @@ public class DptFicheRando : MonoBehaviour, IMenu<DptFicheRandoStyle, DptFicheRa
         RectTr.anchoredPosition3D = Vector3.zero;
 
         currentStyle = pStyle;
-        Vector2 containerSize = new Vector2(1000, 1080);
+        Vector2 containerSize = new Vector2(1000, 1080) * DepartementalMenuManager.ScreenScale;
 
-        fullSize = ((RectTransform)pParent).rect.size.x == 1000;
+        fullSize = ((RectTransform)pParent).rect.size.x == 1000 * DepartementalMenuManager.ScreenScale;
         if (!fullSize)
         {
-            containerSize = new Vector2(308, 1080);
+            containerSize = new Vector2(308, 1080) * DepartementalMenuManager.ScreenScale;
         }
 
         SetMainInfos();
@@ -408,7 +408,7 @@ public class DptFicheRando : MonoBehaviour, IMenu<DptFicheRandoStyle, DptFicheRa
 
         if (String.IsNullOrEmpty(lDistance) && CurrentData.MapObject is Track && ((Track)CurrentData.MapObject).Distance != 0 )
         {
-            lDistance = ((Track)CurrentData.MapObject).Distance.ToString("0.0");
+            lDistance = ((Track)CurrentData.MapObject).Distance.ToString("0.0", CultureInfo.InvariantCulture);
         }
 
         string distanceUnit = "km";
@@ -1130,6 +1130,7 @@ public class DptFicheRando : MonoBehaviour, IMenu<DptFicheRandoStyle, DptFicheRa
     private void SimMod_simulationEnded(object sender, EventArgs e)
     {
         StopAllCoroutines();
+        tabSwitching = false;
         StartCoroutine(SwitchSimulationStop());
     }
 

@@ -67,10 +67,10 @@ public class DptFicheService : MonoBehaviour, IMenu<DptFicheServiceStyle, DptFic
 		RectTr.anchoredPosition3D = Vector3.zero;
 		this.currentStyle = pStyle;
 
-        Vector2 lTargetSize = new Vector2(1000, 1080);
-	    fullSize = ((RectTransform)pParent).rect.size.x == 1000;
+        Vector2 lTargetSize = new Vector2(1000, 1080) * DepartementalMenuManager.ScreenScale;
+	    fullSize = ((RectTransform)pParent).rect.size.x == 1000 * DepartementalMenuManager.ScreenScale;
 	    if(!fullSize){
-	       lTargetSize = new Vector2(308,1080);
+	       lTargetSize = new Vector2(308,1080) * DepartementalMenuManager.ScreenScale;
         }
 
 		UpdateGridParams();
@@ -1196,7 +1196,7 @@ public class DptFicheService : MonoBehaviour, IMenu<DptFicheServiceStyle, DptFic
 		float lScreenScale = DepartementalMenuManager.ScreenScale;
 
 		RectTransform lSEparator = (RectTransform)ServicesTab.Find("Viewport/VerticalLayout/SeparatorWrapper");
-		if (targetSize.x == 1000)
+		if (targetSize.x == 1000 * lScreenScale)
 		{
 			lGroup.AddAnimation(new UIAnim_ChangeSize(animDuration, lSEparator, new Vector2(960, 1) * lScreenScale, InterpolationType.Lerp, 0, true, true));
 		}
@@ -1209,7 +1209,7 @@ public class DptFicheService : MonoBehaviour, IMenu<DptFicheServiceStyle, DptFic
 		RectTransform lServices = (RectTransform)ServicesTab.Find("Viewport/VerticalLayout/Services");
 		// resize
 		float lHeight = servicesParams.cellSize.y * Mathf.Ceil((float)lServices.childCount / (float)servicesParams.columnCount);
-		lHeight += servicesParams.spacing.y * (lServices.childCount - 1);
+		lHeight += servicesParams.spacing.y * (Mathf.Ceil((float)lServices.childCount / (float)servicesParams.columnCount) - 1);
 		lHeight = Mathf.Ceil(lHeight);
 		lGroup.AddAnimation(new UIAnim_ChangeSize(animDuration, lServices, new Vector2(0, lHeight), InterpolationType.Lerp, 0, false, true));
 		//items
@@ -1225,7 +1225,7 @@ public class DptFicheService : MonoBehaviour, IMenu<DptFicheServiceStyle, DptFic
 		lPositions = GridUtils.GetPositionForItems(lTransform.childCount, servicesParams);
 		// resize
 		lHeight = servicesParams.cellSize.y * Mathf.Ceil((float)lTransform.childCount / (float)servicesParams.columnCount);
-		lHeight += servicesParams.spacing.y * (lTransform.childCount - 1);
+		lHeight += servicesParams.spacing.y * (Mathf.Ceil((float)lTransform.childCount / (float)servicesParams.columnCount) - 1);
 		lHeight = Mathf.Ceil(lHeight);
 		lGroup.AddAnimation(new UIAnim_ChangeSize(animDuration, lTransform, new Vector2(0, lHeight), InterpolationType.Lerp, 0, false, true));
 		//items

@@ -80,7 +80,7 @@ public class DptFirstFicheItem : MonoBehaviour, IMenu<DptFirstFicheItemStyle, Dp
         
 
         Vector2 imgDefaultSize = new Vector3(170,170) * DepartementalMenuManager.ScreenScale;
-        Vector2 imgDefaultPosition = new Vector3(0, 33);
+        Vector2 imgDefaultPosition = new Vector3(0, 33) * DepartementalMenuManager.ScreenScale;
         Vector2 textDefaultSize = new Vector3(170, 68) * DepartementalMenuManager.ScreenScale;
         Vector2 textDefaultPosition = new Vector3(0, -100) * DepartementalMenuManager.ScreenScale;
 
@@ -92,21 +92,21 @@ public class DptFirstFicheItem : MonoBehaviour, IMenu<DptFirstFicheItemStyle, Dp
             textDefaultSize = new Vector3(150, 85) * DepartementalMenuManager.ScreenScale;
             textDefaultPosition = new Vector3(53, 0) * DepartementalMenuManager.ScreenScale;
         }
-        else if (targetSize.x == 410 && targetSize.y == 350)
+        else if (targetSize.x == 410 * DepartementalMenuManager.ScreenScale && targetSize.y == 350 * DepartementalMenuManager.ScreenScale)
         {
             imgDefaultSize = new Vector3(60, 60) * DepartementalMenuManager.ScreenScale;
             imgDefaultPosition = new Vector3(0, 30) * DepartementalMenuManager.ScreenScale;
             textDefaultSize = new Vector3(400, 85) * DepartementalMenuManager.ScreenScale;
             textDefaultPosition = new Vector3(0, -60) * DepartementalMenuManager.ScreenScale;
         }
-        else if (targetSize.x == 266 && targetSize.y == 350)
+        else if (targetSize.x == 266 * DepartementalMenuManager.ScreenScale && targetSize.y == 350 * DepartementalMenuManager.ScreenScale)
         {
             imgDefaultSize = new Vector3(60, 60) * DepartementalMenuManager.ScreenScale;
             imgDefaultPosition = new Vector3(0, 30) * DepartementalMenuManager.ScreenScale;
             textDefaultSize = new Vector3(200, 100) * DepartementalMenuManager.ScreenScale;
             textDefaultPosition = new Vector3(0, -80) * DepartementalMenuManager.ScreenScale;       
         }
-        else if (targetSize.x == 420 && targetSize.y == 240)
+        else if (targetSize.x == 420 * DepartementalMenuManager.ScreenScale && targetSize.y == 240 * DepartementalMenuManager.ScreenScale)
         {
             imgDefaultSize = new Vector3(60, 60) * DepartementalMenuManager.ScreenScale;
             imgDefaultPosition = new Vector3(0, 30) * DepartementalMenuManager.ScreenScale;

@@ -96,7 +96,7 @@ public class DptMenuListItem : MonoBehaviour, IMenu<DptMenuListItemStyle, DptMen
     public IEnumerator Resize(Vector2 targetSize, float animDuration)
     {
         Vector2 lTargetImage = new Vector2(170, 170) * DepartementalMenuManager.ScreenScale;
-        Vector2 lTargetPosImage = new Vector2(0f, 33f);
+        Vector2 lTargetPosImage = new Vector2(0f, 33f) * DepartementalMenuManager.ScreenScale;
         Vector2 lTargetText = new Vector2(170, 68) * DepartementalMenuManager.ScreenScale;
         Vector2 lTargetPosText = new Vector2(0, -100) * DepartementalMenuManager.ScreenScale;
 
@@ -105,17 +105,17 @@ public class DptMenuListItem : MonoBehaviour, IMenu<DptMenuListItemStyle, DptMen
             lTargetPosImage = new Vector2(-70, 0) * DepartementalMenuManager.ScreenScale;
             lTargetText = new Vector2(150, 85) * DepartementalMenuManager.ScreenScale;
             lTargetPosText = new Vector2(53, 0) * DepartementalMenuManager.ScreenScale;
-        }else if(targetSize.x == 420 && targetSize.y == 530) {
+        }else if(targetSize.x == 420 * DepartementalMenuManager.ScreenScale && targetSize.y == 530 * DepartementalMenuManager.ScreenScale) {
             lTargetImage = new Vector2(60, 60) * DepartementalMenuManager.ScreenScale;
             lTargetPosImage = new Vector2(0f, 30f) * DepartementalMenuManager.ScreenScale;
             lTargetText = new Vector2(400, 85) * DepartementalMenuManager.ScreenScale;
             lTargetPosText = new Vector2(0, -60) * DepartementalMenuManager.ScreenScale;
-        }else if(targetSize.x == 266 && targetSize.y == 510) {
+        }else if(targetSize.x == 266 * DepartementalMenuManager.ScreenScale && targetSize.y == 510 * DepartementalMenuManager.ScreenScale) {
             lTargetImage = new Vector2(60, 60) * DepartementalMenuManager.ScreenScale;
             lTargetPosImage = new Vector2(0f, 30f) * DepartementalMenuManager.ScreenScale;
             lTargetText = new Vector2(200, 100) * DepartementalMenuManager.ScreenScale;
             lTargetPosText = new Vector2(0, -80) * DepartementalMenuManager.ScreenScale;
-        } else if (targetSize.x == 420 && targetSize.y == 240) {
+        } else if (targetSize.x == 420 * DepartementalMenuManager.ScreenScale && targetSize.y == 240 * DepartementalMenuManager.ScreenScale) {
             lTargetImage = new Vector2(60, 60) * DepartementalMenuManager.ScreenScale;
             lTargetPosImage = new Vector2(0f, 30f) * DepartementalMenuManager.ScreenScale;
             lTargetText = new Vector2(400, 85) * DepartementalMenuManager.ScreenScale;

@@ -132,9 +132,9 @@ public class DptPaging : MonoBehaviour
         {
             Vector2 lTargetSize = mButtonsSize;
             float lVal = i + 1;
-            float lS1 = ((lVal - 1) / (nbPages - 1));
-            float lS2 = ((lVal - 1 + 1) / (nbPages - 1));
-            float lS3 = ((lVal - 1 - 1) / (nbPages - 1));
+            float lS1 = ((lVal - 1) / Mathf.Max(nbPages - 1, 1));
+            float lS2 = ((lVal - 1 + 1) / Mathf.Max(nbPages - 1, 1));
+            float lS3 = ((lVal - 1 - 1) / Mathf.Max(nbPages - 1, 1));
             if (mButtons.Count <= 11)
             {
                 if (lY > lS1)
@@ -204,7 +204,7 @@ public class DptPaging : MonoBehaviour
 
         isAnimated = true;
 
-        StartCoroutine(GotoAnimation(new Vector2(0, 1f - ((pPage - 1) / (nbPages - 1))), goInstant));
+        StartCoroutine(GotoAnimation(new Vector2(0, 1f - ((pPage - 1) / Mathf.Max(nbPages - 1, 1))), goInstant));
 
         UpdatePageView();
     }

@@ -736,7 +736,7 @@ public class FicheDomaine : BaseListBehavior, IMenu<FicheDomaineStyle, FicheDoma
                     {
                         color = children[i].ContentNode["slope_color"].Value.ToLower();
                     }
-                    string activity = children[i].ContentNode["type"];
+                    string activity = children[i].ContentNode["type"].Value.ToLowerInvariant();
 
                     OpenCloseModule.OpenState openingState = OpenCloseModule.OpenState.CLOSE;
 

@@ -163,7 +163,7 @@ public class FicheServiceBase : MonoBehaviour, IMenu<FicheServiceBaseStyle, Fich
                 if (lLabelStyle != null)
                 {
                     string name = lLabelStyle.GetString(LabelStyle.Text);
-                    dict.Add(name, lLabelStyle.GetSprite(LabelStyle.Icon));
+                    dict[name] = lLabelStyle.GetSprite(LabelStyle.Icon);
                 }
             }
         }

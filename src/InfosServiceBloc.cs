@@ -153,7 +153,7 @@ public class InfosServiceBloc : MonoBehaviour
             // Ajoute l'objet dans la liste...
             GameObject lObj = new GameObject(lFileName);
             lObj.AddComponent<Image>().sprite = lTexture;
-            lObj.transform.SetParent(mLanguagesEntries);
+            lObj.transform.SetParent(mLanguagesEntries, false);
         }
     }
 
@@ -162,7 +162,7 @@ public class InfosServiceBloc : MonoBehaviour
         foreach (string lPayment in pPayments)
         {
             GameObject lObj = new GameObject("payment");
-            lObj.transform.SetParent(mPaymentsEntries);
+            lObj.transform.SetParent(mPaymentsEntries, false);
             Text lText = lObj.AddComponent<Text>();
             lText.text = "● " + lPayment;
             lText.fontSize = 14;

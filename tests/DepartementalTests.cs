@@ -10,13 +10,18 @@ using Xunit;
 /// offices, the local one at the kiosk's position; a list of twenty items, a snow menu) with the kiosk position,
 /// availability and compass modules, "ski" as snow menu and a 5 s timeout.
 /// </summary>
-public class DepartementalTests
+public class DepartementalTests : IDisposable
 {
     private const string cMenu = "Departemental/DepartementalMenu/";
     private const string cSelector = cMenu + "MainMenu/ZoneMenu/DptFirstMenuSelection(Clone)/Items/DptFirstMenuSelectionItem(Clone)/Text ";
     private const string cList = cMenu + "MainMenu/ZoneMenu/DptFicheList(Clone)/";
 
     private readonly PlayerHost mPlayer = new PlayerHost();
+
+    public void Dispose()
+    {
+        DepartementalMenuManager.ScreenScale = 1;
+    }
 
     private string Start()
     {
@@ -123,6 +128,19 @@ public class DepartementalTests
         Click("Office de Grenoble");
         Click("Randonnées");
         Assert.Equal(1f, ListScroll().normalizedPosition.y, 3);
+    }
+
+    [Fact]
+    public void AtAScreenScaleOfTwoAMenuTileTakesTheLayoutOfItsSize()
+    {
+        DepartementalMenuManager.ScreenScale = 2;
+        Start();
+        Click("Office de Grenoble");
+        // The 420x240 tile at twice the size: its icon 30 px above the centre, its text 400x85, both doubled.
+        Transform lTile = UnityEngine.Object.FindObjectOfType<DptFirstFicheItem>().transform;
+        Assert.Equal(new Vector2(840, 480), ((RectTransform)lTile).rect.size);
+        Assert.Equal(new Vector2(0, 60), ((RectTransform)lTile.Find("Image")).anchoredPosition);
+        Assert.Equal(new Vector2(800, 170), ((RectTransform)lTile.Find("Text")).rect.size);
     }
 
     [Fact]

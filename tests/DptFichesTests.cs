@@ -24,6 +24,7 @@ public class DptFichesTests : IDisposable
     public void Dispose()
     {
         mServer?.Dispose();
+        DepartementalMenuManager.ScreenScale = 1;
     }
 
     /// <summary>The routing server, then the kiosk on the content (its photos 4, 6 and 12 px wide), and the fiche opened from the office's list.</summary>
@@ -231,6 +232,31 @@ public class DptFichesTests : IDisposable
         Click("Departemental/DepartementalMenu/NavigationButtons/BackButton");
         Click("Café des arts");
         Assert.Equal(new Vector2(308, 840), UnityEngine.Object.FindObjectOfType<DptFicheService>().RectTr.rect.size);
+    }
+
+    [Fact]
+    public void ServicesAndEquipmentsAreAsHighAsTheirRows()
+    {
+        Open("Musée de Grenoble");
+        RectTransform lServices = Find<DptFicheService, RectTransform>("Tabs/ServicesTab/Viewport/VerticalLayout/Services");
+        RectTransform lEquipments = Find<DptFicheService, RectTransform>("Tabs/ServicesTab/Viewport/VerticalLayout/Equipments");
+        // Wide: two services and three equipments, one row of 30 px each.
+        Assert.Equal(30f, lServices.rect.height);
+        Assert.Equal(30f, lEquipments.rect.height);
+        Click("Departemental/DepartementalMenu/MainMenu/ResizeMenuButton");
+        Assert.Equal(80f, lServices.rect.height);
+        Assert.Equal(130f, lEquipments.rect.height);
+    }
+
+    [Fact]
+    public void AtAScreenScaleOfTwoTheFichesOpenWideInTheWidePanel()
+    {
+        DepartementalMenuManager.ScreenScale = 2;
+        Open("Musée de Grenoble");
+        Assert.Equal(new Vector2(2000, 1680), UnityEngine.Object.FindObjectOfType<DptFicheService>().RectTr.rect.size);
+        Click("Departemental/DepartementalMenu/NavigationButtons/BackButton");
+        Click("Sentier des crêtes");
+        Assert.Equal(new Vector2(2000, 1680), UnityEngine.Object.FindObjectOfType<DptFicheRando>().RectTr.rect.size);
     }
 
     [Fact]

@@ -103,6 +103,20 @@ public class FicheTests : IDisposable
     }
 
     [Fact]
+    public void LanguagesAndPaymentsKeepTheirSizeUnderAScaledCanvas()
+    {
+        Start("{}");
+        // As a canvas scaler does on a screen half the reference size.
+        BaseApplication.GetInstance().MainCanvas.transform.localScale = Vector3.one * 0.5f;
+        Click("Lieux");
+        Click("Musée de la montagne");
+        Transform lColumn = UnityEngine.Object.FindObjectOfType<InfosServiceBloc>().transform.Find("Colonne2");
+        Transform[] lEntries = lColumn.Find("LanguesBloc/LanguesEntries").Cast<Transform>().Concat(lColumn.Find("PaymentsBloc/PaymentsEntries").Cast<Transform>()).ToArray();
+        Assert.Equal(2, lEntries.Length);
+        Assert.All(lEntries, pEntry => Assert.Equal(Vector3.one, pEntry.localScale));
+    }
+
+    [Fact]
     public void AFicheWithoutMediaShowsNoPhotoAndNoError()
     {
         string lFiche = Start("{}") + Click("Lieux") + Click("Refuge");
