@@ -277,6 +277,7 @@ public class DepartementalMenuManager : MenuManager
             }
 
             DptFicheList.ClearSavePosition(CurrentUrl);
+            isSearch = false;
             navigating = false;
             freeResourcesCoroutine = StartCoroutine(FreeResources());
             yield break;

@@ -1007,7 +1007,8 @@ public class GTFSModule : MonoBehaviour, IModule
         }
 
         Debug.Log("Load style : " + jsonFilepath);
-        Style.LoadStyleFromModule(jsonFilepath);
+        if (File.Exists(jsonFilepath))
+            Style.LoadStyleFromModule(jsonFilepath);
 
         for (int i = 0; i < fileToLoad.Count; i++)
         {

@@ -84,7 +84,8 @@ public class InstantSystemModule : MonoBehaviour, IModule
             File.WriteAllText(jsonFilepath, node.ToString(), System.Text.Encoding.UTF8);
         }
         Debug.Log("Load style : " + jsonFilepath);
-        Style.LoadStyleFromModule(jsonFilepath); //load ressources of created style such as sprite
+        if (File.Exists(jsonFilepath))
+            Style.LoadStyleFromModule(jsonFilepath); //load ressources of created style such as sprite
         //Now load data
         for(int i = 0; i < fileToLoad.Count; i++)
         {

@@ -200,7 +200,11 @@ public class DepartementalTests : IDisposable
     public void SearchListsTheMatchingNodesAndAResultOpensItsNode()
     {
         Start();
+        Click(cMenu + "MainMenu/SearchZone/Field");
+        Click(cMenu + "NavigationButtons/HomeButton");
+        // Home leaves the search page: the field opens it again, with the navigation buttons.
         string lSearch = Click(cMenu + "MainMenu/SearchZone/Field");
+        Assert.StartsWith(cMenu + "NavigationButtons at (784.0, 1080.0", mPlayer.Execute("where " + cMenu + "NavigationButtons"));
         Assert.Contains(cMenu + "Keyboard/Effacer/Text \"Effacer\"", lSearch);
         foreach (string lKey in new[] { "X", "Y", "Z" })
         {

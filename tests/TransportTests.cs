@@ -309,7 +309,7 @@ public class TransportTests : IDisposable
         Assert.Equal(7, DataManager.GetInstance().GetNode("LINE1-SP1").ContentNode["times"][1]["hour"].AsInt);
     }
 
-    /// <summary>Line 1 as a loop, back at Gare 12 minutes after it; then, without the servers, the menu file of yesterday.</summary>
+    /// <summary>Line 1 as a loop, back at Gare 12 minutes after it; then, without the servers, the menu file of yesterday, or none at a first start.</summary>
     [Fact]
     public void AnInstantSystemLoopLineHasItsTimesAndWithoutTheServerYesterdaysLinesStay()
     {
@@ -324,5 +324,10 @@ public class TransportTests : IDisposable
 
         Assert.Contains("Fail to download lines", lScreen);
         Assert.Contains("map Track /home/mobilite/tram/LINE1 at", lScreen);
+
+        // A first start without the server: no file of the lines nor of their styles, and no error.
+        File.Delete(Path.Combine(MediaManager.GetInstance().MediaFolder, "created_Tram_fr.json"));
+        File.Delete(Path.Combine(MediaManager.GetInstance().MediaFolder, "createdStyles_IS_fr.json"));
+        Assert.DoesNotContain("Exception", Restart("EmptyApp"));
     }
 }
