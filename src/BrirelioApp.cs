@@ -16,7 +16,7 @@ public class BrirelioApp : BaseApplication
         goBrirelio.AddComponent<GraphicRaycaster>();
         goBrirelio.AddComponent<EventSystem>();
         goBrirelio.AddComponent<StandaloneInputModule>();
-        GameObject lMenu = (GameObject)Instantiate(Resources.Load<GameObject>("BrirelioMenu"), goBrirelio.transform);
+        GameObject lMenu = Instantiate(Resources.Load<GameObject>("BrirelioMenu"), goBrirelio.transform);
         lMenu.name = "BrirelioMenu";
         MenuMgr = lMenu.GetComponent<BrirelioMenuManager>();
     }

@@ -17,7 +17,7 @@ public class DepartementalApp : BaseApplication
         goDepartemental.AddComponent<GraphicRaycaster>();
         goDepartemental.AddComponent<EventSystem>();
         goDepartemental.AddComponent<StandaloneInputModule>();
-        GameObject lMenu = (GameObject)Instantiate(Resources.Load<GameObject>("DepartementalMenu"), goDepartemental.transform);
+        GameObject lMenu = Instantiate(Resources.Load<GameObject>("DepartementalMenu"), goDepartemental.transform);
         lMenu.name = "DepartementalMenu";
         DepartementalMenuManager lManager = lMenu.GetComponent<DepartementalMenuManager>();
         lMenu.transform.Find("MainMenu/ResizeMenuButton").GetComponent<Button>().onClick.AddListener(lManager.OnSwitchSizeClick);

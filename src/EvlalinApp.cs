@@ -16,7 +16,7 @@ public class EvlalinApp : BaseApplication
         goEvlalin.AddComponent<GraphicRaycaster>();
         goEvlalin.AddComponent<EventSystem>();
         goEvlalin.AddComponent<StandaloneInputModule>();
-        GameObject lMenu = (GameObject)Instantiate(Resources.Load<GameObject>("EvlalinMenu"), goEvlalin.transform);
+        GameObject lMenu = Instantiate(Resources.Load<GameObject>("EvlalinMenu"), goEvlalin.transform);
         lMenu.name = "EvlalinMenu";
         MenuMgr = lMenu.GetComponent<EvlalinMenuManager>();
     }

@@ -93,7 +93,7 @@ public class MediaManager
                 for (int i = 0; i < node.ContentNode["images"].Count; i++)
                 {
                     urls.Add((string)node.ContentNode["images"][i]);
-                    urlsToResize.Add((string)(node.ContentNode)["images"][i]);
+                    urlsToResize.Add((string)node.ContentNode["images"][i]);
                 }
             }
             if (node.ContentNode != null && node.ContentNode["medias"] != null)
@@ -651,7 +651,7 @@ public class MediaManager
             pId = Path.GetFileNameWithoutExtension(pId);
             if (!mLocalUrlById.ContainsKey(pId))
             {
-                Font cFont = (Font)Resources.Load<Font>("Fonts/" + pId);
+                Font cFont = Resources.Load<Font>("Fonts/" + pId);
                 if (cFont != null)
                     return cFont;
 
