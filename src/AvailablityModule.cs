@@ -120,7 +120,6 @@ public class AvailablityModule : MonoBehaviour, IModule
     {
         if(allInfos.ContainsKey(pNode))
         {
-            string currentDate = DateTime.Now.ToString("yyyy-MM-dd");
             return allInfos[pNode];
         }
         return null;

@@ -205,7 +205,6 @@ public class DataManager
         string id = (string)pInfo.Node[cIdTag];
         string url = pInfo.URL + "/" + id;
 
-        float lCompletion = totalNodeLoaded / (float)mInfos.Count;
         string name = pInfo.Node["name"] != null ? "\n" + (string)pInfo.Node["name"] : "";
         LoadingManager.SetInfo("Chargement des données : " + name + "," + pLanguage + " ");
 

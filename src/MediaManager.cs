@@ -544,7 +544,6 @@ public class MediaManager
         if (string.IsNullOrEmpty(pId))
             return null;
 
-        string lTexturePath;
         string path = "";
 
         if (pId.Contains('?'))
@@ -555,9 +554,7 @@ public class MediaManager
         if (mLocalUrlById != null && mLocalUrlById.ContainsKey(pId))
             path = mLocalUrlById[pId];
 
-        lTexturePath = path;
-
-        return lTexturePath;
+        return path;
     }    
 
     public string GetThumbnailPath(string pId)
@@ -566,7 +563,6 @@ public class MediaManager
         if (string.IsNullOrEmpty(pId))
             return null;
 
-        string lTexturePath;
         string path = "";
 
         if (pId.Contains('?'))
@@ -582,9 +578,8 @@ public class MediaManager
         {
             path = cThumbnailPath;
         }
-        lTexturePath = path;
 
-        return lTexturePath;
+        return path;
     }
 
     public bool IsVideo(string URL)
