@@ -152,14 +152,14 @@ public class MediaManager
 
         downloadFinish = 0;
         downloadCount = 0;
-        var lateralDownloadCount = 10;
+        var parallelDownloadLimit = 10;
         var thumbnailCount = 0;
         LoadingManager.isDownloading = true;
         Stopwatch st = new Stopwatch();
         st.Start();
         for (var i = 0; i < urls.Count; i++)
         {
-            while (downloadCount >= lateralDownloadCount)
+            while (downloadCount >= parallelDownloadLimit)
             {
                 LoadingManager.SetInfo("Téléchargement des fichiers : " + (((float)downloadFinish / (float)urls.Count).ToString("00 %")) + "\n(" + downloadFinish + "/" + urls.Count + " fichiers)");
                 yield return null;
@@ -352,12 +352,12 @@ public class MediaManager
         int vertCount = cMeshReader.ReadInt32();
         int trianglesCount = cMeshReader.ReadInt32();
         int normalsCount = cMeshReader.ReadInt32();
-        int uvs = cMeshReader.ReadInt32();
+        int uvsCount = cMeshReader.ReadInt32();
 
         Vector3[] vertices = new Vector3[vertCount];
         int[] triangles = new int[trianglesCount];
         Vector3[] normals = new Vector3[normalsCount];
-        Vector2[] uvs1 = new Vector2[uvs];
+        Vector2[] uvs1 = new Vector2[uvsCount];
 
         Byte[] cVertbytesArray = cMeshReader.ReadBytes(vertices.Length * 3 * 4);
         float[] vertFloatArray = new float[vertices.Length * 3];
@@ -381,12 +381,12 @@ public class MediaManager
         }
 
         Byte[] cUv1Array = cMeshReader.ReadBytes(uvs1.Length * 2 * 4);
-        float[] vert1FloatArray = new float[uvs1.Length * 2];
-        Buffer.BlockCopy(cUv1Array, 0, vert1FloatArray, 0, cUv1Array.Length);
+        float[] uvsFloatArray = new float[uvs1.Length * 2];
+        Buffer.BlockCopy(cUv1Array, 0, uvsFloatArray, 0, cUv1Array.Length);
 
         for (int i = 0; i < uvs1.Length; i++)
         {
-            uvs1[i] = new Vector2(vert1FloatArray[i * 2], vert1FloatArray[i * 2 + 1]);
+            uvs1[i] = new Vector2(uvsFloatArray[i * 2], uvsFloatArray[i * 2 + 1]);
         }
 
         Mesh cMesh = new Mesh();
@@ -664,11 +664,11 @@ public class MediaManager
         }
 
         var lAsset = lBundle.LoadAllAssets<Font>();
-        var go = lAsset[0];
+        var lFont = lAsset[0];
 
         lBundle.Unload(false);
 
-        return go;
+        return lFont;
     }
 
     public GameObject GetGameObjectFromAssetBundle(string pId, string pName)
