@@ -217,12 +217,12 @@ public class DataManager
         }
         else if (!mAllNodesById[pLanguage].ContainsKey(id))
         {
-            string pName = (string)pInfo.Node["name"];
-            if (string.IsNullOrEmpty(pName))
+            string lName = (string)pInfo.Node["name"];
+            if (string.IsNullOrEmpty(lName))
             {
-                pName = pInfo.Node[cNameMenuTag];
+                lName = pInfo.Node[cNameMenuTag];
             }
-            DataNode lNode = new DataNode(id, url, pInfo.Node, pName, snap);
+            DataNode lNode = new DataNode(id, url, pInfo.Node, lName, snap);
             try
             {
                 lNode.MapObject = MapObject.CreateMapObject(lNode.Behaviour.WorldNode, lNode, lNode.Behaviour.WorldStyle);
@@ -267,12 +267,12 @@ public class DataManager
         }
         else if (!mAllNodesById[pLanguage].ContainsKey(id))
         {
-            string pName = (string)pData["name"];
-            if (string.IsNullOrEmpty(pName))
+            string lName = (string)pData["name"];
+            if (string.IsNullOrEmpty(lName))
             {
-                pName = pData[cNameMenuTag];
+                lName = pData[cNameMenuTag];
             }
-            DataNode lNode = new DataNode(id, url, pData, pName, snap);
+            DataNode lNode = new DataNode(id, url, pData, lName, snap);
             try
             {
                 lNode.MapObject = MapObject.CreateMapObject(lNode.Behaviour.WorldNode, lNode, lNode.Behaviour.WorldStyle);
@@ -457,14 +457,14 @@ public class DataManager
         return lChildren;
     }
 
-    public DataNode GetParentNode(DataNode lNode)
+    public DataNode GetParentNode(DataNode pNode)
     {
-        if (lNode == null)
+        if (pNode == null)
         {
             return null;
         }
 
-        return GetNode(lNode.Url.Substring(0, lNode.Url.LastIndexOf('/')));
+        return GetNode(pNode.Url.Substring(0, pNode.Url.LastIndexOf('/')));
     }
 
     public Dictionary<string, DataNode> GetAllNodeByMapObjectType<T>() where T : MapObject
