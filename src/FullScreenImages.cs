@@ -62,9 +62,9 @@ public class FullScreenImages : MonoBehaviour
 
         for (int i = 0; i < mMedias.Count; i++)
         {
-            int lLol = i;
+            int lIndex = i;
             GameObject lNewObj = Instantiate<GameObject>(chipButton, items);
-            lNewObj.GetComponent<Button>().onClick.AddListener(() => { SetIndex(lLol); });
+            lNewObj.GetComponent<Button>().onClick.AddListener(() => { SetIndex(lIndex); });
             mItemsChip.Add(lNewObj);
         }
     }
