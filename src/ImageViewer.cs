@@ -222,11 +222,11 @@ public class ImageViewer : MonoBehaviour
         lRT.offsetMin = Vector2.zero;
         lRT.offsetMax = Vector2.zero;
 
-        float lWidth = Mathf.Min(Mathf.Abs(mRT.sizeDelta.y), lImage.height);
-        float lActualWidth = lWidth * lImage.width / lImage.height;
+        float lHeight = Mathf.Min(Mathf.Abs(mRT.sizeDelta.y), lImage.height);
+        float lActualWidth = lHeight * lImage.width / lImage.height;
         lRT.anchoredPosition3D = new Vector3(pTotalWidth, 0, 0);
         lRT.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, lActualWidth);
-        lRT.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, lWidth);
+        lRT.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, lHeight);
         lRT.localScale = Vector3.one;
 
 
