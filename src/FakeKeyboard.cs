@@ -46,7 +46,7 @@ public class FakeKeyboard : MonoBehaviour
 
     private void AddKey(string pLabel, UnityAction pType)
     {
-        GameObject lKey = (GameObject)Instantiate(Resources.Load<GameObject>("KeyboardKey"), transform);
+        GameObject lKey = Instantiate(Resources.Load<GameObject>("KeyboardKey"), transform);
         lKey.name = pLabel;
         lKey.GetComponentInChildren<Text>().text = pLabel;
         lKey.GetComponent<Button>().onClick.AddListener(pType);

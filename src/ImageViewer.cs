@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine.Networking;
-using UnityEngine.Events;
 
 /// <summary>
 /// Widget to visualise a list of images (and also movies) within an scrollview
@@ -76,7 +75,7 @@ public class ImageViewer : MonoBehaviour
                 if (lBut != null)
                 {
                     mItems.Add(lBut);
-                    lBut.onClick.AddListener((UnityAction)(() => OnImageClicked(lBut)));
+                    lBut.onClick.AddListener(() => OnImageClicked(lBut));
                     mMedias.Add(pMedias[i]);
                     lTotalWidth += 10;
                 }
@@ -92,7 +91,7 @@ public class ImageViewer : MonoBehaviour
             if (lButton != null)
             {
                 mItems.Add(lButton);
-                lButton.onClick.AddListener((UnityAction)(() => OnImageClicked(lButton)));
+                lButton.onClick.AddListener(() => OnImageClicked(lButton));
                 mMedias.Add(pMedias[i]);
                 lTotalWidth += 10;
             }

@@ -97,7 +97,7 @@ public class NetworkMenuItem : MonoBehaviour, IMenu<NetworkMenuItemStyle, Networ
 
         Vector4 margin = currentStyle.GetVec4(NetworkMenuItemStyle.Item_Margin);
 
-        RectTr.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, (int)currentStyle.GetInteger(NetworkMenuItemStyle.Height) + margin.y + margin.w);
+        RectTr.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, currentStyle.GetInteger(NetworkMenuItemStyle.Height) + margin.y + margin.w);
 
         Vector4 imgPadd = currentStyle.GetVec4(NetworkMenuItemStyle.Image_Padding);
         mImgMask.offsetMin = new Vector2(imgPadd.x + margin.x, imgPadd.w + margin.w);

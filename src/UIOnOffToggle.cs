@@ -39,7 +39,7 @@ public class UIOnOffToggle : MonoBehaviour
     /// </summary>
     public void Init()
     {
-        mButton = (Button)GetComponentInChildren<Button>();
+        mButton = GetComponentInChildren<Button>();
         mButton.onClick.AddListener(() => SetValue(!IsOn));
         mSlider = GetComponentInChildren<Slider>();
         UpdateColors();
