@@ -70,8 +70,7 @@ public class ImageViewer : MonoBehaviour
         {
             if (pMedias[i].type == MediaInfo.MediaType.Video)
             {
-                Button lBut = null;
-                lBut = CreateMovie(pMedias[i].LocalUrl, itemsFather, ref lTotalWidth);
+                Button lBut = CreateMovie(pMedias[i].LocalUrl, itemsFather, ref lTotalWidth);
                 if (lBut != null)
                 {
                     mItems.Add(lBut);

@@ -51,9 +51,7 @@ public abstract class MenuManager : MonoBehaviour
         if (Utils.IsPointerOverUIObject(UIMaskZone.Contains(pPosition)))
             return;
 
-        Vector2 lRayCalcPosition = pPosition;
-
-        Ray lRay = BaseApplication.GetInstance().CameraMgr.ScreenPointToRay(lRayCalcPosition);
+        Ray lRay = BaseApplication.GetInstance().CameraMgr.ScreenPointToRay(pPosition);
         lRay.origin += -lRay.direction * 10;
         RaycastHit[] lRaycastHits = Physics.RaycastAll(lRay);
         var lDatas = new List<MapObject>();
@@ -123,8 +121,7 @@ public abstract class MenuManager : MonoBehaviour
                         return;
                     }
                 }
-                var MapObject = closestMarker;
-                if (MapObject != null && MapObject.Data != null && MapObject.Data.ModulesNode[ModulesInfos.selectable.Value] != null && !MapObject.Data.ModulesNode[ModulesInfos.selectable.Value].AsBool)
+                if (closestMarker != null && closestMarker.Data != null && closestMarker.Data.ModulesNode[ModulesInfos.selectable.Value] != null && !closestMarker.Data.ModulesNode[ModulesInfos.selectable.Value].AsBool)
                     return;
                     
                 if (closestMarker != null && closestMarker.Data != null)

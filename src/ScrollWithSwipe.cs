@@ -168,8 +168,7 @@ public class ScrollWithSwipe : ScrollRect
     public override void OnDrag(PointerEventData eventData)
     {
         RectTransform lRT = transform as RectTransform;
-        bool containedInRect = RectTransformUtility.RectangleContainsScreenPoint(lRT, eventData.position);
-        if (containedInRect)
+        if (RectTransformUtility.RectangleContainsScreenPoint(lRT, eventData.position))
         {
             base.OnDrag(eventData);
         }
