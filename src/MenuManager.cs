@@ -171,17 +171,17 @@ public abstract class MenuManager : MonoBehaviour
             if (CurrentUrl != HomeArbo)
                 NavigateTo("/");
 
-            MobilityModule cModule1;
-            if (BaseApplication.GetModule(out cModule1))
+            MobilityModule lMobilityModule;
+            if (BaseApplication.GetModule(out lMobilityModule))
             {
-                cModule1.UpdateMenu("/");
+                lMobilityModule.UpdateMenu("/");
 
             }
 
-            DynamicScreenModule cModule2;
-            if (BaseApplication.GetModule(out cModule2))
+            DynamicScreenModule lDynamicScreenModule;
+            if (BaseApplication.GetModule(out lDynamicScreenModule))
             {
-                cModule2.Activate();
+                lDynamicScreenModule.Activate();
             }
         }
 

@@ -87,8 +87,8 @@ public class NetworkMenuItem : MonoBehaviour, IMenu<NetworkMenuItemStyle, Networ
     {
         if (!htmlColor.StartsWith("#"))
             htmlColor = "#" + htmlColor;
-        ColorUtility.TryParseHtmlString(htmlColor, out Color color2);
-        return color2;
+        ColorUtility.TryParseHtmlString(htmlColor, out Color color);
+        return color;
     }
 
     public IEnumerator OnOpen()
