@@ -198,7 +198,7 @@ public abstract class MenuManager : MonoBehaviour
         if (lNode != null)
             menuTemplate = lNode.Behaviour.MainTemplate;
 
-        if (menuTemplate == "SimpleListMenu" && Config.GetModuleActivation("Paging", false) && lNode.Children.Count > 20)
+        if (menuTemplate == "SimpleListMenu" && Config.GetModuleActivation("Paging", false) && lNode.Children.Count > PagedListMenu.cPageSize)
             menuTemplate = "PagedListMenu";
 
         if (!string.IsNullOrEmpty(overrideTemplate))
