@@ -190,7 +190,7 @@ public class BrirelioMenuManager : MenuManager
 
         if (IsPopupMenu(lNode))
         {
-            lGlobalAnimation.AddAnimation(PopupNav(lNode)); ;
+            lGlobalAnimation.AddAnimation(PopupNav(lNode));
         }
         else
         {
