@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System;
 using UnityEngine.Networking;
-using UnityEngine.Events;
 
 /// <summary>
 /// Widget to visualise a list of images (and also movies) within an scrollview
@@ -71,12 +70,11 @@ public class ImageViewer : MonoBehaviour
         {
             if (pMedias[i].type == MediaInfo.MediaType.Video)
             {
-                Button lBut = null;
-                lBut = CreateMovie(pMedias[i].LocalUrl, itemsFather, ref lTotalWidth);
+                Button lBut = CreateMovie(pMedias[i].LocalUrl, itemsFather, ref lTotalWidth);
                 if (lBut != null)
                 {
                     mItems.Add(lBut);
-                    lBut.onClick.AddListener((UnityAction)(() => OnImageClicked(lBut)));
+                    lBut.onClick.AddListener(() => OnImageClicked(lBut));
                     mMedias.Add(pMedias[i]);
                     lTotalWidth += 10;
                 }
@@ -92,7 +90,7 @@ public class ImageViewer : MonoBehaviour
             if (lButton != null)
             {
                 mItems.Add(lButton);
-                lButton.onClick.AddListener((UnityAction)(() => OnImageClicked(lButton)));
+                lButton.onClick.AddListener(() => OnImageClicked(lButton));
                 mMedias.Add(pMedias[i]);
                 lTotalWidth += 10;
             }
@@ -222,11 +220,11 @@ public class ImageViewer : MonoBehaviour
         lRT.offsetMin = Vector2.zero;
         lRT.offsetMax = Vector2.zero;
 
-        float lWidth = Mathf.Min(Mathf.Abs(mRT.sizeDelta.y), lImage.height);
-        float lActualWidth = lWidth * lImage.width / lImage.height;
+        float lHeight = Mathf.Min(Mathf.Abs(mRT.sizeDelta.y), lImage.height);
+        float lActualWidth = lHeight * lImage.width / lImage.height;
         lRT.anchoredPosition3D = new Vector3(pTotalWidth, 0, 0);
         lRT.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, lActualWidth);
-        lRT.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, lWidth);
+        lRT.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, lHeight);
         lRT.localScale = Vector3.one;
 
 

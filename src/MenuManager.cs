@@ -51,9 +51,7 @@ public abstract class MenuManager : MonoBehaviour
         if (Utils.IsPointerOverUIObject(UIMaskZone.Contains(pPosition)))
             return;
 
-        Vector2 lRayCalcPosition = pPosition;
-
-        Ray lRay = BaseApplication.GetInstance().CameraMgr.ScreenPointToRay(lRayCalcPosition);
+        Ray lRay = BaseApplication.GetInstance().CameraMgr.ScreenPointToRay(pPosition);
         lRay.origin += -lRay.direction * 10;
         RaycastHit[] lRaycastHits = Physics.RaycastAll(lRay);
         var lDatas = new List<MapObject>();
@@ -123,8 +121,7 @@ public abstract class MenuManager : MonoBehaviour
                         return;
                     }
                 }
-                var MapObject = closestMarker;
-                if (MapObject != null && MapObject.Data != null && MapObject.Data.ModulesNode[ModulesInfos.selectable.Value] != null && !MapObject.Data.ModulesNode[ModulesInfos.selectable.Value].AsBool)
+                if (closestMarker != null && closestMarker.Data != null && closestMarker.Data.ModulesNode[ModulesInfos.selectable.Value] != null && !closestMarker.Data.ModulesNode[ModulesInfos.selectable.Value].AsBool)
                     return;
                     
                 if (closestMarker != null && closestMarker.Data != null)
@@ -174,17 +171,17 @@ public abstract class MenuManager : MonoBehaviour
             if (CurrentUrl != HomeArbo)
                 NavigateTo("/");
 
-            MobilityModule cModule1;
-            if (BaseApplication.GetModule(out cModule1))
+            MobilityModule lMobilityModule;
+            if (BaseApplication.GetModule(out lMobilityModule))
             {
-                cModule1.UpdateMenu("/");
+                lMobilityModule.UpdateMenu("/");
 
             }
 
-            DynamicScreenModule cModule2;
-            if (BaseApplication.GetModule(out cModule2))
+            DynamicScreenModule lDynamicScreenModule;
+            if (BaseApplication.GetModule(out lDynamicScreenModule))
             {
-                cModule2.Activate();
+                lDynamicScreenModule.Activate();
             }
         }
 
@@ -201,7 +198,7 @@ public abstract class MenuManager : MonoBehaviour
         if (lNode != null)
             menuTemplate = lNode.Behaviour.MainTemplate;
 
-        if (menuTemplate == "SimpleListMenu" && Config.GetModuleActivation("Paging", false) && lNode.Children.Count > 20)
+        if (menuTemplate == "SimpleListMenu" && Config.GetModuleActivation("Paging", false) && lNode.Children.Count > PagedListMenu.cPageSize)
             menuTemplate = "PagedListMenu";
 
         if (!string.IsNullOrEmpty(overrideTemplate))
