@@ -26,25 +26,3 @@ public class DptMenuListItemStyle : InfosEnum
     public static DptMenuListItemStyle bgImage = new DptMenuListItemStyle("DptMenuListItem_backImage", InfosType.Image, "Image de fond en supperposition de la couleur de fond, elle sera retailler pour remplir complétement le bloc en conservant le ratio");
     public static DptMenuListItemStyle icon = new DptMenuListItemStyle("DptMenuListItem_icon", InfosType.Image, "(85x85) Icone affichée dans la tuile");
 }
-
-public class DptMenuListItemData : InfosEnum
-{
-    public override EnumerationType GetEnumType()
-    {
-        return EnumerationType.Data;
-    }
-
-    public override string GetRefClassName()
-    {
-        return "DptMenuListItem";
-    }
-
-    public override MenuType GetMenuType()
-    {
-        return MenuType.MenuItem;
-    }
-
-    public DptMenuListItemData(string name, InfosType type, string desc) : base(name, type, desc, Template.Departemental, null)
-    {
-    }
-}
