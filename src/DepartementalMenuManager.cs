@@ -572,34 +572,34 @@ public class DepartementalMenuManager : MenuManager
 
         lHomeAnimation.AddAnimation(new UIAnim_ChangeAlphaGroup(cAnimDuration, MainMenu.Find("ResizeMenuButton") as RectTransform, 0));
 
-        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, ZoneMenu as RectTransform,
+        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, ZoneMenu,
             new Vector2(1000, 530) * ScreenScale, affectParent: true));
-        lHomeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, ZoneMenu as RectTransform,
+        lHomeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, ZoneMenu,
             new Vector3(0, -250, 0) * ScreenScale));
 
-        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchZone as RectTransform,
+        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchZone,
             new Vector2(1000, 75) * ScreenScale, affectParent: true));
-        lHomeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchZone as RectTransform,
+        lHomeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchZone,
             new Vector3(0, -160, 0) * ScreenScale));
 
-        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, BreadcrumbZone as RectTransform,
+        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, BreadcrumbZone,
             new Vector2(1000, 0) * ScreenScale, affectParent: true));
-        lHomeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, BreadcrumbZone as RectTransform,
+        lHomeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, BreadcrumbZone,
             new Vector3(0, -28, 0) * ScreenScale));
 
-        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchZone as RectTransform,
+        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchZone,
             new Vector2(1000, 75) * ScreenScale, affectParent: true));
-        lHomeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchZone as RectTransform,
+        lHomeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchZone,
             new Vector3(0, -160, 0) * ScreenScale));
 
-        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchList as RectTransform,
+        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchList,
             new Vector2(1000, 75) * ScreenScale, affectParent: true));
-        lHomeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchList as RectTransform,
+        lHomeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchList,
             new Vector3(0, -1080, 0) * ScreenScale));
 
-        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, HomeDepartement as RectTransform,
+        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, HomeDepartement,
             new Vector2(0, 300), InterpolationType.Lerp, 0f, false, true));
-        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, HomeTextWrapper as RectTransform,
+        lHomeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, HomeTextWrapper,
             new Vector2(0, 75), InterpolationType.Lerp, 0f, false, true));
 
 
@@ -634,29 +634,29 @@ public class DepartementalMenuManager : MenuManager
 
         lSearchAnimation.AddAnimation(new UIAnim_ChangeAlphaGroup(cAnimDuration, MainMenu.Find("ResizeMenuButton") as RectTransform, 0));
 
-        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, ZoneMenu as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, ZoneMenu,
             new Vector2(1000, 0) * ScreenScale, affectParent: true));
-        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, ZoneMenu as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, ZoneMenu,
             new Vector3(0, -2000, 0) * ScreenScale));
 
-        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, BreadcrumbZone as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, BreadcrumbZone,
             new Vector2(1000, 90) * ScreenScale, affectParent: true));
-        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, BreadcrumbZone as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, BreadcrumbZone,
             new Vector3(0, -585, 0) * ScreenScale));
 
-        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, HomeDepartement as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, HomeDepartement,
             new Vector2(0, 0), InterpolationType.Lerp, 0f, false, true));
-        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, HomeTextWrapper as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, HomeTextWrapper,
             new Vector2(0, 0), InterpolationType.Lerp, 0f, false, true));
 
-        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchList as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchList,
             new Vector2(1000, 850) * ScreenScale, affectParent: true));
-        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchList as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchList,
             new Vector3(0, -230, 0) * ScreenScale));
 
-        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchZone as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchZone,
             new Vector2(1000, 75) * ScreenScale, affectParent: true));
-        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchZone as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchZone,
             new Vector3(0, -160, 0) * ScreenScale));
 
         yield return lSearchAnimation.DoAnimation();
@@ -678,29 +678,29 @@ public class DepartementalMenuManager : MenuManager
 
         lSearchAnimation.AddAnimation(new UIAnim_ChangeAlphaGroup(cAnimDuration, MainMenu.Find("ResizeMenuButton") as RectTransform, 1));
 
-        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, ZoneMenu as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, ZoneMenu,
             new Vector2(1000, 835) * ScreenScale, affectParent: true));
-        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, ZoneMenu as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, ZoneMenu,
             new Vector3(0, -245, 0) * ScreenScale));
 
-        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, BreadcrumbZone as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, BreadcrumbZone,
             new Vector2(1000, 90) * ScreenScale, affectParent: true));
-        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, BreadcrumbZone as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, BreadcrumbZone,
             new Vector3(0, 340, 0) * ScreenScale));
 
-        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, HomeDepartement as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, HomeDepartement,
             new Vector2(0, 0), InterpolationType.Lerp, 0f, false, true));
-        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, HomeTextWrapper as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, HomeTextWrapper,
             new Vector2(0, 0), InterpolationType.Lerp, 0f, false, true));
 
-        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchList as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchList,
             new Vector2(1000, 0) * ScreenScale, affectParent: true));
-        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchList as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchList,
             new Vector3(0, -1080, 0) * ScreenScale));
 
-        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchZone as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchZone,
             new Vector2(210, 75) * ScreenScale, affectParent: true));
-        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchZone as RectTransform,
+        lSearchAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchZone,
             new Vector3(445, -160, 0) * ScreenScale));
 
         yield return lSearchAnimation.DoAnimation();
@@ -735,10 +735,10 @@ public class DepartementalMenuManager : MenuManager
 
             //Fermeture du champ de recherche et ses resultats
             lResizeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchList, new Vector2(1000, 0) * ScreenScale, affectParent: true));
-            lResizeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchList as RectTransform, new Vector3(0, -1080, 0) * ScreenScale));
+            lResizeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchList, new Vector3(0, -1080, 0) * ScreenScale));
 
-            lResizeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchZone as RectTransform, new Vector2(210, 75) * ScreenScale, affectParent: true));
-            lResizeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchZone as RectTransform, new Vector3(445, -160, 0) * ScreenScale));
+            lResizeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchZone, new Vector2(210, 75) * ScreenScale, affectParent: true));
+            lResizeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchZone, new Vector3(445, -160, 0) * ScreenScale));
 
             lResizeAnimation.AddAnimation(new UIAnim_CallCoroutine(SwitchRectView(mFullRect, cAnimDuration)));
         }
@@ -758,10 +758,10 @@ public class DepartementalMenuManager : MenuManager
 
             //Fermeture du champ de recherche et ses resultats
             lResizeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchZone, new Vector2(0, 0) * ScreenScale, affectParent: true));
-            lResizeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchZone as RectTransform, new Vector3(0, -160, 0) * ScreenScale));
+            lResizeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchZone, new Vector3(0, -160, 0) * ScreenScale));
 
             lResizeAnimation.AddAnimation(new UIAnim_ChangeSize(cAnimDuration, SearchList, new Vector2(0, 0) * ScreenScale, affectParent: true));
-            lResizeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchList as RectTransform, new Vector3(0, -28, 0) * ScreenScale));
+            lResizeAnimation.AddAnimation(new UIAnim_GoToPosition(cAnimDuration, SearchList, new Vector3(0, -28, 0) * ScreenScale));
 
             lResizeAnimation.AddAnimation(new UIAnim_CallCoroutine(SwitchRectView(mLittleRect, cAnimDuration)));
         }
