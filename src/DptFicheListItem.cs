@@ -150,13 +150,13 @@ public class DptFicheListItem : MonoBehaviour, IMenu<DptFicheListItemStyle, DptF
             AvailablityModule.AvailableInfos lavailabilityInfos = lModule?.GetAvailablity(CurrentData);
 
 
-            Transform tTR = RectTr.Find("Dispo");
-            if (tTR.gameObject.activeInHierarchy)
+            Transform lDispoTR = RectTr.Find("Dispo");
+            if (lDispoTR.gameObject.activeInHierarchy)
             {
-                Image tImage = tTR.Find("Image").GetComponent<Image>();
+                Image lDispoImage = lDispoTR.Find("Image").GetComponent<Image>();
                 Image lCircle = RectTr.Find("PinSquare/Circle").GetComponent<Image>();
                 lGroupHide.AddAnimation(new UIAnim_ChangeAlphaGroup(animDuration, (RectTransform)RectTr.Find("PinSquare/Circle"), 1, false));
-                lCircle.color = tImage.color;
+                lCircle.color = lDispoImage.color;
             }
             else
                 lGroupHide.AddAnimation(new UIAnim_ChangeAlphaGroup(animDuration, (RectTransform)RectTr.Find("PinSquare/Circle"), 0, false));
@@ -185,29 +185,29 @@ public class DptFicheListItem : MonoBehaviour, IMenu<DptFicheListItemStyle, DptF
 
                 Color lColor = currentStyle.GetColor(DptFicheListItemStyle.ColorUnknown);
                 Sprite lSprite = Resources.Load<Sprite>("tag_dispo_nonrenseigné");
-                string lText2 = "-";
+                string lStatusText = "-";
                 bool Hide = false;
                 if (lavailabilityInfos != null)
                 {
-                    string lLastday = System.DateTime.Now.ToString("yyyy-MM-dd");
-                    if (!lavailabilityInfos.statusByDate.ContainsKey(lLastday))
+                    string lToday = System.DateTime.Now.ToString("yyyy-MM-dd");
+                    if (!lavailabilityInfos.statusByDate.ContainsKey(lToday))
                     {
                     }
                     else
                     {
-                        switch (lavailabilityInfos.statusByDate[lLastday])
+                        switch (lavailabilityInfos.statusByDate[lToday])
                         {
                             case AvailablityModule.Status.Open:
                                 lColor = currentStyle.GetColor(DptFicheListItemStyle.ColorOpen);
-                                lText2 = LanguageManager.GetValue("Availability_Open");
+                                lStatusText = LanguageManager.GetValue("Availability_Open");
                                 break;
                             case AvailablityModule.Status.Close:
                                 lColor = currentStyle.GetColor(DptFicheListItemStyle.ColorClose);
-                                lText2 = LanguageManager.GetValue("Availability_Close");
+                                lStatusText = LanguageManager.GetValue("Availability_Close");
                                 break;
                             case AvailablityModule.Status.Unknown:
                                 lColor = currentStyle.GetColor(DptFicheListItemStyle.ColorUnknown);
-                                lText2 = LanguageManager.GetValue("Availability_Unavailable");
+                                lStatusText = LanguageManager.GetValue("Availability_Unavailable");
                                 lDispoTR.gameObject.SetActive(false);
                                 Hide = true;
                                 break;
@@ -217,11 +217,11 @@ public class DptFicheListItem : MonoBehaviour, IMenu<DptFicheListItemStyle, DptF
                 else
                 {
                     lColor = currentStyle.GetColor(DptFicheListItemStyle.ColorUnknown);
-                    lText2 = LanguageManager.GetValue("Availability_Unavailable");
+                    lStatusText = LanguageManager.GetValue("Availability_Unavailable");
                     Hide = true;
                     lDispoTR.gameObject.SetActive(false);
                 }
-                lText.text = lText2;
+                lText.text = lStatusText;
                 lDispoImage.color = lColor;
                 bool father  = lModule.FatherHaveAvailbity(CurrentData);
                 lDispoTR.gameObject.SetActive(father&&!Hide);
