@@ -45,7 +45,7 @@ public class DptFirstFicheItem : MonoBehaviour, IMenu<DptFirstFicheItemStyle, Dp
         GetComponent<Image>().color = pStyle.GetColor(DptFirstFicheItemStyle.bgColor);
         transform.Find("Image").GetComponent<Image>().sprite = pStyle.GetSprite(DptFirstFicheItemStyle.icon);
         bgWrapper = RectTr.Find("RawImageWrapper") as RectTransform;
-        background = bgWrapper.GetComponentInChildren<RawImage>() as RawImage;
+        background = bgWrapper.GetComponentInChildren<RawImage>();
         background.texture = pStyle.GetTexture2D(DptFirstFicheItemStyle.bgImage);
         Style.ApplyOnText("FirstItem", transform.Find("Text").GetComponent<Text>());
     }
