@@ -508,8 +508,8 @@ public class DptFicheService : MonoBehaviour, IMenu<DptFicheServiceStyle, DptFic
 		ServicesTab = RectTr.Find("Tabs/ServicesTab").GetComponent<RectTransform>();
 
 		JSONNode lServices = CurrentData.ContentNode[DptFicheServiceData.service.Value];
-		GameObject positioned = Resources.Load<GameObject>("InfoItem");
-		Style.ApplyOnText("Fiche_ServicesItem", positioned.GetComponentInChildren<Text>());
+		GameObject lInfoItemPrefab = Resources.Load<GameObject>("InfoItem");
+		Style.ApplyOnText("Fiche_ServicesItem", lInfoItemPrefab.GetComponentInChildren<Text>());
 
 		// Services
 		RectTransform lServicesPart = (RectTransform)ServicesTab.Find("Viewport/VerticalLayout/Services");
@@ -518,7 +518,7 @@ public class DptFicheService : MonoBehaviour, IMenu<DptFicheServiceStyle, DptFic
 		{
 			lServiceTextGO.SetActive(true);
 			lServicesPart.gameObject.SetActive(true);
-			SetGrid(lServices, positioned, lServicesPart);
+			SetGrid(lServices, lInfoItemPrefab, lServicesPart);
 		}
 		else
 		{
@@ -534,7 +534,7 @@ public class DptFicheService : MonoBehaviour, IMenu<DptFicheServiceStyle, DptFic
 		{
 			lEquipmentTextGO.SetActive(true);
 			lEquipmentsPart.gameObject.SetActive(true);
-			SetGrid(lServices, positioned, lEquipmentsPart);
+			SetGrid(lServices, lInfoItemPrefab, lEquipmentsPart);
 		}
 		else
 		{
@@ -1269,17 +1269,17 @@ public class DptFicheService : MonoBehaviour, IMenu<DptFicheServiceStyle, DptFic
 	float GetSecondInfoHeight(bool fullWidth)
 	{
 		float lScreenScale = DepartementalMenuManager.ScreenScale;
-		RectTransform lFirstInfo = (RectTransform)DescriptionTab.Find("Viewport/DescriptionTabContent/SecondInfos");
+		RectTransform lSecondInfo = (RectTransform)DescriptionTab.Find("Viewport/DescriptionTabContent/SecondInfos");
 		if (fullWidth)
 		{
-			float lFirst = 120 * lScreenScale + GetTextHeight(lFirstInfo.Find("Column1/PricesText").GetComponent<Text>(), 400 * lScreenScale);
-			float lSecond = 120 * lScreenScale + GetTextHeight(lFirstInfo.Find("Column2/LanguageValue").GetComponent<Text>(), 420 * lScreenScale);
+			float lFirst = 120 * lScreenScale + GetTextHeight(lSecondInfo.Find("Column1/PricesText").GetComponent<Text>(), 400 * lScreenScale);
+			float lSecond = 120 * lScreenScale + GetTextHeight(lSecondInfo.Find("Column2/LanguageValue").GetComponent<Text>(), 420 * lScreenScale);
 			return Mathf.Max(lFirst, lSecond);
 		}
 		else
 		{
-			float lFirst = 120 * lScreenScale + GetTextHeight(lFirstInfo.Find("Column1/PricesText").GetComponent<Text>(), 230 * lScreenScale);
-			float lSecond = 120 * lScreenScale + GetTextHeight(lFirstInfo.Find("Column2/LanguageValue").GetComponent<Text>(), 230 * lScreenScale);
+			float lFirst = 120 * lScreenScale + GetTextHeight(lSecondInfo.Find("Column1/PricesText").GetComponent<Text>(), 230 * lScreenScale);
+			float lSecond = 120 * lScreenScale + GetTextHeight(lSecondInfo.Find("Column2/LanguageValue").GetComponent<Text>(), 230 * lScreenScale);
 			float lThird = 60 * lScreenScale;
 			return lFirst + lSecond + lThird;
 		}
