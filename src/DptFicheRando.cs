@@ -1030,9 +1030,9 @@ public class DptFicheRando : MonoBehaviour, IMenu<DptFicheRandoStyle, DptFicheRa
     int GetTextHeight(Text txt, float width)
     {
         TextGenerator txtGen = new TextGenerator();
-        Vector2 S = txt.rectTransform.rect.size;
-        S.x = width;
-        TextGenerationSettings txtGenSettings = txt.GetGenerationSettings(S);
+        Vector2 txtArea = txt.rectTransform.rect.size;
+        txtArea.x = width;
+        TextGenerationSettings txtGenSettings = txt.GetGenerationSettings(txtArea);
         return Mathf.CeilToInt(txtGen.GetPreferredHeight(txt.text, txtGenSettings));
     }
 
@@ -1071,10 +1071,10 @@ public class DptFicheRando : MonoBehaviour, IMenu<DptFicheRandoStyle, DptFicheRa
         else
         {
             float priceHeight = 120 * scale + GetTextHeight(secondInfosTr.Find("Column1/PricesText").GetComponent<Text>(), 230 * scale);
-            float rawMaterialHeight = 120 * scale + GetTextHeight(secondInfosTr.Find("Column2/LanguageValue").GetComponent<Text>(), 230 * scale);
+            float languageHeight = 120 * scale + GetTextHeight(secondInfosTr.Find("Column2/LanguageValue").GetComponent<Text>(), 230 * scale);
             float descriptionHeight = 60 * scale;
 
-            return priceHeight + rawMaterialHeight + descriptionHeight;
+            return priceHeight + languageHeight + descriptionHeight;
         }
     }
 
