@@ -919,17 +919,17 @@ public class FicheDomaine : BaseListBehavior, IMenu<FicheDomaineStyle, FicheDoma
         ViewerPDFModule pdfMod;
         if ((bool)CurrentData.ContentNode[FicheDomaineData.pdf.Value] && BaseApplication.GetModule<ViewerPDFModule>(out pdfMod))
         {
-            var fbmGo = new GameObject("Button");
-            fbmGo.transform.SetParent(BaseApplication.GetInstance().MainCanvas.transform);
-            var fbmImage = fbmGo.AddComponent<Image>();
-            fbmImage.sprite = Resources.Load<Sprite>("SnowMap");
-            pdfButton = fbmGo.AddComponent<Button>();
+            var pdfButtonGo = new GameObject("Button");
+            pdfButtonGo.transform.SetParent(BaseApplication.GetInstance().MainCanvas.transform);
+            var pdfButtonImage = pdfButtonGo.AddComponent<Image>();
+            pdfButtonImage.sprite = Resources.Load<Sprite>("SnowMap");
+            pdfButton = pdfButtonGo.AddComponent<Button>();
             pdfButton.onClick.AddListener(() => pdfMod.SetAndDisplayPDF(CurrentData));
-            fbmImage.rectTransform.anchorMax = fbmImage.rectTransform.anchorMin = fbmImage.rectTransform.pivot = new Vector2(0, 1f);
-            fbmImage.rectTransform.anchoredPosition3D = new Vector3(520, -20, 0);
-            fbmImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 80);
-            fbmImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 80);
-            fbmImage.rectTransform.SetAsFirstSibling();
+            pdfButtonImage.rectTransform.anchorMax = pdfButtonImage.rectTransform.anchorMin = pdfButtonImage.rectTransform.pivot = new Vector2(0, 1f);
+            pdfButtonImage.rectTransform.anchoredPosition3D = new Vector3(520, -20, 0);
+            pdfButtonImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 80);
+            pdfButtonImage.rectTransform.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 80);
+            pdfButtonImage.rectTransform.SetAsFirstSibling();
         }
     }
 
