@@ -432,11 +432,8 @@ public class FicheDomaine : BaseListBehavior, IMenu<FicheDomaineStyle, FicheDoma
         mCurrentItems.Clear();
 
         List<DataNode> lData = SortNodes(CurrentData.Children, CurrentData);
-        DataNode lCurrentNode;
 
-        List<DataNode> lDataForPack = lData;
-
-        Dictionary<string, List<DataNode>> lDicData = PackNodes(lDataForPack, CurrentData);
+        Dictionary<string, List<DataNode>> lDicData = PackNodes(lData, CurrentData);
         nodesByPack = lDicData;
         showMenuItemByPack.Clear();
 
@@ -461,9 +458,8 @@ public class FicheDomaine : BaseListBehavior, IMenu<FicheDomaineStyle, FicheDoma
                 separatorByType.Add(GetValuePack(packKey), lDisplayButton);
             }
 
-            foreach (DataNode lCurNode in pair.Value)
+            foreach (DataNode lCurrentNode in pair.Value)
             {
-                lCurrentNode = lCurNode;
                 if (mCurrentItemsByData.ContainsKey(lCurrentNode))
                 {
                     Debug.LogWarning("SimpleList : The same data is defined twice : " + lCurrentNode.Url);
