@@ -110,8 +110,8 @@ public class FicheServiceBase : MonoBehaviour, IMenu<FicheServiceBaseStyle, Fich
 		if (Config.GetModuleActivation("Companion", false))
 		{
 			DataNode lNodeMenu = DataManager.GetInstance().GetNode(CurrentData.Url.Substring(0, CurrentData.Url.LastIndexOf('/')));
-            bool b = (lNodeMenu.ModulesNode[ModulesInfos.qrcode.Value] != null && lNodeMenu.ModulesNode[ModulesInfos.qrcode.Value].AsBool) || lNodeMenu.ModulesNode[ModulesInfos.qrcode.Value] == null;
-            if (CurrentData.JSONNode["origin"] != null & b)
+            bool lQrCodeEnabled = (lNodeMenu.ModulesNode[ModulesInfos.qrcode.Value] != null && lNodeMenu.ModulesNode[ModulesInfos.qrcode.Value].AsBool) || lNodeMenu.ModulesNode[ModulesInfos.qrcode.Value] == null;
+            if (CurrentData.JSONNode["origin"] != null & lQrCodeEnabled)
             {
                 Transform lTrQrCodeCompanion = transform.Find("QRCodeCompanion");
                 lTrQrCodeCompanion.Find("BackQR").GetComponent<Image>().sprite = currentStyle.GetSprite(FicheBaseStyle.qr_back);
@@ -413,7 +413,7 @@ public class FicheServiceBase : MonoBehaviour, IMenu<FicheServiceBaseStyle, Fich
 			Text availableText = dispo.Find("Image/Text").GetComponent<Text>();
 
 			Style.ApplyOnText("FicheItem_dispo", availableText);
-			Color colorOpen = currentStyle.GetColor(FicheBaseStyle.availabilityColorUnknown);
+			Color statusColor = currentStyle.GetColor(FicheBaseStyle.availabilityColorUnknown);
 			string text = "-";
 			bool isUnknown = false;
 
@@ -425,11 +425,11 @@ public class FicheServiceBase : MonoBehaviour, IMenu<FicheServiceBaseStyle, Fich
 					switch (infos.statusByDate[date])
 					{
 						case AvailablityModule.Status.Open:
-							colorOpen = currentStyle.GetColor(FicheBaseStyle.availabilityColorOpen);
+							statusColor = currentStyle.GetColor(FicheBaseStyle.availabilityColorOpen);
 							text = LanguageManager.GetValue("Availability_Open");
 							break;
 						case AvailablityModule.Status.Close:
-							colorOpen = currentStyle.GetColor(FicheBaseStyle.availabilityColorClose);
+							statusColor = currentStyle.GetColor(FicheBaseStyle.availabilityColorClose);
 							text = LanguageManager.GetValue("Availability_Close");
 							break;
 						case AvailablityModule.Status.Unknown:
@@ -445,7 +445,7 @@ public class FicheServiceBase : MonoBehaviour, IMenu<FicheServiceBaseStyle, Fich
 				isUnknown = true;
 			}
 			availableText.text = text;
-			image.color = colorOpen;
+			image.color = statusColor;
 
 			bool active = availablity.FatherHaveAvailbity(CurrentData);
 			dispo.gameObject.SetActive(active && !isUnknown);
