@@ -104,11 +104,10 @@ public class FicheSki : MonoBehaviour, IMenu<FicheSkiStyle, FicheSkiData>
 		for (int i = 0; i < CurrentData.ContentNode[datas.Value].Count; i++)
         {
             string id = CurrentData.ContentNode[datas.Value][i];
-            DataNode n = DataManager.GetInstance().GetNode(id);
+            DataNode lNode = DataManager.GetInstance().GetNode(id);
             Debug.Log("id ski : " + id);
-            if (n != null)
+            if (lNode != null)
             {
-                DataNode lNode = n;
                 GameObject go = Instantiate(buttonPrefab);
                 go.transform.SetParent(buttonGroup);
 
