@@ -29,7 +29,7 @@ public struct ContactInfos
 
 public class InfosServiceBloc : MonoBehaviour
 {
-    private const string cRandoBlocPrefab = "InfosServiceBloc";
+    private const string cInfosServiceBlocPrefab = "InfosServiceBloc";
 
     private RectTransform mColonne1;
     private RectTransform mColonne2;
@@ -48,7 +48,7 @@ public class InfosServiceBloc : MonoBehaviour
 
     public static InfosServiceBloc CreateBloc()
     {
-        return Utils.CreateObjectWithComponent<InfosServiceBloc>(cRandoBlocPrefab);
+        return Utils.CreateObjectWithComponent<InfosServiceBloc>(cInfosServiceBlocPrefab);
     }
 
     private void FindAndLinkObjects(Style pStyle)
@@ -148,11 +148,11 @@ public class InfosServiceBloc : MonoBehaviour
             // Nom du fichier en minuscules et sans accents...
             string lFileName = lLanguage.Replace('ç', 'c').Replace('é', 'e').ToLower();
             // Récupère le fichier...
-            Sprite lTexture = TexturesUtils.SpriteFromFile(MediaManager.GetInstance().GetFile("langue_" + lFileName + ".png"));
+            Sprite lSprite = TexturesUtils.SpriteFromFile(MediaManager.GetInstance().GetFile("langue_" + lFileName + ".png"));
 
             // Ajoute l'objet dans la liste...
             GameObject lObj = new GameObject(lFileName);
-            lObj.AddComponent<Image>().sprite = lTexture;
+            lObj.AddComponent<Image>().sprite = lSprite;
             lObj.transform.SetParent(mLanguagesEntries, false);
         }
     }
