@@ -127,13 +127,13 @@ public class MobilityModule : MonoBehaviour, IModule
             TrackBuilder.TrackInfos routeInfo = new TrackBuilder.TrackInfos(Style.GetStyle("default"));
             routeInfo.mainColor = lineColor;
 
-            GPSCoords[] wgsPoints = new GPSCoords[this.WGSPoints.Length];
+            GPSCoords[] lambertPoints = new GPSCoords[this.WGSPoints.Length];
 
-            for (int i = 0; i < wgsPoints.Length; i++)
+            for (int i = 0; i < lambertPoints.Length; i++)
             {
-                wgsPoints[i] = Conversion.WGS84ToLambert93(this.WGSPoints[i]);
+                lambertPoints[i] = Conversion.WGS84ToLambert93(this.WGSPoints[i]);
             }
-            WorldPoints = BaseApplication.GetInstance().CoordSystem.GPSToWorld(wgsPoints);
+            WorldPoints = BaseApplication.GetInstance().CoordSystem.GPSToWorld(lambertPoints);
 
             WorldPoints = BaseApplication.GetInstance().WorldMng.VerticalProjectPositionsOnTerrain(WorldPoints);
 
@@ -360,7 +360,7 @@ public class MobilityModule : MonoBehaviour, IModule
     public List<Itinerary> TextToItineraries(string jsonTxt)
     {
         SimpleJSON.JSONNode jsonNode = SimpleJSON.JSON.Parse(jsonTxt);
-        List<Itinerary> itinerariesNode = new List<Itinerary>();
+        List<Itinerary> itineraries = new List<Itinerary>();
 
         System.IO.File.WriteAllText("result.json", jsonTxt);
 
@@ -393,8 +393,8 @@ public class MobilityModule : MonoBehaviour, IModule
                 if (pathsNode != null)
                     for (int j = 0; j < pathsNode.Count; j++)
                     {
-                        Path pathNode = new Path(pathsNode[j]);
-                        itineraryInfo.Paths.Add(pathNode);
+                        Path path = new Path(pathsNode[j]);
+                        itineraryInfo.Paths.Add(path);
 
                     }
 
@@ -420,11 +420,11 @@ public class MobilityModule : MonoBehaviour, IModule
 
                         
 
-                itinerariesNode.Add(itineraryInfo);
+                itineraries.Add(itineraryInfo);
             }
         }
-        LastResearch = itinerariesNode;
-        return itinerariesNode;
+        LastResearch = itineraries;
+        return itineraries;
     }
 
     /*****************Compute itinerary with key from IS *******************/
