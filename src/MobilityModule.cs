@@ -69,9 +69,7 @@ public class MobilityModule : MonoBehaviour, IModule
             }
             try
             {
-                Itinerary.Mode modNode = (Itinerary.Mode)Enum.Parse(typeof(Itinerary.Mode), pNode["mode"]);
-
-                Mode = modNode;
+                Mode = (Itinerary.Mode)Enum.Parse(typeof(Itinerary.Mode), pNode["mode"]);
             }
             catch (Exception ex)
             {
@@ -299,9 +297,7 @@ public class MobilityModule : MonoBehaviour, IModule
    
     public IEnumerator Setup(Style pStyle,List<DataNode> pNode=null, string pLanguage = "fr")
     {
-        string s = Config.Other.Template;
-
-        switch (s)
+        switch (Config.Other.Template)
         {
             case "Komura":
                 List<DataNode> nodes = DataManager.GetInstance().GetNodeAndChildren("mobility_lines");
