@@ -105,8 +105,8 @@ public class InstantSystemModule : MonoBehaviour, IModule
     {
         if (File.Exists(jsonFilepath))
         {
-            FileInfo filenfo = new FileInfo(jsonFilepath);
-            if (DateTime.Now.Day == filenfo.LastWriteTime.Day && DateTime.Now.Month == filenfo.LastWriteTime.Month && DateTime.Now.Year == filenfo.LastWriteTime.Year)
+            FileInfo fileInfo = new FileInfo(jsonFilepath);
+            if (DateTime.Now.Day == fileInfo.LastWriteTime.Day && DateTime.Now.Month == fileInfo.LastWriteTime.Month && DateTime.Now.Year == fileInfo.LastWriteTime.Year)
             {
                 yield break;
             }
@@ -346,7 +346,7 @@ public class InstantSystemModule : MonoBehaviour, IModule
                         new Dictionary<int, List<int>>();
                 }
 
-                List<string> sPId = Enumerable.Range(0, returnJSON["stopPoints"].Count).Select(i => (string)returnJSON["stopPoints"][i]["id"]).ToList();
+                List<string> stopPointIds = Enumerable.Range(0, returnJSON["stopPoints"].Count).Select(i => (string)returnJSON["stopPoints"][i]["id"]).ToList();
 
                 for (int i = 0; i < returnJSON["journeys"].Count; i++)
                 {
@@ -355,12 +355,12 @@ public class InstantSystemModule : MonoBehaviour, IModule
                     {
                         int hour = journeyNode["times"][j]["hours"].AsInt;
                         int minutes = journeyNode["times"][j]["minutes"].AsInt;
-                        string sPid = sPId[j];
-                        if (!timeTableByStop[sPid].ContainsKey(hour))
+                        string stopPointId = stopPointIds[j];
+                        if (!timeTableByStop[stopPointId].ContainsKey(hour))
                         {
-                            timeTableByStop[sPid].Add(hour, new List<int>());
+                            timeTableByStop[stopPointId].Add(hour, new List<int>());
                         }
-                        timeTableByStop[sPid][hour].Add(minutes);
+                        timeTableByStop[stopPointId][hour].Add(minutes);
                     }
                 }
             }
@@ -375,8 +375,8 @@ public class InstantSystemModule : MonoBehaviour, IModule
         {
             float lat = (float)stopPoints[i]["lat"];
             float lon = (float)stopPoints[i]["lon"];
-            GPSCoords radarGPS = new GPSCoords(lon, lat);
-            radarGPS = Conversion.WGS84ToLambert93(radarGPS);
+            GPSCoords stopGPS = new GPSCoords(lon, lat);
+            stopGPS = Conversion.WGS84ToLambert93(stopGPS);
             JSONNode pointNode = new JSONObject();
 
             string stopId = stopPoints[i]["id"];
@@ -410,8 +410,8 @@ public class InstantSystemModule : MonoBehaviour, IModule
             pointNode["behaviour"]["world"]["geometry"] = new JSONObject();
             pointNode["behaviour"]["world"]["geometry"]["type"] = "Point";
             pointNode["behaviour"]["world"]["geometry"]["coordinates"] = new JSONArray();
-            pointNode["behaviour"]["world"]["geometry"]["coordinates"].Add((int)radarGPS.longitude);
-            pointNode["behaviour"]["world"]["geometry"]["coordinates"].Add((int)radarGPS.latitude);
+            pointNode["behaviour"]["world"]["geometry"]["coordinates"].Add((int)stopGPS.longitude);
+            pointNode["behaviour"]["world"]["geometry"]["coordinates"].Add((int)stopGPS.latitude);
 
             result["menu"].Add(pointNode);
         }
@@ -452,8 +452,8 @@ public class InstantSystemModule : MonoBehaviour, IModule
             result["behaviour"]["menu_item"] = infos.lineBhv["menu_item"];
             result["behaviour"]["breadcrumb"] = infos.lineBhv["breadcrumb"];
             result["behaviour"]["style"] = lineNode["id"];
-            string directionUrl = infos.baseURL + "/" + lineNode["id"] + "/todInformation";
-            yield return DownloadZoneInfoAndSetGeometry(directionUrl, infos.apiKey, result);
+            string zoneInfoUrl = infos.baseURL + "/" + lineNode["id"] + "/todInformation";
+            yield return DownloadZoneInfoAndSetGeometry(zoneInfoUrl, infos.apiKey, result);
             stylesNodes.Add(CreateISStyle(lineNode["id"], lineNode));
             father.Add(result);
         }
@@ -483,8 +483,8 @@ public class InstantSystemModule : MonoBehaviour, IModule
                 JSONNode returnJSON = JSON.Parse(request.downloadHandler.text);
 
                 //geometries
-                string geomUrl = returnJSON["geometries"].Value.Replace("\\", "");
-                JSONNode geometryJson = JSON.Parse(geomUrl);
+                string geometriesText = returnJSON["geometries"].Value.Replace("\\", "");
+                JSONNode geometryJson = JSON.Parse(geometriesText);
 
                 result["behaviour"]["world"] = new JSONObject();
                 result["behaviour"]["world"]["geometry"] = geometryJson["features"][0]["geometry"];
