@@ -981,9 +981,9 @@ public class GTFSModule : MonoBehaviour, IModule
                 JSONNode lastMenu;
                 JSONNode root = UtilsModule.CreateParentStructure(lNode, out lastMenu);
                 jsonFilepath = Path.Combine(MediaManager.GetInstance().MediaFolder, "created_"+ string.Concat(lNode.Name.Split(Path.GetInvalidFileNameChars())) + "_" + pLanguage + ".json");
-                for (int lRouteId = 0; lRouteId < ids.Count; lRouteId++)
+                for (int lRouteIndex = 0; lRouteIndex < ids.Count; lRouteIndex++)
                 {
-                    yield return CreateLineNode(ids[lRouteId], lastMenu["menu"], lNode.ModulesNode["gtfs"]["lineBhv"], false);
+                    yield return CreateLineNode(ids[lRouteIndex], lastMenu["menu"], lNode.ModulesNode["gtfs"]["lineBhv"], false);
                 }
 
                 File.WriteAllText(jsonFilepath, root.ToString(), Encoding.UTF8);
@@ -998,9 +998,9 @@ public class GTFSModule : MonoBehaviour, IModule
         if (stylesNodes.Count > 0)
         {
             JSONNode root = new SimpleJSON.JSONArray();
-            for (int lRouteId = 0; lRouteId < stylesNodes.Count; lRouteId++)
+            for (int i = 0; i < stylesNodes.Count; i++)
             {
-                root.Add(stylesNodes[lRouteId]);
+                root.Add(stylesNodes[i]);
             }
 
             File.WriteAllText(jsonFilepath, root.ToString(), Encoding.UTF8);
