@@ -266,9 +266,6 @@ public class GTFSModule : MonoBehaviour, IModule
                     }
                 }
 
-                var lLatLonStartRef = BaseApplication.GetInstance().WorldMng;
-                var lMapping = BaseApplication.GetInstance().CoordSystem;
-
                 for (int i = 0; i < trajectoire.Count; i++)
                 {
                     resultTrack[id].Add(trajectoire[i]);
