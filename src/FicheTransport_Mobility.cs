@@ -80,7 +80,6 @@ public class FicheTransport_Mobility : MonoBehaviour, IMenu<FicheTransport_Mobil
             data = returnNode;
         }
 
-        int decal = data.Children.Count - 1;
         GameObject stopMob = null;
 
         for(int i = 0; i < data.Children.Count; i++) {
@@ -88,7 +87,6 @@ public class FicheTransport_Mobility : MonoBehaviour, IMenu<FicheTransport_Mobil
                 switchDirection.gameObject.SetActive(true);
                 returnNode = data.Children[i];
                 BaseApplication.GetInstance().Disp3D.HideData(returnNode, false, null);
-                decal--;
                 continue;
             }
 
@@ -283,8 +281,7 @@ public class FicheTransport_Mobility : MonoBehaviour, IMenu<FicheTransport_Mobil
     public void SnapTo(RectTransform target) {
         Canvas.ForceUpdateCanvases();
         RectTransform rect = (RectTransform)StopListParent.parent;
-        RectTransform scroll = scrollRT;
-        Vector2 child = (Vector2)scroll.transform.InverseTransformPoint(rect.position) - (Vector2)scroll.transform.InverseTransformPoint(target.position);
+        Vector2 child = (Vector2)scrollRT.transform.InverseTransformPoint(rect.position) - (Vector2)scrollRT.transform.InverseTransformPoint(target.position);
         child.x = 0;
         child.y -= 10;
 
