@@ -1428,25 +1428,25 @@ namespace Terrain_AutoDDS
             return gpsCoordsArray;
         }
 
-        public void SetMode(int pIndex)
+        public void SetMode(int pMode)
         {
-            switch (pIndex)
+            switch ((WorldMode)pMode)
             {
-                case 0:
+                case WorldMode.Active:
                     // Default
                     Activate();
                     break;
 
-                case 1:
+                case WorldMode.Desactive:
                     Deactivate();
                     break;
 
-                case 2:
+                case WorldMode.Summer:
                     SetSummerMode();
                     break;
 
 
-                case 3:
+                case WorldMode.Winter:
                     SetWinterMode();
                     break;
 
