@@ -925,7 +925,7 @@ namespace Terrain_AutoDDS
                         Debug.LogError("Error : bad minmax values for : " + nodeIdent + " (" + stat.minAltitude + ", " + stat.maxAltitude + "). Setting bounds to zero");
                     }
 
-                    if (stat.maxAltitude == -1000)
+                    if (stat.maxAltitude == NodeStaticData.cUnknownAltitude)
                     {   // avoid zero bounds size on not-processed nodes, to no trigger huge framerate drop 
                         boundsSize += Vector3.up * 20;
                     }
@@ -1256,7 +1256,7 @@ namespace Terrain_AutoDDS
 
 
             var node = GetTileNameUnder(pos);
-            var terrainMaxAlt = -1000;
+            var terrainMaxAlt = NodeStaticData.cUnknownAltitude;
             if (m_Cache.nodeStaticDataDict.ContainsKey(node))
                 terrainMaxAlt = m_Cache.nodeStaticDataDict[node].maxAltitude;
 
