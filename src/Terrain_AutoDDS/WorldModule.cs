@@ -1057,8 +1057,8 @@ namespace Terrain_AutoDDS
             float localX = pos.x;
             float localY = pos.z;
 
-            float nRootTileName = 0;
-            float nRootTileNameY = 0;
+            float nodeCenterX = 0;
+            float nodeCenterY = 0;
             float rootNodeSize = 2500.0f;
             var nodeSize = rootNodeSize;
             var prevNodeSize = 2 * rootNodeSize;
@@ -1073,39 +1073,39 @@ namespace Terrain_AutoDDS
                 ++lvl;
                 prevNodeSize = nodeSize;
                 nodeSize *= 0.5f;
-                if (localX < nRootTileName)
+                if (localX < nodeCenterX)
                 {   // West
-                    parentNodeCornerX = nRootTileName - prevNodeSize;
-                    if (localY > nRootTileNameY)
+                    parentNodeCornerX = nodeCenterX - prevNodeSize;
+                    if (localY > nodeCenterY)
                     {   // North
-                        parentNodeCornerY = nRootTileNameY;
+                        parentNodeCornerY = nodeCenterY;
                         nTileName[lvl] = '0';
-                        nRootTileNameY += nodeSize;
+                        nodeCenterY += nodeSize;
                     }
                     else
                     {   // South
-                        parentNodeCornerY = nRootTileNameY - prevNodeSize;
+                        parentNodeCornerY = nodeCenterY - prevNodeSize;
                         nTileName[lvl] = '1';
-                        nRootTileNameY -= nodeSize;
+                        nodeCenterY -= nodeSize;
                     }
-                    nRootTileName -= nodeSize;
+                    nodeCenterX -= nodeSize;
                 }
                 else
                 {   // East
-                    parentNodeCornerX = nRootTileName;
-                    if (localY > nRootTileNameY)
+                    parentNodeCornerX = nodeCenterX;
+                    if (localY > nodeCenterY)
                     {   // North
-                        parentNodeCornerY = nRootTileNameY;
+                        parentNodeCornerY = nodeCenterY;
                         nTileName[lvl] = '2';
-                        nRootTileNameY += nodeSize;
+                        nodeCenterY += nodeSize;
                     }
                     else
                     {   // South
-                        parentNodeCornerY = nRootTileNameY - prevNodeSize;
+                        parentNodeCornerY = nodeCenterY - prevNodeSize;
                         nTileName[lvl] = '3';
-                        nRootTileNameY -= nodeSize;
+                        nodeCenterY -= nodeSize;
                     }
-                    nRootTileName += nodeSize;
+                    nodeCenterX += nodeSize;
                 }
                 xy[0] = (localX - parentNodeCornerX) / prevNodeSize;
                 xy[1] = (localY - parentNodeCornerY) / prevNodeSize;
