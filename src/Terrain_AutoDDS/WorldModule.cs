@@ -1194,8 +1194,8 @@ namespace Terrain_AutoDDS
                 }
                 else
                 {
-                    var a = ((int)(64f - (tileTexCoord.y * 64f)) * 65) + (int)(tileTexCoord.x * 64f);
-                    return pos.y - ((float)(System.BitConverter.ToUInt16(heightsByteArray, a * 2) - 1000f) / 128f);
+                    var ix = ((int)(64f - (tileTexCoord.y * 64f)) * 65) + (int)(tileTexCoord.x * 64f);
+                    return pos.y - ((float)(System.BitConverter.ToUInt16(heightsByteArray, ix * 2) - 1000f) / 128f);
                 }
             }
             return pos.y;
@@ -1502,10 +1502,10 @@ namespace Terrain_AutoDDS
         {
             for(int i = 0; i < tilesToRaymarch.Count; ++i )
             {
-                RaymarchingStruct z = tilesToRaymarch[i];
-                string tileName = z.tileGameObject.name;
-                Vector3 start = z.start;
-                Vector3 dir = z.end - start;
+                RaymarchingStruct segment = tilesToRaymarch[i];
+                string tileName = segment.tileGameObject.name;
+                Vector3 start = segment.start;
+                Vector3 dir = segment.end - start;
                 Vector3 direction = dir.normalized;
                 float localStep = dir.magnitude / stepNumber;
 
