@@ -284,8 +284,7 @@ public class ManualWorld : MonoBehaviour, IWorldManager, ICoordinatesSystem
 		float y = (float)(pWorldPos.y / Scale);
 		float z = (float)(pWorldPos.z / Scale - Offset.y);
 
-		GPSCoords pGPsCord = new GPSCoords(x, y, z);
-		return pGPsCord;
+		return new GPSCoords(x, y, z);
 	}
 	public GPSCoords[] WorldToGPS(Vector3[] pWorldPos)
 	{

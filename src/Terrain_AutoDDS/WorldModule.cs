@@ -1591,8 +1591,7 @@ namespace Terrain_AutoDDS
                 tile = null;
                 if (rrs.tileGameObject != null)
                 {
-                    Vector3 v = rrs.point;
-                    raymarchedCollision.position = v;
+                    raymarchedCollision.position = rrs.point;
                     collisionPoint = rrs.point;
                     tile = rrs.tileGameObject;
                     return true;
