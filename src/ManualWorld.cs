@@ -116,9 +116,9 @@ public class ManualWorld : MonoBehaviour, IWorldManager, ICoordinatesSystem
 
 	public Vector3 GPSToWorld(GPSCoords pGPSCoord)
 	{
-		float x = (float)(pGPSCoord.longitude + Offset.x);
-		float y = (float)pGPSCoord.altitude;
-		float z = (float)(pGPSCoord.latitude + Offset.y);
+		float x = pGPSCoord.longitude + Offset.x;
+		float y = pGPSCoord.altitude;
+		float z = pGPSCoord.latitude + Offset.y;
 
 		Vector3 res = new Vector3(x, y, z) * Scale;
 		res.y = GetTerrainAltitudeUnder(res);
@@ -241,7 +241,7 @@ public class ManualWorld : MonoBehaviour, IWorldManager, ICoordinatesSystem
 			yield return null;
 		}
 
-		worldObject = (GameObject)Instantiate(requestAsset.asset as GameObject);
+		worldObject = Instantiate(requestAsset.asset as GameObject);
 		Scale = 0.0078125f;
 		worldObject.transform.localScale = Vector3.one * Scale;
 		SetLayerRecursivly(worldObject.transform, 8);
@@ -280,9 +280,9 @@ public class ManualWorld : MonoBehaviour, IWorldManager, ICoordinatesSystem
 
 	public GPSCoords WorldToGPS(Vector3 pWorldPos)
 	{
-		float x = (float)(pWorldPos.x / Scale - Offset.x);
-		float y = (float)(pWorldPos.y / Scale);
-		float z = (float)(pWorldPos.z / Scale - Offset.y);
+		float x = pWorldPos.x / Scale - Offset.x;
+		float y = pWorldPos.y / Scale;
+		float z = pWorldPos.z / Scale - Offset.y;
 
 		return new GPSCoords(x, y, z);
 	}

@@ -401,7 +401,7 @@ namespace Terrain_AutoDDS
             }
             else if (state == WorldModuleState.RequestedDataRetrieved)
             {
-                state = m_Cache.MakeTexturesFromRetrievedData((int)Config.Terrain.maxTileNbrToLoadPerFrame);
+                state = m_Cache.MakeTexturesFromRetrievedData(Config.Terrain.maxTileNbrToLoadPerFrame);
             }
             else if (state == WorldModuleState.TexturesReady)
             {
@@ -1190,12 +1190,12 @@ namespace Terrain_AutoDDS
                 if (m_Cache.mntSideSize == 67)
                 {
                     var ix = ((int)(64f - (tileTexCoord.y * 64f) + 1)) * 67 + (int)((tileTexCoord.x * 64f) + 1);
-                    return pos.y - ((float)(System.BitConverter.ToUInt16(heightsByteArray, ix * 2) / 6f - 1000f) / 128f);
+                    return pos.y - ((System.BitConverter.ToUInt16(heightsByteArray, ix * 2) / 6f - 1000f) / 128f);
                 }
                 else
                 {
                     var ix = ((int)(64f - (tileTexCoord.y * 64f)) * 65) + (int)(tileTexCoord.x * 64f);
-                    return pos.y - ((float)(System.BitConverter.ToUInt16(heightsByteArray, ix * 2) - 1000f) / 128f);
+                    return pos.y - ((System.BitConverter.ToUInt16(heightsByteArray, ix * 2) - 1000f) / 128f);
                 }
             }
             return pos.y;
@@ -1225,12 +1225,12 @@ namespace Terrain_AutoDDS
                 if (m_Cache.mntSideSize == 67)
                 {
                     var ix = ((int)(64f - (tileTexCoord.y * 64f) + 1)) * 67 + (int)((tileTexCoord.x * 64f) + 1);
-                    terrainAlt =((float)(System.BitConverter.ToUInt16(heightsByteArray, ix * 2) / 6f - 1000f) / 128f);
+                    terrainAlt =((System.BitConverter.ToUInt16(heightsByteArray, ix * 2) / 6f - 1000f) / 128f);
                 }
                 else
                 {
                     var ix = ((int)(64f - (tileTexCoord.y * 64f)) * 65) + (int)(tileTexCoord.x * 64f);
-                    terrainAlt = ((float)(System.BitConverter.ToUInt16(heightsByteArray, ix * 2) - 1000f) / 128f);
+                    terrainAlt = ((System.BitConverter.ToUInt16(heightsByteArray, ix * 2) - 1000f) / 128f);
                 }
 
                 if (terrainAlt < 0)
@@ -1285,11 +1285,11 @@ namespace Terrain_AutoDDS
                 {
                     if (m_Cache.mntSideSize == 67)
                     {
-                        retval[i] = new Vector3(pos[i].x, (float)(System.BitConverter.ToUInt16(dict[name], index * 2) / 6f - 1000f) / 128f, pos[i].z); //in meters
+                        retval[i] = new Vector3(pos[i].x, (System.BitConverter.ToUInt16(dict[name], index * 2) / 6f - 1000f) / 128f, pos[i].z); //in meters
                     }
                     else
                     {
-                        retval[i] = new Vector3(pos[i].x, (float)(System.BitConverter.ToUInt16(dict[name], index * 2) - 1000f) / 128f, pos[i].z); //in meters
+                        retval[i] = new Vector3(pos[i].x, (System.BitConverter.ToUInt16(dict[name], index * 2) - 1000f) / 128f, pos[i].z); //in meters
                     }
 
                     if (retval[i].y < 0)
@@ -1305,11 +1305,11 @@ namespace Terrain_AutoDDS
                         dict.Add(name, File.ReadAllBytes(pth));
                         if (m_Cache.mntSideSize == 67)
                         {
-                            retval[i] = new Vector3(pos[i].x, (float)(System.BitConverter.ToUInt16(dict[name], index * 2) / 6f - 1000f) / 128f, pos[i].z); //in meters
+                            retval[i] = new Vector3(pos[i].x, (System.BitConverter.ToUInt16(dict[name], index * 2) / 6f - 1000f) / 128f, pos[i].z); //in meters
                         }
                         else
                         {
-                            retval[i] = new Vector3(pos[i].x, (float)(System.BitConverter.ToUInt16(dict[name], index * 2) - 1000f) / 128f, pos[i].z); //in meters
+                            retval[i] = new Vector3(pos[i].x, (System.BitConverter.ToUInt16(dict[name], index * 2) - 1000f) / 128f, pos[i].z); //in meters
                         }
                         if (retval[i].y < 0)
                         {
@@ -1355,9 +1355,9 @@ namespace Terrain_AutoDDS
                     
                     byte[] currentHeightsByteArray = File.ReadAllBytes(pth);
                     if (m_Cache.mntSideSize == 67) {
-                            retval = new Vector3(pos.x, (float)(System.BitConverter.ToUInt16(currentHeightsByteArray, index * 2)/6f - 1000f) / 128f, pos.z); //in meters
+                            retval = new Vector3(pos.x, (System.BitConverter.ToUInt16(currentHeightsByteArray, index * 2)/6f - 1000f) / 128f, pos.z); //in meters
                     }else{
-                            retval = new Vector3(pos.x, (float)(System.BitConverter.ToUInt16(currentHeightsByteArray, index * 2) - 1000f) / 128f, pos.z); //in meters
+                            retval = new Vector3(pos.x, (System.BitConverter.ToUInt16(currentHeightsByteArray, index * 2) - 1000f) / 128f, pos.z); //in meters
                     }
                     if (retval.y < 0)
                     {
@@ -1397,9 +1397,9 @@ namespace Terrain_AutoDDS
         public Vector3 GPSToWorld(GPSCoords gpsCoords)
         {
             Vector3 v3 = Vector3.zero;
-            v3.x = (float)(gpsCoords.longitude + Offset.x);
-            v3.y = (float)gpsCoords.altitude;
-            v3.z = (float)(gpsCoords.latitude + Offset.y);
+            v3.x = gpsCoords.longitude + Offset.x;
+            v3.y = gpsCoords.altitude;
+            v3.z = gpsCoords.latitude + Offset.y;
             return v3 * Scale;
         }
 
