@@ -46,10 +46,10 @@ public class MinimapModule : MonoBehaviour, IModule {
         tGameO.transform.Find("Mask/MiniMapBackground").GetComponent<Image>().sprite = MediaManager.GetInstance().GetSprite(Config.Modules.MiniMap.Image, FilterMode.Trilinear, TextureWrapMode.Clamp);
 
         var tYouAreHere = (RectTransform)tGameO.transform.Find("Mask/MiniMapBackground/YouAreHere");
-        GPSCoords t = Config.Other.TabCoord;
+        GPSCoords tTabCoord = Config.Other.TabCoord;
         Vector2 tPosition = Vector2.zero;
-        tPosition.x = (t.longitude - boundariesLambert.xmin) / (boundariesLambert.xmax - boundariesLambert.xmin) * minimapSize.x;
-        tPosition.y = (t.latitude - boundariesLambert.ymin) / (boundariesLambert.ymax - boundariesLambert.ymin) * minimapSize.y;
+        tPosition.x = (tTabCoord.longitude - boundariesLambert.xmin) / (boundariesLambert.xmax - boundariesLambert.xmin) * minimapSize.x;
+        tPosition.y = (tTabCoord.latitude - boundariesLambert.ymin) / (boundariesLambert.ymax - boundariesLambert.ymin) * minimapSize.y;
         tYouAreHere.anchoredPosition = tPosition;
 
         yield break;
