@@ -26,8 +26,7 @@ namespace Terrain_AutoDDS
         public float m_DeltaLittoralSeaLevel;
 
         /// <summary>
-        /// defaultOcean (named so by WorldModule's call): start from an open sea with beach waves, values the file may
-        /// override; otherwise still water.
+        /// defaultOcean: start from an open sea with beach waves, values the file may override; otherwise still water.
         /// </summary>
         public WaterConfig(bool defaultOcean)
         {

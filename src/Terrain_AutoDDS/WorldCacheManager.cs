@@ -17,7 +17,7 @@ namespace Terrain_AutoDDS
     /// per node (slice 0 holds the no-data tiles, shown where a node has no slice). Files are read by worker threads,
     /// images are decoded and copied into the arrays on the main thread, a few tiles per frame.
     ///
-    /// Files, in the formats WorldModule's own reading code implies, the open points settled in the plainest way:
+    /// Files:
     /// - Tile folders (mntDataPath: heightmaps, rgbDataPath: colour, tagDataPath: classification): one file per quadtree
     ///   node, named after the node ("0", "02", "0213", ...: digits 0 = NW, 1 = SW, 2 = NE, 3 = SE) with any extension
     ///   (0213.raw, 0213.png). Files with other names are ignored.
