@@ -254,12 +254,12 @@ public class ManualWorld : MonoBehaviour, IWorldManager, ICoordinatesSystem
 		worldObject.SendMessage("Setup");
 	}
 
-	void SetLayerRecursivly(Transform tr, int layermask)
+	void SetLayerRecursivly(Transform tr, int layer)
 	{
-		tr.gameObject.layer = layermask;
+		tr.gameObject.layer = layer;
 		for (int i = 0; i < tr.childCount; i++)
 		{
-			SetLayerRecursivly(tr.GetChild(i), layermask);
+			SetLayerRecursivly(tr.GetChild(i), layer);
 		}
 	}
 
