@@ -401,7 +401,7 @@ namespace Terrain_AutoDDS
             }
             else if (state == WorldModuleState.RequestedDataRetrieved)
             {
-                state = m_Cache.MakeTexturesFromRetrievedData((int)Config.Terrain.maxTileNbrToLoadPerFrame);
+                state = m_Cache.MakeTexturesFromRetrievedData(Config.Terrain.maxTileNbrToLoadPerFrame);
             }
             else if (state == WorldModuleState.TexturesReady)
             {
@@ -925,7 +925,7 @@ namespace Terrain_AutoDDS
                         Debug.LogError("Error : bad minmax values for : " + nodeIdent + " (" + stat.minAltitude + ", " + stat.maxAltitude + "). Setting bounds to zero");
                     }
 
-                    if (stat.maxAltitude == -1000)
+                    if (stat.maxAltitude == NodeStaticData.cUnknownAltitude)
                     {   // avoid zero bounds size on not-processed nodes, to no trigger huge framerate drop 
                         boundsSize += Vector3.up * 20;
                     }
@@ -1057,8 +1057,8 @@ namespace Terrain_AutoDDS
             float localX = pos.x;
             float localY = pos.z;
 
-            float nRootTileName = 0;
-            float nRootTileNameY = 0;
+            float nodeCenterX = 0;
+            float nodeCenterY = 0;
             float rootNodeSize = 2500.0f;
             var nodeSize = rootNodeSize;
             var prevNodeSize = 2 * rootNodeSize;
@@ -1073,39 +1073,39 @@ namespace Terrain_AutoDDS
                 ++lvl;
                 prevNodeSize = nodeSize;
                 nodeSize *= 0.5f;
-                if (localX < nRootTileName)
+                if (localX < nodeCenterX)
                 {   // West
-                    parentNodeCornerX = nRootTileName - prevNodeSize;
-                    if (localY > nRootTileNameY)
+                    parentNodeCornerX = nodeCenterX - prevNodeSize;
+                    if (localY > nodeCenterY)
                     {   // North
-                        parentNodeCornerY = nRootTileNameY;
+                        parentNodeCornerY = nodeCenterY;
                         nTileName[lvl] = '0';
-                        nRootTileNameY += nodeSize;
+                        nodeCenterY += nodeSize;
                     }
                     else
                     {   // South
-                        parentNodeCornerY = nRootTileNameY - prevNodeSize;
+                        parentNodeCornerY = nodeCenterY - prevNodeSize;
                         nTileName[lvl] = '1';
-                        nRootTileNameY -= nodeSize;
+                        nodeCenterY -= nodeSize;
                     }
-                    nRootTileName -= nodeSize;
+                    nodeCenterX -= nodeSize;
                 }
                 else
                 {   // East
-                    parentNodeCornerX = nRootTileName;
-                    if (localY > nRootTileNameY)
+                    parentNodeCornerX = nodeCenterX;
+                    if (localY > nodeCenterY)
                     {   // North
-                        parentNodeCornerY = nRootTileNameY;
+                        parentNodeCornerY = nodeCenterY;
                         nTileName[lvl] = '2';
-                        nRootTileNameY += nodeSize;
+                        nodeCenterY += nodeSize;
                     }
                     else
                     {   // South
-                        parentNodeCornerY = nRootTileNameY - prevNodeSize;
+                        parentNodeCornerY = nodeCenterY - prevNodeSize;
                         nTileName[lvl] = '3';
-                        nRootTileNameY -= nodeSize;
+                        nodeCenterY -= nodeSize;
                     }
-                    nRootTileName += nodeSize;
+                    nodeCenterX += nodeSize;
                 }
                 xy[0] = (localX - parentNodeCornerX) / prevNodeSize;
                 xy[1] = (localY - parentNodeCornerY) / prevNodeSize;
@@ -1190,12 +1190,12 @@ namespace Terrain_AutoDDS
                 if (m_Cache.mntSideSize == 67)
                 {
                     var ix = ((int)(64f - (tileTexCoord.y * 64f) + 1)) * 67 + (int)((tileTexCoord.x * 64f) + 1);
-                    return pos.y - ((float)(System.BitConverter.ToUInt16(heightsByteArray, ix * 2) / 6f - 1000f) / 128f);
+                    return pos.y - ((System.BitConverter.ToUInt16(heightsByteArray, ix * 2) / 6f - 1000f) / 128f);
                 }
                 else
                 {
-                    var a = ((int)(64f - (tileTexCoord.y * 64f)) * 65) + (int)(tileTexCoord.x * 64f);
-                    return pos.y - ((float)(System.BitConverter.ToUInt16(heightsByteArray, a * 2) - 1000f) / 128f);
+                    var ix = ((int)(64f - (tileTexCoord.y * 64f)) * 65) + (int)(tileTexCoord.x * 64f);
+                    return pos.y - ((System.BitConverter.ToUInt16(heightsByteArray, ix * 2) - 1000f) / 128f);
                 }
             }
             return pos.y;
@@ -1225,12 +1225,12 @@ namespace Terrain_AutoDDS
                 if (m_Cache.mntSideSize == 67)
                 {
                     var ix = ((int)(64f - (tileTexCoord.y * 64f) + 1)) * 67 + (int)((tileTexCoord.x * 64f) + 1);
-                    terrainAlt =((float)(System.BitConverter.ToUInt16(heightsByteArray, ix * 2) / 6f - 1000f) / 128f);
+                    terrainAlt =((System.BitConverter.ToUInt16(heightsByteArray, ix * 2) / 6f - 1000f) / 128f);
                 }
                 else
                 {
                     var ix = ((int)(64f - (tileTexCoord.y * 64f)) * 65) + (int)(tileTexCoord.x * 64f);
-                    terrainAlt = ((float)(System.BitConverter.ToUInt16(heightsByteArray, ix * 2) - 1000f) / 128f);
+                    terrainAlt = ((System.BitConverter.ToUInt16(heightsByteArray, ix * 2) - 1000f) / 128f);
                 }
 
                 if (terrainAlt < 0)
@@ -1256,7 +1256,7 @@ namespace Terrain_AutoDDS
 
 
             var node = GetTileNameUnder(pos);
-            var terrainMaxAlt = -1000;
+            var terrainMaxAlt = NodeStaticData.cUnknownAltitude;
             if (m_Cache.nodeStaticDataDict.ContainsKey(node))
                 terrainMaxAlt = m_Cache.nodeStaticDataDict[node].maxAltitude;
 
@@ -1285,11 +1285,11 @@ namespace Terrain_AutoDDS
                 {
                     if (m_Cache.mntSideSize == 67)
                     {
-                        retval[i] = new Vector3(pos[i].x, (float)(System.BitConverter.ToUInt16(dict[name], index * 2) / 6f - 1000f) / 128f, pos[i].z); //in meters
+                        retval[i] = new Vector3(pos[i].x, (System.BitConverter.ToUInt16(dict[name], index * 2) / 6f - 1000f) / 128f, pos[i].z); //in meters
                     }
                     else
                     {
-                        retval[i] = new Vector3(pos[i].x, (float)(System.BitConverter.ToUInt16(dict[name], index * 2) - 1000f) / 128f, pos[i].z); //in meters
+                        retval[i] = new Vector3(pos[i].x, (System.BitConverter.ToUInt16(dict[name], index * 2) - 1000f) / 128f, pos[i].z); //in meters
                     }
 
                     if (retval[i].y < 0)
@@ -1305,11 +1305,11 @@ namespace Terrain_AutoDDS
                         dict.Add(name, File.ReadAllBytes(pth));
                         if (m_Cache.mntSideSize == 67)
                         {
-                            retval[i] = new Vector3(pos[i].x, (float)(System.BitConverter.ToUInt16(dict[name], index * 2) / 6f - 1000f) / 128f, pos[i].z); //in meters
+                            retval[i] = new Vector3(pos[i].x, (System.BitConverter.ToUInt16(dict[name], index * 2) / 6f - 1000f) / 128f, pos[i].z); //in meters
                         }
                         else
                         {
-                            retval[i] = new Vector3(pos[i].x, (float)(System.BitConverter.ToUInt16(dict[name], index * 2) - 1000f) / 128f, pos[i].z); //in meters
+                            retval[i] = new Vector3(pos[i].x, (System.BitConverter.ToUInt16(dict[name], index * 2) - 1000f) / 128f, pos[i].z); //in meters
                         }
                         if (retval[i].y < 0)
                         {
@@ -1355,9 +1355,9 @@ namespace Terrain_AutoDDS
                     
                     byte[] currentHeightsByteArray = File.ReadAllBytes(pth);
                     if (m_Cache.mntSideSize == 67) {
-                            retval = new Vector3(pos.x, (float)(System.BitConverter.ToUInt16(currentHeightsByteArray, index * 2)/6f - 1000f) / 128f, pos.z); //in meters
+                            retval = new Vector3(pos.x, (System.BitConverter.ToUInt16(currentHeightsByteArray, index * 2)/6f - 1000f) / 128f, pos.z); //in meters
                     }else{
-                            retval = new Vector3(pos.x, (float)(System.BitConverter.ToUInt16(currentHeightsByteArray, index * 2) - 1000f) / 128f, pos.z); //in meters
+                            retval = new Vector3(pos.x, (System.BitConverter.ToUInt16(currentHeightsByteArray, index * 2) - 1000f) / 128f, pos.z); //in meters
                     }
                     if (retval.y < 0)
                     {
@@ -1397,9 +1397,9 @@ namespace Terrain_AutoDDS
         public Vector3 GPSToWorld(GPSCoords gpsCoords)
         {
             Vector3 v3 = Vector3.zero;
-            v3.x = (float)(gpsCoords.longitude + Offset.x);
-            v3.y = (float)gpsCoords.altitude;
-            v3.z = (float)(gpsCoords.latitude + Offset.y);
+            v3.x = gpsCoords.longitude + Offset.x;
+            v3.y = gpsCoords.altitude;
+            v3.z = gpsCoords.latitude + Offset.y;
             return v3 * Scale;
         }
 
@@ -1428,25 +1428,25 @@ namespace Terrain_AutoDDS
             return gpsCoordsArray;
         }
 
-        public void SetMode(int pIndex)
+        public void SetMode(int pMode)
         {
-            switch (pIndex)
+            switch ((WorldMode)pMode)
             {
-                case 0:
+                case WorldMode.Active:
                     // Default
                     Activate();
                     break;
 
-                case 1:
+                case WorldMode.Desactive:
                     Deactivate();
                     break;
 
-                case 2:
+                case WorldMode.Summer:
                     SetSummerMode();
                     break;
 
 
-                case 3:
+                case WorldMode.Winter:
                     SetWinterMode();
                     break;
 
@@ -1502,10 +1502,10 @@ namespace Terrain_AutoDDS
         {
             for(int i = 0; i < tilesToRaymarch.Count; ++i )
             {
-                RaymarchingStruct z = tilesToRaymarch[i];
-                string tileName = z.tileGameObject.name;
-                Vector3 start = z.start;
-                Vector3 dir = z.end - start;
+                RaymarchingStruct segment = tilesToRaymarch[i];
+                string tileName = segment.tileGameObject.name;
+                Vector3 start = segment.start;
+                Vector3 dir = segment.end - start;
                 Vector3 direction = dir.normalized;
                 float localStep = dir.magnitude / stepNumber;
 
@@ -1591,8 +1591,7 @@ namespace Terrain_AutoDDS
                 tile = null;
                 if (rrs.tileGameObject != null)
                 {
-                    Vector3 v = rrs.point;
-                    raymarchedCollision.position = v;
+                    raymarchedCollision.position = rrs.point;
                     collisionPoint = rrs.point;
                     tile = rrs.tileGameObject;
                     return true;
